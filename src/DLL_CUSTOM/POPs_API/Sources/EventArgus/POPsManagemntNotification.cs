@@ -1,0 +1,12 @@
+namespace POPsAPI.Common {
+    /// <summary>
+    /// Type of POPs Managemnt Notification 
+    /// </summary>
+    public enum POPsManagemntNotificationType {
+        Tender, 
+        CashierIn,
+        CashierOut,
+        CancelledOrder,
+        BackOffice
+    };
+}

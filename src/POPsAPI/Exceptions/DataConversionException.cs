@@ -1,0 +1,9 @@
+using System;
+
+namespace POPsAPI.Exceptions
+{
+    public class DataProcessException : Exception
+    {
+        public DataProcessException(string message):base(message) { }
+    }
+}

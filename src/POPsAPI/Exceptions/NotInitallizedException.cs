@@ -1,0 +1,9 @@
+using System;
+
+namespace POPsAPI.Exceptions
+{
+    public class NotInitallizedException : Exception
+    {
+        public NotInitallizedException(string message): base(message) { }
+    }
+}
