@@ -1,4 +1,3 @@
-using Models;
 using POPsServiceClient;
 using System;
 using System.Threading.Tasks;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Models;
 using ZENMETOR.Util;
-using POPsServiceClient;
 using POPsServiceClient.Models;
 using Newtonsoft.Json;
 

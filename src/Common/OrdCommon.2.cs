@@ -7,10 +7,8 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using ZENMETOR.Util;
-using GARTATIA_KIOSK.Helper;
 using Models.Enum;
 using PrintXP.POSPrinter;
-using System.Windows.Forms;
 using POPsAPI.Helper;
 using POPsMiddleEast_Certify.Helper;
 

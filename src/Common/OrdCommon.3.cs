@@ -6,7 +6,6 @@ using System.Text;
 using ZENMETOR.Util;
 using Models;
 using Models.Enum;
-using POPs;
 using POPsAPI.Helper;
 using PrintXP.POSPrinter;
 

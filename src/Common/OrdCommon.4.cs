@@ -1,16 +1,13 @@
-using BaseUtils;
 using Models;
 using Models.Enum;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using PayPlus;
 using POPsMiddleEast_Certify.Helper;
 using System.Data.SqlClient;
 using System.Text;
 using ZENMETOR.Util;
 using PrintXP.POSPrinter;
-using System.Drawing.Printing;
 using POPsAPI.Helper;
 
 namespace POPsAPI.Common

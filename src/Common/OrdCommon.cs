@@ -2,15 +2,9 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Text;
-using BasicFrame.WindowsUI.Forms;
-using ZENMETOR.Systems;
-using PayPlus;
-using POPsAPI.Common.Chas;
 using PrintXP.POSPrinter;
 using ZENMETOR.Util;
 using Models;
-using POPsAPI.brEpay;
-using POPsAPI.G2CAPI;
 
 namespace POPsAPI.Common
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Forms;
 using Models;
 using ZENMETOR.Util;
 using System.Data.SqlClient;
@@ -11,7 +9,7 @@ using System.Data;
 using System.Collections;
 using POPsAPI.Common;
 using System.Drawing;
-using Initializer;
+using static POPsAPI.Initializer;
 using Models.Enum;
 using POPs;
 

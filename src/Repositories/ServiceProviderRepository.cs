@@ -1,7 +1,5 @@
 using System.Text;
 using ZENMETOR.Util;
-using Models;
-using POPsAPI.Repositories.Bundle;
 using System.Data;
 using System.Data.SqlClient;
 using POPsAPI.Exceptions;

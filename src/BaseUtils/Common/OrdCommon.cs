@@ -1,16 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using System.Data;
-using System.Windows.Forms;
 using ZENMETOR.Util;
-using POPsAPI.ModelClasses;
 using Models;
-using PayPlus;
 using PrintXP.POSPrinter;
 using PRINTHILL;
-using OLEPOSHILLUS;
 using POPsAPI.Helper;
 
 namespace POPsAPI.Common

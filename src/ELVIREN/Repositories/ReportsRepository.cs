@@ -4,7 +4,7 @@ using System.Text;
 using System.Data;
 using System.Data.SqlClient;
 using ZENMETOR.Util;
-using POPsAPI.Models;
+using Models;
 using POPsAPI.Helper;
 using System.Linq;
 

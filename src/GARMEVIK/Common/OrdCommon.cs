@@ -1,17 +1,10 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Data;
-using System.Drawing.Printing;
-using System.Net.Sockets;
-using System.Windows.Forms;
 using ZENMETOR.Util;
 using Models;
 using Models.Enum;
-using PrintXP;
-using PrintXP.Barcode;
 using PrintXP.POSPrinter;
-using PrintXP.POSPrinter.NonDocument;
 using System.Data.SqlClient;
 using System.Text;
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 using POPsAPI.Helper;
 
 namespace POPsAPI.CSharp

@@ -1,4 +1,3 @@
-using ZENMETOR.Util;
 
 namespace POPsAPI.Common
 {

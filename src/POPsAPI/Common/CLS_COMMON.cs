@@ -5,12 +5,10 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
 using System.Net.NetworkInformation;
-using System.Collections.Generic;
 using System.Data;
 using System.Collections;
 using System.Reflection;
 using ZENMETOR.Util;
-using OrdCommon;
 
 namespace POPsAPI.Common
 {
@@ -118,7 +116,7 @@ namespace POPsAPI.Common
             return FN_Qty_Display(amt, BASQTY.QTY, Add);
         }
 
-        public string FN_Qty_Display(double amt, BASQTY Bas, bool Add)
+        public string FN_Qty_Display(double amt, BASQTY Bas, bool Add = false)
         {
             int decUnit;
             int decQty;
@@ -170,7 +168,7 @@ namespace POPsAPI.Common
             else
                 return FN_Qty_Display(amt.Replace(",", ""), BASQTY.QTY, Add);
         }
-        public string FN_Qty_Display(string amt, BASQTY Bas, bool Add)
+        public string FN_Qty_Display(string amt, BASQTY Bas, bool Add = false)
         {
             try
             {
@@ -1103,7 +1101,7 @@ namespace POPsAPI.Common
                     return "";
                 }
             }
-            else if (checkType != OrdCommon.TableCheckLockType.TableNO)//On No에 의한 Lock Check
+            else if (checkType != OrdCommon.TableCheckLockType.Table)//On No에 의한 Lock Check
             {
                 int iRet = clsDBProcess.DBSelect(" select b.name, a.pos_id "
                                                 + "   from check_lock a join pos b on a.pos_id = b.pos_id "

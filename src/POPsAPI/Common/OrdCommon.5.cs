@@ -3,14 +3,12 @@ using System.Collections;
 using System.Data;
 using System.Text;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using ZENMETOR.Util;
 
-using Models;
 using Models.Enum;
-using System.Data.SqlClient;
 using POPs;
 using POPsAPI.Helper;
+using KitchenMemo = Models.KitchenMemo;
 
 namespace POPsAPI.Common
 {
@@ -247,7 +245,7 @@ namespace POPsAPI.Common
 				clsUtil.writeerrlog( "Kitchen Memo print Change Insert Error : " + e1.ToString() + Environment.NewLine + " AddChangePrintMsg " );
 			}
 		}
-		private void InsertHeader( List<string[]> _arr, string _name, string _tablename, string _checkno, bool Rush, bool isReprint, bool isUpdate, SourceTypeEnum placeType )
+		private void InsertHeader( List<string[]> _arr, string _name, string _tablename, string _checkno, bool Rush, bool isReprint, bool isUpdate, SourceTypeEnum placeType = default(SourceTypeEnum) )
 		{
 			var helper = new ReceiptBuilder<PrintXP.POSPrinter.DocumentPrinter>( _arr );
 
@@ -419,11 +417,6 @@ namespace POPsAPI.Common
 			}
             _arr.Add( PrintXP.POSPrinter.DocumentPrinter.GetContent( "FONT", "FONT1", "" ) );
 			_arr.Add( PrintXP.POSPrinter.DocumentPrinter.GetContent( "STR", "LINE1", "" ) );
-		}
-
-		private static string EscapeSql( string value )
-		{
-			return value == null ? "" : value.Replace( "'", "''" );
 		}
 	}
 }

@@ -1,15 +1,10 @@
-using PayPlus.Order;
 using ZENMETOR.Util;
-using ZENMETOR.DB;
 using System;
 using PrintXP.POSPrinter;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using PayPlus;
-using System.Windows.Forms;
 using POPsAPI.Helper;
-using POPsAPI.Helper.AcumaticaAPI;
 
 namespace POPsAPI.Common
 {

@@ -3,11 +3,9 @@ using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
 using System.Text;
-using Constants;
 using ZENMETOR.Util;
 using Models;
 using Models.Enum;
-using POPsAPI.Models;
 using POPsMiddleEast_Certify.Helper; 
 
 namespace POPsAPI.Common

@@ -7,18 +7,14 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
-using System.Windows.Forms;
 using C1.C1Zip;
 using ZENMETOR.Util;
 using Models;
 using Models.Enum;
 using POPsAPI.Common;
-using POPsAPI.Properties;
 using POPsAPI.Repositories;
 using POPsAuthService.Models;
 using POPsMiddleEast_Certify.Helper;
-using PrintXP;
 using RegistrationHelpers;
 
 namespace POPsAPI.Helper

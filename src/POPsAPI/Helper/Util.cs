@@ -1,7 +1,7 @@
 using ZENMETOR.Util;
 using Models;
 using Models.Enum;
-using Models.Order;
+using static Models.Order;
 using POPsAPI.Common;
 using System;
 using System.Collections;
@@ -12,7 +12,6 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Windows.Forms;
 
 namespace POPsAPI.Helper
 {

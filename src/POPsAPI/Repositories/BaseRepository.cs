@@ -1,5 +1,4 @@
 using POPsAPI.Exceptions;
-using System;
 
 namespace POPsAPI.Repositories
 {

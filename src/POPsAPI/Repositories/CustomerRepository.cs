@@ -1,10 +1,9 @@
 using ZENMETOR.Util;
 using POPsAPI.Exceptions;
-using POPsAPI.Models;
+using Models;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using System.Text;
 
 namespace POPsAPI.Repositories

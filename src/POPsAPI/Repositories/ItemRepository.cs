@@ -1,5 +1,4 @@
 using ZENMETOR.Util;
-using POPsAPI.Models;
 
 namespace POPsAPI.Repositories
 {

@@ -7,7 +7,6 @@ using PrintXP.POSPrinter;
 using System.Data.SqlClient;
 using System.ComponentModel;
 using System.IO;
-using System.Linq;
 using System.Text;
 using System.Timers;
 using POPsAPI.Senders;
@@ -122,11 +121,6 @@ namespace POPsAPI.Common
             {
                 prttimer.Stop();
             }
-        }
-
-        private static string EscapeSql(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
         }
 
         public void Print_WaitNo(string hdate, string hno, System.Data.DataTable dt, ArrayList _al)
@@ -555,7 +549,8 @@ namespace POPsAPI.Common
                         }
                     }
                 }
-                iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance((System.Drawing.Image)(new DocumentPrinter(clsConfig.GetPORT("R00"), PRINTHILL.clsPOSPrint.PRINTTYPE.image, "ENG")).PrintRec(arrayList), iTextSharp.text.BaseColor.WHITE);
+                var receipt = new MemoryStream(); ((System.Drawing.Image)(new DocumentPrinter(clsConfig.GetPORT("R00"), PRINTHILL.clsPOSPrint.PRINTTYPE.image, "ENG")).PrintRec(arrayList)).Save(receipt, System.Drawing.Imaging.ImageFormat.Png);
+                iTextSharp.text.Image image = iTextSharp.text.Image.GetInstance(receipt.ToArray());
                 iTextSharp.text.Document Document = new iTextSharp.text.Document(new iTextSharp.text.Rectangle(image.Width + 100, image.Height + 100));
                 var path = System.IO.Path.GetTempPath() + "\\" + SaleDate + CheckNumber + ".pdf";
                 using (iTextSharp.text.pdf.PdfWriter pw = iTextSharp.text.pdf.PdfWriter.GetInstance(Document, new FileStream(path, FileMode.Create)))

@@ -1,6 +1,3 @@
-using PrintXP.POSPrinter;
-using System;
-using System.Windows.Forms;
 
 namespace POPsAPI.Helper
 {

@@ -1,7 +1,5 @@
 using PrintXP.POSPrinter;
-using POPsAPI.Mapper;
 using System.Collections;
-using Printer;
 using ZENMETOR.Util;
 
 namespace POPsAPI.Helper

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Generic;
 using ZENMETOR.Util;
 using PrintXP.POSPrinter;
-using static Models.Enum;
+using Models.Enum;
 
 namespace POPsAPI.Helper
 {

@@ -1,17 +1,9 @@
 using System;
 using System.Collections;
-using System.Collections.Data;
 using System.Collections.Generic;
-using System.Collections.Models;
-using System.Linq;
-using System.Windows.Forms;
 using ZENMETOR.Util;
 using PrintXP.POSPrinter;
-using POPsAPI.Common;
 using POPsAPI.Helper;
-using POPs_API.DAO;
-using POPs_API.ModelPrint;
-using POPsAPI.Receipt;
 
 namespace POPsAPI.Common {
     public partial class OrdCommon {

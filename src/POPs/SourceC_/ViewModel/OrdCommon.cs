@@ -1,25 +1,10 @@
 using System;
-using System.Collections;
 using System.IO.Ports;
 using System.Data;
 using System.Text;
 
-using BaseUtils;
-using PrintXP.POSPrinter;
-using CALDEFEN;
-using Models.ExceptionLogHandlerClasses;
-using Models;
-using RegHelper;
 
-using MigCalculator;
-using Line4ERP;
-using Models.Line4;
 
-using Line4Integration;
-using POPsMiddleEast.Line4;
-using POPsModels;
-using System.Runtime.Serialization.Json;
-using Models.Enum;
 
 namespace POPsAPI.Common
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using BaseUtils;
 using ZENMETOR.Util;
-using PayPlus;
 using Models;
 
 namespace POPsAPI.Common

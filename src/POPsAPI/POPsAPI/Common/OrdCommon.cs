@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Windows.Forms;
-using HILLUS;
 using PRINTHILL;
 using Models;
-using PrintXP;
-using HILLUS.Util;
+using ZENMETOR.Util;
 using PrintXP.POSPrinter;
 
 namespace POPsAPI.Common

@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using POPsAPI.Common;
 using POPsAPI.Helper;
 using POPsAPI.Repositories.Bundle;
 using POPs;

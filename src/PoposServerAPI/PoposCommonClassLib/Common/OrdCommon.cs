@@ -3,22 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using POPsAPI.Helper;
 using PrintXP.POSPrinter;
-using onlineOrderProcess;
-using POPsAPI.Data.Base;
-using static POPsAPI.Common.Helper.CommonAPI;
-using Models.Payment;
-using static Models.Payment.PostParameter;
-using static POPsAPI.Common.PaymentUtility;
-using onlineOrderProcess.model;
-using System.Resources;
-using Newtonsoft.Json;
-using POPsAPI.Common.Helper;
-using Newtonsoft.Json.Linq;
-using POPsAPI.Common.Model;
-using POPsAPI.Common.Network;
-using ZENMETOR.CommandPrompt;
 using ZENMETOR.Util;
-using static ZENMETOR.Util.LocalizationService;
 
 namespace POPsAPI.Common
 {
@@ -228,7 +213,7 @@ namespace POPsAPI.Common
                     string deliveryMemo = da.Tables[6].Rows[0]["DEL_MEMO"].ToString();
                     string street = da.Tables[6].Rows[0]["Street"].ToString();
 
-                    PrintLineInTwoLanguages(_arr, ZENMETOR.Util.clsConfig.getprintmsg("6275"), default, 2, alignment: Alignment.Middle); // Deliver Information
+                    PrintLineInTwoLanguages(_arr, ZENMETOR.Util.clsConfig.getprintmsg("6275"), default, 2, ailgnmet: Alignment.Middle); // Deliver Information
                     receipt.AddEmptyLine(1);
 
                     if (!string.IsNullOrEmpty(address))

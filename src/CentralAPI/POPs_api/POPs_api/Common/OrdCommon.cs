@@ -3,25 +3,14 @@ using System.Collections.Generic;
 using System.Text;
 using System;
 using System.Data;
-using System.Linq;
-using System.Windows.Forms;
-using System.IO.Ports;
 
 using POPs;
 using ZENMETOR.Util;
 
-using BaseUtils;
-using PRINTHILL;
-using PayPlus;
 using Models;
 using PrintXP.POSPrinter;
-using System.Security.AccessControl;
-using HILLPOS;
 
-using MTSecurityLib;
-using System.Net.Sockets;
 
-using PayPlus.Model;
 
 using POPsAPI.Helper;
 using POPsMiddleEast_Certify.Helper;

@@ -1,8 +1,8 @@
 using System;
 using System.Collections;
 using ZENMETOR.Util;
-using Models;
 using DcConfig = ZENMETOR.Util.clsConfig;
+using KitchenMemo = Models.KitchenMemo;
 
 namespace POPsAPI.Common
 {

@@ -1,18 +1,11 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Linq;
 using System.Text;
-using System.Timers;
-using System.Windows.Forms;
 using System.Data.SqlClient;
 
 using ZENMETOR.Util;
-using POPs;
-using POPsAPI.Common;
 
-using Newtonsoft.Json.Linq;
-using PrintXP;
 using Models.Enum;
 using POPsMiddleEast_Certify.Helper;
 

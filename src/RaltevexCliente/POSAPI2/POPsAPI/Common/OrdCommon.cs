@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO.Ports;
@@ -9,19 +8,10 @@ using System.Threading;
 using System.Timers;
 using System.Windows.Forms;
 using Models.KitchenMemo;
-using PayPlus;
 using POPsAPI.Exceptions;
 using PrintXP.POSPrinter;
-using BaseUtils;
-using PrintXP;
 using CALDEFEN;
-using POPsServiceClient;
-using System.Linq;
 using ZENMETOR.Util;
-using Models;
-using static Models.KitchenMemo.OrderList;
-using static Models.KitchenMemo.OrderList.KitchenBarMemo;
-using static OrdStructs;
 using static CALDEFEN.clsPOSPrint;
 
 namespace POPsAPI.Common
@@ -564,7 +554,7 @@ namespace POPsAPI.Common
 
 		public void WriteCDP(string title1, string value1, string title2, string value2)
 		{
-			new Thread(delegate
+			new Thread(delegate ()
 			{
 				string text = clsDBProcess.DBSelect("select POSMODEL from posunit where unittype='C00' and pos_id = '" + QuoteSqlLiteral(clsUtil.getposid()) + "'", true);
 				int num = 0;

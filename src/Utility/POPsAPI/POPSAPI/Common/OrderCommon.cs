@@ -6,7 +6,6 @@ using ZENMETOR.Util;
 using System.Data.SqlClient;
 using System.Data;
 using System.Text;
-using System.Linq;
 
 namespace POPsAPI.Common
 {

@@ -1,15 +1,12 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Data;
-using System.Windows.Forms;
 using System.Data.SqlClient;
 using System.Text;
 
 using PrintXP.POSPrinter;
 
 using ZENMETOR.Util;
-using POPsAPI.Common;
 using Models.KitchenMemo;
 
 namespace POPsAPI.Common
@@ -389,11 +386,6 @@ namespace POPsAPI.Common
             return retsl;
         }
         #endregion
-
-        private static string QuoteSqlValue(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
 
         private void GetKitchenQuery(SqlCommand command, string _saledate, string check_no, bool update, string posid)
         {

@@ -1,20 +1,8 @@
-using System;
 using System.Collections;
-using System.Windows.Forms;
-using ZENMETOR;
 using ZENMETOR.Util;
-using Find = ZENMETOR.Find;
-using System.Drawing.Printing;
 using PrintXP.POSPrinter;
 using Models;
-using BaseUtils;
-using PrintXP;
 using Models.Enum;
-using POPs;
-using POPsARTWIN;
-using RegistrationHelpers;
-using System.Linq;
-using POPsAPI.Common;
 using System.Drawing;
 
 namespace POPsAPI.Common

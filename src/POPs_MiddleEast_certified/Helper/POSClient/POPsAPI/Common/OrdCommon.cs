@@ -1,18 +1,11 @@
-using BaseUtils;
 using ZENMETOR.Util;
 using Models;
-using PayPlus;
-using POPs;
 using POPsMiddleEast_Certify.Helper;
 using PrintXP.POSPrinter;
-using PrintXP.Printer;
 using System;
 using System.Collections;
 using System.Data;
-using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
-using System.Windows.Forms;
 
 namespace POPsAPI.Common
 {

@@ -1,5 +1,4 @@
 using ZENMETOR.Util;
-using RegistrationHelpers;
 using System;
 
 namespace POPsAPI.Common
