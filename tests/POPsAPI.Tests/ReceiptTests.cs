@@ -1,0 +1,114 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Models;
+using Models.Enum;
+using POPsAPI.Common;
+using Xunit;
+using ZENMETOR.Util;
+
+namespace POPsAPI.Tests
+{
+    // R1-R13 (jobs.md 2.1): each job from Initializer.Initialize() on a sale/order of its own, printed on R00 (CUPS) or COM9 (raw)
+    [Collection("UI")]
+    public class ReceiptTests : IDisposable
+    {
+        private const string HD = "19010110";   // business day of these tests' sales and orders
+
+        // CF124/6 = 1: receipts list the items (the settings rows ship with 0)
+        public ReceiptTests() { Sql("UPDATE BAS_D SET FILED6 = '1' WHERE BASH_CODE = 'CF' AND BASD_CODE = '124'"); }
+        public void Dispose() { Sql("UPDATE BAS_D SET FILED6 = '0' WHERE BASH_CODE = 'CF' AND BASD_CODE = '124'"); }
+
+        // the shared OrdCommon after the start; the table being settled is set as the front end (or InsertOrder) sets it
+        private static OrdCommon Oc { get { Initializer.Initialize(); Initializer.clsOrdCommon.settinfo(new POPs.TABLEINFO()); return Initializer.clsOrdCommon; } }
+
+        private static void Sql(string sql) { Assert.Equal(0, clsDBProcess.DBExec(sql)); }
+
+        // a closed sale HD/hno (check HD+chk): 2 x "<tag> BURGER" 6.50, 1 x "<tag> SALAD" 7.00, tax 1.60, total 21.60, paid by pay type
+        private static void Sale(string tag, string hno, string payType = "PY100")
+        {
+            string chk = "1" + hno;
+            Sql("DELETE FROM SALE_H WHERE HDATE='" + HD + "' AND HNO='" + hno + "'; DELETE FROM SALE_D WHERE HDATE='" + HD + "' AND HNO='" + hno + "'; " +
+                "DELETE FROM SALE_AC WHERE HDATE='" + HD + "' AND HNO='" + hno + "'; DELETE FROM ITEM WHERE ITEM_CODE IN ('" + tag + "B', '" + tag + "S')");
+            Sql("INSERT INTO ITEM (ITEM_CODE, NAME1, PRICE) VALUES ('" + tag + "B', '" + tag + " BURGER', 6.5), ('" + tag + "S', '" + tag + " SALAD', 7)");
+            Sql("INSERT INTO SALE_H (HDATE, HNO, CHECK_LINK, TAB_CODE, REG_EMPCODE, SERVER_EMPCODE, POS_ID, BUSI_TYPE, SALETYPE, AMT, TAX1, TAMT) VALUES ('" +
+                HD + "', '" + hno + "', '" + HD + chk + "', '1000', '100000', '100000', '01', 'D', '0', 20, 1.6, 21.6)");
+            Sql("INSERT INTO SALE_D (HDATE, HNO, SNO, LNO, ITEM_CODE, ITEM_SUBMENU, QTY, PRICE, SPRICE) VALUES ('" + HD + "', '" + hno + "', 1, 0, '" + tag + "B', '" + tag + "B', 2, 6.5, 6.5), ('" +
+                HD + "', '" + hno + "', 2, 0, '" + tag + "S', '" + tag + "S', 1, 7, 7)");
+            Sql("INSERT INTO SALE_AC (HDATE, HNO, SNO, POS_ID, CASHBOX, PAY_TYPE, APPAMT, AMT, CASH_PAID, CASH_CHANGE, APPTYPE, IDSTR, APPNO, CARDCOMPANY_NAME, CANCEL_SNO) VALUES ('" +
+                HD + "', '" + hno + "', 1, '01', 'CB101', '" + payType + "', 21.6, 21.6, 30, 8.4, '1', '4111111111111111', 'AP1234', 'VISA', 0)");
+        }
+
+        private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
+        private static string SerialFile { get { return Path.Combine(PrintingTests.PrnDir, "serial.bin"); } }
+
+        // runs the job with the receipt printer R00 on the raw port COM9 and returns the bytes it sent there (waits for the token)
+        private static string OnRawPort(string token, Action job)
+        {
+            long from = new FileInfo(SerialFile).Length;
+            Sql("UPDATE POSUNIT SET PORT = 'COM9' WHERE POS_ID = '01' AND UNITTYPE = 'R00'");
+            try
+            {
+                job();
+                return PrintingTests.WaitFor(() =>
+                {
+                    byte[] b = File.ReadAllBytes(SerialFile);
+                    string s = Latin1.GetString(b, (int)from, b.Length - (int)from);
+                    return s.Contains(token) && s.LastIndexOf("\u001DV") > s.IndexOf(token) ? s : null;
+                }, 20);
+            }
+            finally { Sql("UPDATE POSUNIT SET PORT = 'R00' WHERE POS_ID = '01' AND UNITTYPE = 'R00'"); }
+        }
+
+        private static string PdfText(string pdf)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process p = Process.Start(psi)) { string s = p.StandardOutput.ReadToEnd(); p.WaitForExit(); return s; }
+        }
+
+        // runs the job and returns the texts of the PDFs printed on the driver queue since, once one holds the token
+        private static string[] OnQueue(string queue, string token, Action job)
+        {
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            job();
+            string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
+            string[] texts = null;
+            PrintingTests.WaitFor(() =>
+            {
+                texts = Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > start).Select(PdfText).Where(t => t.Contains(token)).ToArray();
+                return texts.Length > 0 ? "" : null;
+            }, 20);
+            Thread.Sleep(1500);
+            return Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > start).Select(PdfText).Where(t => t.Contains(token)).ToArray();
+        }
+
+        private static void HasSale(string text, string tag)
+        {
+            Assert.Contains(tag + " BURGER", text);
+            Assert.Contains(tag + " SALAD", text);
+            Assert.Contains("13.00", text);
+            Assert.Contains("7.00", text);
+            Assert.Contains("1.60", text);
+            Assert.Contains("21.60", text);
+        }
+
+        [Fact]
+        public void R1_FinalCheck_PrintsTheSaleOnTheReceiptPrinter()
+        {
+            Sale("R01", "0101");
+            PAYINFO pay = new PAYINFO();
+            string[] pdf = OnQueue("R00", "R01 BURGER", () => Oc.MakeFinalCheck(HD, "0101", new ArrayList(), pay, false, PrintTypeEnum.Receipt, true));
+            Assert.Single(pdf);
+            HasSale(pdf[0], "R01");
+
+            ArrayList al = new ArrayList();
+            string raw = OnRawPort("R01 BURGER", () => { Oc.MakeFinalCheck(HD, "0101", al, pay, false, PrintTypeEnum.Receipt, true); Oc.Printout(al); });
+            Assert.NotNull(raw);
+            HasSale(raw, "R01");
+        }
+    }
+}
