@@ -1393,7 +1393,7 @@ namespace POPsAPI.Common
                 string strport = string.Format("{0}", clsConfig.GetPORT("R00"));
                 DocumentPrinter print = new DocumentPrinter(strport, PRINTHILL.clsPOSPrint.PRINTTYPE.DEFAULT, "R00");
 
-                int copys = Convert.ToInt32(clsConfig.codevals("CF120", 3));
+                int copys = 1; // 부수는 호출하는 쪽(ReGenCheck, MakeCheckBill)이 CF120/3, CF120/5 만큼 반복한다
                 print.PrintData(lstReceiptRows, copys);
 
                 print.Dispose();

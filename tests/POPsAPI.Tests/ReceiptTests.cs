@@ -110,5 +110,29 @@ namespace POPsAPI.Tests
             Assert.NotNull(raw);
             HasSale(raw, "R01");
         }
+    
+        private static void Config(string code, int field, string value)
+        {
+            Sql("UPDATE BAS_D SET FILED" + field + " = '" + value + "' WHERE BASH_CODE = '" + code.Substring(0, 2) + "' AND BASD_CODE = '" + code.Substring(2) + "'");
+        }
+
+        [Fact]
+        public void R2_Reprint_AllInOneOnTheRawPort_IndividualChecksOnTheDriver()
+        {
+            Sale("R02", "0201");
+            string raw = OnRawPort("R02 BURGER", () => Oc.RePrintChecks(HD, "0201", PrintTypeEnum.Receipt, 0, ""));
+            Assert.NotNull(raw);
+            HasSale(raw, "R02");
+
+            Config("CF120", 6, "0");    // individual: one check per payment line (ReGenCheck)
+            Config("CF120", 3, "2");    // two copies
+            try
+            {
+                string[] pdf = OnQueue("R00", "R02 BURGER", () => Oc.RePrintChecks(HD, "0201", PrintTypeEnum.Receipt, 0, ""));
+                Assert.Equal(2, pdf.Length);
+                HasSale(pdf[0], "R02");
+            }
+            finally { Config("CF120", 6, "1"); Config("CF120", 3, "1"); }
+        }
     }
 }

@@ -30,7 +30,7 @@ namespace POPsAPI.Common
             stringBuilder.AppendLine(", dbo.F_GETTABLENAME(OH.TAB_CODE) AS TABLENAME ");
             stringBuilder.AppendLine(", (OH.AMT-OH.DC_AMT) AS SUBTOTAL,(TAX1+TAX2+TAX3) AS TAX ");
             stringBuilder.AppendLine(", (TAMT) AS TOTALDUE, SDC.BAS_DC, SDC.DC_AMT, OH.BUSI_TYPE ");
-            stringBuilder.AppendLine(", OH.TIP_AMT , OH.SURCHARGE, OH.DEL_CHARGE, OH.DEL_CHARGE_TAX, OH.SURCHARGE_TAX, OH.REG_DATE ");
+            stringBuilder.AppendLine(", OH.TIP_AMT , OH.SURCHARGE, OH.DEL_CHARGE, OH.DEL_CHARGE_TAX, OH.SURCHARGE_TAX, OH.REG_DATE, OH.CAR_NUMBER, OH.Coupon ");
             stringBuilder.AppendLine("FROM SALE_H OH ");
             stringBuilder.AppendLine("LEFT OUTER JOIN SALE_DC SDC ON SDC.HDATE = OH.HDATE ");
             stringBuilder.AppendLine("AND SDC.HNO = OH.HNO AND SDC.SALE_DID = '0' ");
