@@ -43,6 +43,19 @@ namespace POPsAPI.Tests
                 HD + "', '" + hno + "', 1, '01', 'CB101', '" + payType + "', 21.6, 21.6, 30, 8.4, '1', '4111111111111111', 'AP1234', 'VISA', 0)");
         }
 
+        // an open order HD/chk on table 1000 with the same items and totals as Sale (2 x BURGER 6.50, 1 x SALAD 7.00, tax 1.60)
+        private static void Order(string tag, string chk)
+        {
+            foreach (string t in new[] { "ORDER_H", "ORDER_D", "ORDER_AC" })
+                Sql("DELETE FROM " + t + " WHERE SALEDATE='" + HD + "' AND CHECK_NO='" + chk + "'");
+            Sql("DELETE FROM ITEM WHERE ITEM_CODE IN ('" + tag + "B', '" + tag + "S')");
+            Sql("INSERT INTO ITEM (ITEM_CODE, NAME1, PRICE) VALUES ('" + tag + "B', '" + tag + " BURGER', 6.5), ('" + tag + "S', '" + tag + " SALAD', 7)");
+            Sql("INSERT INTO ORDER_H (TAB_CODE, SALEDATE, CHECK_NO, AMT, TAX, FIRST_EMPCODE, SERVER_EMPCODE, REG_EMPCODE, BUSI_TYPE, STATE) VALUES ('1000', '" +
+                HD + "', '" + chk + "', 20, 1.6, '100000', '100000', '100000', 'D', '0')");
+            Sql("INSERT INTO ORDER_D (TAB_CODE, SALEDATE, CHECK_NO, SNO, LNO, POS_ID, ITEM_CODE, ITEM_SUBMENU, QTY, PRICE, BUSI_TYPE, REG_EMPCODE) VALUES ('1000', '" +
+                HD + "', '" + chk + "', 1, 0, '01', '" + tag + "B', '" + tag + "B', 2, 6.5, 'D', '100000'), ('1000', '" + HD + "', '" + chk + "', 2, 0, '01', '" + tag + "S', '" + tag + "S', 1, 7, 'D', '100000')");
+        }
+
         private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
         private static string SerialFile { get { return Path.Combine(PrintingTests.PrnDir, "serial.bin"); } }
 
@@ -133,6 +146,29 @@ namespace POPsAPI.Tests
                 HasSale(pdf[0], "R02");
             }
             finally { Config("CF120", 6, "1"); Config("CF120", 3, "1"); }
+        }
+    
+        [Fact]
+        public void R3_CheckOfAnOpenOrder_PrintsTheOrderOnce()
+        {
+            Order("R03", "10301");
+            Config("CF120", 3, "2");
+            try
+            {
+                string[] pdf = OnQueue("R00", "R03 BURGER", () => Oc.MakeCheckBill(HD, "10301", new ArrayList(), "CASH", new PAYINFO(), PrintTypeEnum.Receipt, ""));
+                Assert.Equal(2, pdf.Length);
+                HasSale(pdf[0], "R03");
+            }
+            finally { Config("CF120", 3, "1"); }
+        }
+
+        [Fact]
+        public void R4_OrderBill_PrintsTheOpenOrderOnTheBillPrinter()
+        {
+            Order("R04", "10401");
+            string[] pdf = OnQueue("B00", "R04 BURGER", () => Oc.MakeOrderBill(HD, "10401", new ArrayList()));
+            Assert.Single(pdf);
+            HasSale(pdf[0], "R04");
         }
     }
 }
