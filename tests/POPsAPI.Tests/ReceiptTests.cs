@@ -170,5 +170,32 @@ namespace POPsAPI.Tests
             Assert.Single(pdf);
             HasSale(pdf[0], "R04");
         }
+    
+        [Fact]
+        public void R5_TenderReceiptOfAClosedSale_AllThreeGenerationsOnBothPaths()
+        {
+            Sale("R05", "0501");
+            PAYINFO pay = new PAYINFO { strcardno = "4111111111111111", dpayed = 21.6 };
+            Action<ArrayList>[] raw =
+            {
+                al => Oc.MakeSaleBill(HD + "0501" + "1", al, false, PrintTypeEnum.Receipt),             // R5a
+                al => Oc.MakeSaleBill(HD, "0501", "1", al, PrintTypeEnum.Receipt, 0, ""),               // R5b
+                al => Oc.MakeSaleBill(HD + "0501", "CASH", al, pay, 0),                                 // R5d
+            };
+            Action[] driver =
+            {
+                () => Oc.Direct_MakeSaleBill(HD + "0501" + "1", false, PrintTypeEnum.Receipt, pay),
+                () => Oc.Direct_MakeSaleBill(HD, "0501", "1", PrintTypeEnum.Receipt, 0, "", new POPs.TABLEINFO(), pay),
+                () => Oc.Direct_MakeSaleBill(HD + "0501", "CASH", pay, 0),
+            };
+            for (int i = 0; i < 3; i++)     // R5a and R5b list the items with negated quantities (SD.QTY*-1), R5d with unit prices
+            {
+                ArrayList al = new ArrayList();
+                string[] texts = { OnRawPort("R05 BURGER", () => { raw[i](al); Oc.Printout(al); }), OnQueue("R00", "R05 BURGER", driver[i]).Single() };
+                foreach (string text in texts)
+                    foreach (string part in new[] { "R05 BURGER", "R05 SALAD", i < 2 ? "-13.00" : "6.50", "7.00", "CASH", "21.60" })
+                        Assert.Contains(part, text);
+            }
+        }
     }
 }

@@ -125,6 +125,9 @@ namespace POPsAPI.Common
                     }
                 }
                 arrhilltoppay1.Add(PrintXP.POSPrinter.DocumentPrinter.GetContent("STR", "LINE1", ""));
+                foreach (DataRow row_i in dt_hill_item.Rows)
+                    arrhilltoppay1.Add(PrintXP.POSPrinter.DocumentPrinter.GetContent("STR", "ALIGNTRIPLE", POPsAPI.Helper.Util.Str3Content(clsUtil.str2float(row_i["QTY"].ToString()).ToString(), row_i["NAME"].ToString(), clsUtil.str2float(row_i["PRICE"].ToString()).ToString(strformat))));
+                arrhilltoppay1.Add(PrintXP.POSPrinter.DocumentPrinter.GetContent("STR", "LINE1", ""));
                 arrhilltoppay1.Add(PrintXP.POSPrinter.DocumentPrinter.GetContent("FONT", "BOLD1", ""));
                 if (_type == "CARD" || _type == "CARD1")
                 {
