@@ -197,5 +197,36 @@ namespace POPsAPI.Tests
                         Assert.Contains(part, text);
             }
         }
+    
+        private static int Count(string text, string part) { return (text.Length - text.Replace(part, "").Length) / part.Length; }
+
+        [Fact]
+        public void R6_RefundReceipt_ListsTheReturnedLinesNegated_MergedWhenSorted()
+        {
+            Sale("R06", "0601");
+            System.Data.DataTable dt = new System.Data.DataTable();
+            foreach (string c in "SNO,HDATE,HNO,PRICE,NAME,QTY".Split(',')) dt.Columns.Add(c);
+            dt.Rows.Add(1, HD, "0601", 6.5, "R06 BURGER", 1);
+            dt.Rows.Add(1, HD, "0601", 6.5, "R06 BURGER", 1);
+            dt.Rows.Add(2, HD, "0601", 7, "R06 SALAD", 1);
+            PAYINFO pay = new PAYINFO { dpayed = 21.6 };
+            for (int sorted = 0; sorted < 2; sorted++)      // CF120/10 = 1: lines of one item and price merged (through TMP_RINFO)
+            {
+                Config("CF120", 10, sorted.ToString());
+                try
+                {
+                    ArrayList al = new ArrayList();
+                    string[] texts = { OnRawPort("R06 BURGER", () => { Oc.MakeSaleBill(HD + "0601", "CASH", dt.Copy(), al, pay, 0, 20, 1.6, OrdCommon.PrintTarget.CUSTOMER); Oc.Printout(al); }),
+                        OnQueue("R00", "R06 BURGER", () => Oc.Direct_MakeSaleBill(HD + "0601", "CASH", dt.Copy(), pay, 0, 20, 1.6, OrdCommon.PrintTarget.CUSTOMER, new POPs.TABLEINFO())).Single() };
+                    foreach (string text in texts)
+                    {
+                        Assert.Equal(2 - sorted, Count(text, "R06 BURGER"));
+                        foreach (string part in new[] { sorted == 1 ? "-2" : "-1", "-6.50", "R06 SALAD", "-7.00", "20.00", "1.60" })
+                            Assert.Contains(part, text);
+                    }
+                }
+                finally { Config("CF120", 10, "0"); }
+            }
+        }
     }
 }

@@ -208,7 +208,7 @@ namespace POPsAPI.Common
                 sb.AppendLine("DROP TABLE dbo.TMP_RINFO ");
 
 
-                if (clsDBProcess.DBSelect(sb.ToString(), ds2, true) != 0)
+                if (clsDBProcess.DBSelect(sb.ToString(), ds2, true) == 0)
                 {
                     _dt.Clear();
                     _dt = ds2.Tables[0];
