@@ -228,5 +228,93 @@ namespace POPsAPI.Tests
                 finally { Config("CF120", 10, "0"); }
             }
         }
+    
+        // a card number as the payment hosts' records keep it (IDSTR, PAYINFO.strcardno): encrypted for CreditInfo.creditlast4digit
+        private static string Card(string number)
+        {
+            using (System.Security.Cryptography.SHA256 sha = System.Security.Cryptography.SHA256.Create())
+            using (System.Security.Cryptography.Aes aes = System.Security.Cryptography.Aes.Create())
+            {
+                aes.Key = sha.ComputeHash(Encoding.UTF8.GetBytes("CARD_KEY_PLACEHOLDER"));
+                byte[] plain = Encoding.UTF8.GetBytes(number);
+                return Convert.ToBase64String(aes.IV.Concat(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length)).ToArray());
+            }
+        }
+
+        private static void Dump(string name, string text) { File.AppendAllText("/tmp/issue10.out", "==== " + name + "\n" + text + "\n"); }
+
+        private static void HasAll(string text, params string[] parts)
+        {
+            Assert.NotNull(text);
+            foreach (string part in parts) Assert.Contains(part, text);
+        }
+
+        [Fact]
+        public void R7_PrepaymentCancelSlip_ShowsTheCancelledPrepayment()
+        {
+            Order("R07", "10701");
+            Sql("INSERT INTO ORDER_AC (TAB_CODE, SALEDATE, CHECK_NO, SNO, POS_ID, PAY_TYPE, APPAMT, AMT, APPTYPE, IDSTR, APPNO, CARDCOMPANY_NAME) VALUES ('1000', '" +
+                HD + "', '10701', 1, '01', 'PY101', 10, 10, '1', '" + Card("4111111111117777") + "', 'AP7777', 'VISA')");
+            ArrayList al = new ArrayList();
+            string[] texts = { OnRawPort(HD + "-10701", () => { Oc.MakeFirstSaleCancelBill(HD, "10701", "1", al); Oc.Printout(al); }),
+                OnQueue("R00", HD + "-10701", () => Oc.Direct_MakeFirstSaleCancelBill(HD, "10701", "1")).Single() };
+            foreach (string text in texts)
+                HasAll(text, "************7777", "VISA", "AP7777", "-10.00");
+        }
+
+        [Fact]
+        public void R8_CardVoidErrorSlip_ShowsReceiptMaskedCardAndAmount()
+        {
+            PAYINFO pay = new PAYINFO { strcardno = Card("4111111111114321"), dorgbal = 21.6 };
+            ArrayList al = new ArrayList();
+            string[] texts = { OnRawPort(HD + "0801", () => { Oc.MakeCardVoidBill(HD, "0801", al, pay); Oc.Printout(al); }),
+                OnQueue("R00", HD + "0801", () => Oc.Direct_MakeCardVoidBill(HD, "0801", pay)).Single() };
+            foreach (string text in texts)
+                HasAll(text, "VOID ERROR", "************4321", "21.60");
+        }
+
+        [Fact]
+        public void R9_DeclinedSlip_ShowsTheCardMasked()
+        {
+            PAYINFO pay = new PAYINFO { TranType = "DECLINED R09", TenderType = "CREDIT ", ApprovedAmount = "21.60", strcardno = Card("4111111111119876"), strcpname = "VISA", AuthCode = "" };
+            string text = OnQueue("R00", "DECLINED R09", () => Oc.DeclinedPrint(pay, "M")).Single();
+            HasAll(text, "21.60", "VISA", "************9876");
+        }
+
+        [Fact]
+        public void R10_SplitAmountSlip_ListsTheSplits()
+        {
+            ArrayList split = new ArrayList { "SPLIT R10 1/2   10.80", "SPLIT R10 2/2   10.80" };
+            ArrayList al = new ArrayList();
+            string[] texts = { OnRawPort("SPLIT R10 2/2", () => { Oc.Print_SplitAmt("11001", split, al); Oc.Printout(al); }),
+                OnQueue("R00", "SPLIT R10 2/2", () => Oc.Direct_Print_SplitAmt("11001", split)).Single() };
+            foreach (string text in texts)
+                HasAll(text, "Check# 11-001", "SPLIT R10 1/2", "10.80");
+        }
+
+        [Fact]
+        public void R11_WaitingNumberTicket_ShowsNumberAndHowManyWaitBefore()
+        {
+            Sql("DELETE FROM RESERVATION WHERE HDATE = '" + HD + "'");
+            Sql("INSERT INTO RESERVATION (HDATE, HNO, RESERVATION_TYPE, WAITNO, STATE) VALUES ('" + HD + "', '0001', 1, 41, 0), ('" + HD + "', '0002', 1, 42, 0), ('" + HD + "', '0003', 1, 43, 0)");
+            System.Data.DataTable dt = new System.Data.DataTable();
+            clsDBProcess.DBSelect("SELECT WAITNO, REG_DATE FROM RESERVATION WHERE HDATE = '" + HD + "' AND HNO = '0003'", dt, true, true);
+            ArrayList al = new ArrayList();
+            HasAll(OnRawPort("Current waiting : 2", () => { Oc.Print_WaitNo(HD, "0003", dt, al); Oc.Printout(al); }), "WAITING NUMBER\n\n43\n", "Please wait for your number");
+        }
+
+        [Fact]
+        public void R13_CashOpen_KicksTheDrawerOnlyForAcceptedTenders()
+        {
+            const string kick = "\u001Bp\u0000\u0019\u00FA";
+            string rawFile = Path.Combine(PrintingTests.PrnDir, "R00.raw");     // R00 a driver printer: the kick goes to its spooler raw
+            long from = new FileInfo(rawFile).Length;
+            Oc.CASHOPEN("CARD");                                                // CF110/12 = 0: a card does not open the drawer
+            Oc.CASHOPEN("CARD", "CASH");
+            Assert.NotNull(PrintingTests.WaitFor(() => Latin1.GetString(File.ReadAllBytes(rawFile).Skip((int)from).ToArray()).Contains(kick) ? "" : null, 20));
+            Thread.Sleep(4000);
+            Assert.Equal(1, Count(Latin1.GetString(File.ReadAllBytes(rawFile).Skip((int)from).ToArray()), kick));
+            Assert.NotNull(OnRawPort(kick, () => Oc.CASHOPEN("CASH")));
+        }
     }
 }
