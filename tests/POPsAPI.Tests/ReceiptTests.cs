@@ -316,5 +316,29 @@ namespace POPsAPI.Tests
             Assert.Equal(1, Count(Latin1.GetString(File.ReadAllBytes(rawFile).Skip((int)from).ToArray()), kick));
             Assert.NotNull(OnRawPort(kick, () => Oc.CASHOPEN("CASH")));
         }
+    
+        [Fact]
+        public void R12_EmailedReceipt_IsMailedToTheCustomerAsPdf()
+        {
+            Sale("R12", "1201");
+            Sql("DELETE FROM CUSTOMER WHERE CUSTOMER_CODE = '12000012'");
+            Sql("INSERT INTO CUSTOMER (CUSTOMER_CODE, LASTNAME, Mail) VALUES ('12000012', 'Mailer', 'r12@guest.example')");
+            Sql("UPDATE SALE_H SET CUSTOMER_CODE = '12000012' WHERE HDATE = '" + HD + "' AND HNO = '1201'");
+            string dir = System.Configuration.ConfigurationManager.AppSettings["SmtpPickupDirectory"];
+            Directory.CreateDirectory(dir);
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            string mail;
+            Sql("UPDATE POSUNIT SET PORT = 'email' WHERE POS_ID = '01' AND UNITTYPE = 'R00'");
+            try
+            {
+                Oc.MakeFinalCheck(HD, "1201", new ArrayList(), new PAYINFO(), false, PrintTypeEnum.Receipt, true);
+                mail = PrintingTests.WaitFor(() => Directory.GetFiles(dir).Where(f => File.GetLastWriteTime(f) > start).Select(File.ReadAllText).FirstOrDefault(t => t.Contains("r12@guest.example")), 30);
+            }
+            finally { Sql("UPDATE POSUNIT SET PORT = 'R00' WHERE POS_ID = '01' AND UNITTYPE = 'R00'"); }
+            HasAll(mail, "To: r12@guest.example", "Subject: Final Bill", "content-type: application/pdf; name=\"\\\\" + HD + "1201.pdf\"");
+            string b64 = mail.Substring(mail.IndexOf("content-disposition: attachment")).Split(new[] { "\n\n", "\r\n\r\n" }, StringSplitOptions.None)[1];
+            string pdf = Latin1.GetString(Convert.FromBase64String(b64.Split('-')[0].Replace("\r", "").Replace("\n", "")));
+            HasAll(pdf, "%PDF", "/Subtype/Image");     // the receipt drawn as an image (DocumentPrinter.PrintRec) wrapped in a PDF
+        }
     }
 }
