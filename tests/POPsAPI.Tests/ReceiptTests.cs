@@ -28,13 +28,22 @@ namespace POPsAPI.Tests
 
         private static void Sql(string sql) { Assert.Equal(0, clsDBProcess.DBExec(sql)); }
 
+        // items <tag>B "<tag> BURGER", <tag>S "<tag> SALAD" and the modifier <tag>MOD "<tag> CHEESE" (printed "ADD - <tag> CHEESE" on the burger)
+        private static void Items(string tag)
+        {
+            Sql("DELETE FROM ITEM WHERE ITEM_CODE IN ('" + tag + "B', '" + tag + "S'); DELETE FROM MODIFIER_ENTITY WHERE MODIFIER_ECODE = '" + tag + "MOD'");
+            Sql("INSERT INTO ITEM (ITEM_CODE, NAME1, PRICE) VALUES ('" + tag + "B', '" + tag + " BURGER', 6.5), ('" + tag + "S', '" + tag + " SALAD', 7)");
+            Sql("INSERT INTO MODIFIER_ENTITY (MODIFIER_ECODE, NAME, ITEM_CODE) VALUES ('" + tag + "MOD', '" + tag + " CHEESE', '" + tag + "B')");
+        }
+
         // a closed sale HD/hno (check HD+chk): 2 x "<tag> BURGER" 6.50, 1 x "<tag> SALAD" 7.00, tax 1.60, total 21.60, paid by pay type
         private static void Sale(string tag, string hno, string payType = "PY100")
         {
             string chk = "1" + hno;
             Sql("DELETE FROM SALE_H WHERE HDATE='" + HD + "' AND HNO='" + hno + "'; DELETE FROM SALE_D WHERE HDATE='" + HD + "' AND HNO='" + hno + "'; " +
-                "DELETE FROM SALE_AC WHERE HDATE='" + HD + "' AND HNO='" + hno + "'; DELETE FROM ITEM WHERE ITEM_CODE IN ('" + tag + "B', '" + tag + "S')");
-            Sql("INSERT INTO ITEM (ITEM_CODE, NAME1, PRICE) VALUES ('" + tag + "B', '" + tag + " BURGER', 6.5), ('" + tag + "S', '" + tag + " SALAD', 7)");
+                "DELETE FROM SALE_AC WHERE HDATE='" + HD + "' AND HNO='" + hno + "'; DELETE FROM SALE_M WHERE HDATE='" + HD + "' AND HNO='" + hno + "'");
+            Items(tag);
+            Sql("INSERT INTO SALE_M (HDATE, HNO, SNO, LNO, TNO, MODIFIER_HCODE, MODIFIER_ECODE, ADDITIONAL_CODE) VALUES ('" + HD + "', '" + hno + "', 1, 0, 1, '0001', '" + tag + "MOD', 'MA101')");
             Sql("INSERT INTO SALE_H (HDATE, HNO, CHECK_LINK, TAB_CODE, REG_EMPCODE, SERVER_EMPCODE, POS_ID, BUSI_TYPE, SALETYPE, AMT, TAX1, TAMT) VALUES ('" +
                 HD + "', '" + hno + "', '" + HD + chk + "', '1000', '100000', '100000', '01', 'D', '0', 20, 1.6, 21.6)");
             Sql("INSERT INTO SALE_D (HDATE, HNO, SNO, LNO, ITEM_CODE, ITEM_SUBMENU, QTY, PRICE, SPRICE) VALUES ('" + HD + "', '" + hno + "', 1, 0, '" + tag + "B', '" + tag + "B', 2, 6.5, 6.5), ('" +
@@ -46,10 +55,11 @@ namespace POPsAPI.Tests
         // an open order HD/chk on table 1000 with the same items and totals as Sale (2 x BURGER 6.50, 1 x SALAD 7.00, tax 1.60)
         private static void Order(string tag, string chk)
         {
-            foreach (string t in new[] { "ORDER_H", "ORDER_D", "ORDER_AC" })
+            foreach (string t in new[] { "ORDER_H", "ORDER_D", "ORDER_AC", "ORDER_M" })
                 Sql("DELETE FROM " + t + " WHERE SALEDATE='" + HD + "' AND CHECK_NO='" + chk + "'");
-            Sql("DELETE FROM ITEM WHERE ITEM_CODE IN ('" + tag + "B', '" + tag + "S')");
-            Sql("INSERT INTO ITEM (ITEM_CODE, NAME1, PRICE) VALUES ('" + tag + "B', '" + tag + " BURGER', 6.5), ('" + tag + "S', '" + tag + " SALAD', 7)");
+            Items(tag);
+            Sql("INSERT INTO ORDER_M (TAB_CODE, SALEDATE, CHECK_NO, SNO, LNO, TNO, ITEM_CODE, MODIFIER_HCODE, MODIFIER_ECODE, ADDITIONAL_CODE) VALUES ('1000', '" +
+                HD + "', '" + chk + "', 1, 0, 1, '" + tag + "B', '0001', '" + tag + "MOD', 'MA101')");
             Sql("INSERT INTO ORDER_H (TAB_CODE, SALEDATE, CHECK_NO, AMT, TAX, FIRST_EMPCODE, SERVER_EMPCODE, REG_EMPCODE, BUSI_TYPE, STATE) VALUES ('1000', '" +
                 HD + "', '" + chk + "', 20, 1.6, '100000', '100000', '100000', 'D', '0')");
             Sql("INSERT INTO ORDER_D (TAB_CODE, SALEDATE, CHECK_NO, SNO, LNO, POS_ID, ITEM_CODE, ITEM_SUBMENU, QTY, PRICE, BUSI_TYPE, REG_EMPCODE) VALUES ('1000', '" +
@@ -102,6 +112,7 @@ namespace POPsAPI.Tests
         private static void HasSale(string text, string tag)
         {
             Assert.Contains(tag + " BURGER", text);
+            Assert.Contains("ADD - " + tag + " CHEESE", text);
             Assert.Contains(tag + " SALAD", text);
             Assert.Contains("13.00", text);
             Assert.Contains("7.00", text);
@@ -188,7 +199,7 @@ namespace POPsAPI.Tests
                 () => Oc.Direct_MakeSaleBill(HD, "0501", "1", PrintTypeEnum.Receipt, 0, "", new POPs.TABLEINFO(), pay),
                 () => Oc.Direct_MakeSaleBill(HD + "0501", "CASH", pay, 0),
             };
-            for (int i = 0; i < 3; i++)     // R5a and R5b list the items with negated quantities (SD.QTY*-1), R5d with unit prices
+            for (int i = 0; i < 3; i++)     // R5a/R5b: items with negated quantities (SD.QTY*-1), no modifiers (never loaded); R5d: unit prices
             {
                 ArrayList al = new ArrayList();
                 string[] texts = { OnRawPort("R05 BURGER", () => { raw[i](al); Oc.Printout(al); }), OnQueue("R00", "R05 BURGER", driver[i]).Single() };
@@ -240,8 +251,6 @@ namespace POPsAPI.Tests
                 return Convert.ToBase64String(aes.IV.Concat(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length)).ToArray());
             }
         }
-
-        private static void Dump(string name, string text) { File.AppendAllText("/tmp/issue10.out", "==== " + name + "\n" + text + "\n"); }
 
         private static void HasAll(string text, params string[] parts)
         {
