@@ -111,6 +111,7 @@ namespace POPsAPI.Tests
 
         private static void HasSale(string text, string tag)
         {
+            File.AppendAllText("/tmp/issue10.out", "=== " + tag + "\n" + text + "\n");
             Assert.Contains(tag + " BURGER", text);
             Assert.Contains("ADD - " + tag + " CHEESE", text);
             Assert.Contains(tag + " SALAD", text);
@@ -133,6 +134,14 @@ namespace POPsAPI.Tests
             string raw = OnRawPort("R01 BURGER", () => { Oc.MakeFinalCheck(HD, "0101", al, pay, false, PrintTypeEnum.Receipt, true); Oc.Printout(al); });
             Assert.NotNull(raw);
             HasSale(raw, "R01");
+
+            Config("CF120", 10, "1");       // sorted item list (Item_Print2)
+            try
+            {
+                HasSale(OnQueue("R00", "R01 BURGER", () => Oc.MakeFinalCheck(HD, "0101", new ArrayList(), pay, false, PrintTypeEnum.Receipt, true)).Single(), "R01");
+                HasSale(OnRawPort("R01 BURGER", () => { Oc.MakeFinalCheck(HD, "0101", al, pay, false, PrintTypeEnum.Receipt, true); Oc.Printout(al); }), "R01");
+            }
+            finally { Config("CF120", 10, "0"); }
         }
     
         private static void Config(string code, int field, string value)

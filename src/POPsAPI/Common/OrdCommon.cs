@@ -335,7 +335,15 @@ namespace POPsAPI.Common
                         case "F1100":
                             if (clsConfig.codevals("CF120", 10) == "1")
                             {
-                                Item_Print2(ds, _al, _enmPrintType, "R");
+                                // Item_Print2 는 드라이버 쪽 배치(2 사이즈, 3 서브메뉴, 4 모디파이어)로 읽는다: 빈 사이즈 테이블을 끼워 넣는다
+                                DataSet sized = new DataSet();
+                                foreach (DataTable t in new[] { ds.Tables[0], ds.Tables[1], new DataTable(), ds.Tables[2], ds.Tables[3] })
+                                {
+                                    DataTable c = t.Copy();
+                                    c.TableName = "T" + sized.Tables.Count;
+                                    sized.Tables.Add(c);
+                                }
+                                Item_Print2(sized, _al, _enmPrintType, "R");
                             }
                             else
                             {
