@@ -164,8 +164,10 @@ namespace POPsAPI.Tests
                 string[] pdf = OnQueue("R00", "R02 BURGER", () => Oc.RePrintChecks(HD, "0201", PrintTypeEnum.Receipt, 0, ""));
                 Assert.Equal(2, pdf.Length);
                 HasSale(pdf[0], "R02");
+                Config("CF120", 10, "1");   // sorted item list (Item_Print2)
+                HasSale(OnQueue("R00", "R02 BURGER", () => Oc.RePrintChecks(HD, "0201", PrintTypeEnum.Receipt, 0, ""))[0], "R02");
             }
-            finally { Config("CF120", 6, "1"); Config("CF120", 3, "1"); }
+            finally { Config("CF120", 6, "1"); Config("CF120", 3, "1"); Config("CF120", 10, "0"); }
         }
     
         [Fact]
