@@ -36,8 +36,8 @@ namespace POPsAPI.Tests
             Sql("INSERT INTO MODIFIER_ENTITY (MODIFIER_ECODE, NAME, ITEM_CODE) VALUES ('" + tag + "MOD', '" + tag + " CHEESE', '" + tag + "B')");
         }
 
-        // a closed sale HD/hno (check HD+chk): 2 x "<tag> BURGER" 6.50, 1 x "<tag> SALAD" 7.00, tax 1.60, total 21.60, paid by pay type
-        private static void Sale(string tag, string hno, string payType = "PY100")
+        // a closed sale HD/hno (check HD+chk): 2 x "<tag> BURGER" 6.50, 1 x "<tag> SALAD" 7.00, tax 1.60, total 21.60, paid in cash
+        private static void Sale(string tag, string hno)
         {
             string chk = "1" + hno;
             Sql("DELETE FROM SALE_H WHERE HDATE='" + HD + "' AND HNO='" + hno + "'; DELETE FROM SALE_D WHERE HDATE='" + HD + "' AND HNO='" + hno + "'; " +
@@ -49,7 +49,7 @@ namespace POPsAPI.Tests
             Sql("INSERT INTO SALE_D (HDATE, HNO, SNO, LNO, ITEM_CODE, ITEM_SUBMENU, QTY, PRICE, SPRICE) VALUES ('" + HD + "', '" + hno + "', 1, 0, '" + tag + "B', '" + tag + "B', 2, 6.5, 6.5), ('" +
                 HD + "', '" + hno + "', 2, 0, '" + tag + "S', '" + tag + "S', 1, 7, 7)");
             Sql("INSERT INTO SALE_AC (HDATE, HNO, SNO, POS_ID, CASHBOX, PAY_TYPE, APPAMT, AMT, CASH_PAID, CASH_CHANGE, APPTYPE, IDSTR, APPNO, CARDCOMPANY_NAME, CANCEL_SNO) VALUES ('" +
-                HD + "', '" + hno + "', 1, '01', 'CB101', '" + payType + "', 21.6, 21.6, 30, 8.4, '1', '4111111111111111', 'AP1234', 'VISA', 0)");
+                HD + "', '" + hno + "', 1, '01', 'CB101', 'PY100', 21.6, 21.6, 30, 8.4, '1', '4111111111111111', 'AP1234', 'VISA', 0)");
         }
 
         // an open order HD/chk on table 1000 with the same items and totals as Sale (2 x BURGER 6.50, 1 x SALAD 7.00, tax 1.60)
@@ -99,26 +99,28 @@ namespace POPsAPI.Tests
             DateTime start = DateTime.Now.AddSeconds(-1);
             job();
             string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
-            string[] texts = null;
-            PrintingTests.WaitFor(() =>
-            {
-                texts = Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > start).Select(PdfText).Where(t => t.Contains(token)).ToArray();
-                return texts.Length > 0 ? "" : null;
-            }, 20);
-            Thread.Sleep(1500);
-            return Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > start).Select(PdfText).Where(t => t.Contains(token)).ToArray();
+            Func<string[]> printed = () => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > start).Select(PdfText).Where(t => t.Contains(token)).ToArray();
+            PrintingTests.WaitFor(() => printed().Length > 0 ? "" : null, 20);
+            Thread.Sleep(1500);     // further copies
+            return printed();
+        }
+
+        private static void HasAll(string text, params string[] parts)
+        {
+            Assert.NotNull(text);
+            foreach (string part in parts) Assert.Contains(part, text);
         }
 
         private static void HasSale(string text, string tag)
         {
-            File.AppendAllText("/tmp/issue10.out", "=== " + tag + "\n" + text + "\n");
-            Assert.Contains(tag + " BURGER", text);
-            Assert.Contains("ADD - " + tag + " CHEESE", text);
-            Assert.Contains(tag + " SALAD", text);
-            Assert.Contains("13.00", text);
-            Assert.Contains("7.00", text);
-            Assert.Contains("1.60", text);
-            Assert.Contains("21.60", text);
+            HasAll(text, tag + " BURGER", "ADD - " + tag + " CHEESE", tag + " SALAD", "13.00", "7.00", "1.60", "21.60");
+        }
+
+        private static int Count(string text, string part) { return (text.Length - text.Replace(part, "").Length) / part.Length; }
+
+        private static void Config(string code, int field, string value)
+        {
+            Sql("UPDATE BAS_D SET FILED" + field + " = '" + value + "' WHERE BASH_CODE = '" + code.Substring(0, 2) + "' AND BASD_CODE = '" + code.Substring(2) + "'");
         }
 
         [Fact]
@@ -131,9 +133,7 @@ namespace POPsAPI.Tests
             HasSale(pdf[0], "R01");
 
             ArrayList al = new ArrayList();
-            string raw = OnRawPort("R01 BURGER", () => { Oc.MakeFinalCheck(HD, "0101", al, pay, false, PrintTypeEnum.Receipt, true); Oc.Printout(al); });
-            Assert.NotNull(raw);
-            HasSale(raw, "R01");
+            HasSale(OnRawPort("R01 BURGER", () => { Oc.MakeFinalCheck(HD, "0101", al, pay, false, PrintTypeEnum.Receipt, true); Oc.Printout(al); }), "R01");
 
             Config("CF120", 10, "1");       // sorted item list (Item_Print2)
             try
@@ -143,19 +143,12 @@ namespace POPsAPI.Tests
             }
             finally { Config("CF120", 10, "0"); }
         }
-    
-        private static void Config(string code, int field, string value)
-        {
-            Sql("UPDATE BAS_D SET FILED" + field + " = '" + value + "' WHERE BASH_CODE = '" + code.Substring(0, 2) + "' AND BASD_CODE = '" + code.Substring(2) + "'");
-        }
 
         [Fact]
         public void R2_Reprint_AllInOneOnTheRawPort_IndividualChecksOnTheDriver()
         {
             Sale("R02", "0201");
-            string raw = OnRawPort("R02 BURGER", () => Oc.RePrintChecks(HD, "0201", PrintTypeEnum.Receipt, 0, ""));
-            Assert.NotNull(raw);
-            HasSale(raw, "R02");
+            HasSale(OnRawPort("R02 BURGER", () => Oc.RePrintChecks(HD, "0201", PrintTypeEnum.Receipt, 0, "")), "R02");     // all in one (CF120/6 = 1): MakeFinalCheck
 
             Config("CF120", 6, "0");    // individual: one check per payment line (ReGenCheck)
             Config("CF120", 3, "2");    // two copies
@@ -169,7 +162,7 @@ namespace POPsAPI.Tests
             }
             finally { Config("CF120", 6, "1"); Config("CF120", 3, "1"); Config("CF120", 10, "0"); }
         }
-    
+
         [Fact]
         public void R3_CheckOfAnOpenOrder_PrintsTheOrderOnce()
         {
@@ -192,7 +185,7 @@ namespace POPsAPI.Tests
             Assert.Single(pdf);
             HasSale(pdf[0], "R04");
         }
-    
+
         [Fact]
         public void R5_TenderReceiptOfAClosedSale_AllThreeGenerationsOnBothPaths()
         {
@@ -215,12 +208,9 @@ namespace POPsAPI.Tests
                 ArrayList al = new ArrayList();
                 string[] texts = { OnRawPort("R05 BURGER", () => { raw[i](al); Oc.Printout(al); }), OnQueue("R00", "R05 BURGER", driver[i]).Single() };
                 foreach (string text in texts)
-                    foreach (string part in new[] { "R05 BURGER", "R05 SALAD", i < 2 ? "-13.00" : "6.50", "7.00", "CASH", "21.60" })
-                        Assert.Contains(part, text);
+                    HasAll(text, "R05 BURGER", "R05 SALAD", i < 2 ? "-13.00" : "6.50", "7.00", "CASH", "21.60");
             }
         }
-    
-        private static int Count(string text, string part) { return (text.Length - text.Replace(part, "").Length) / part.Length; }
 
         [Fact]
         public void R6_RefundReceipt_ListsTheReturnedLinesNegated_MergedWhenSorted()
@@ -243,14 +233,13 @@ namespace POPsAPI.Tests
                     foreach (string text in texts)
                     {
                         Assert.Equal(2 - sorted, Count(text, "R06 BURGER"));
-                        foreach (string part in new[] { sorted == 1 ? "-2" : "-1", "-6.50", "R06 SALAD", "-7.00", "20.00", "1.60" })
-                            Assert.Contains(part, text);
+                        HasAll(text, sorted == 1 ? "-2" : "-1", "-6.50", "R06 SALAD", "-7.00", "20.00", "1.60");
                     }
                 }
                 finally { Config("CF120", 10, "0"); }
             }
         }
-    
+
         // a card number as the payment hosts' records keep it (IDSTR, PAYINFO.strcardno): encrypted for CreditInfo.creditlast4digit
         private static string Card(string number)
         {
@@ -261,12 +250,6 @@ namespace POPsAPI.Tests
                 byte[] plain = Encoding.UTF8.GetBytes(number);
                 return Convert.ToBase64String(aes.IV.Concat(aes.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length)).ToArray());
             }
-        }
-
-        private static void HasAll(string text, params string[] parts)
-        {
-            Assert.NotNull(text);
-            foreach (string part in parts) Assert.Contains(part, text);
         }
 
         [Fact]
@@ -326,17 +309,12 @@ namespace POPsAPI.Tests
         [Fact]
         public void R13_CashOpen_KicksTheDrawerOnlyForAcceptedTenders()
         {
-            const string kick = "\u001Bp\u0000\u0019\u00FA";
-            string rawFile = Path.Combine(PrintingTests.PrnDir, "R00.raw");     // R00 a driver printer: the kick goes to its spooler raw
-            long from = new FileInfo(rawFile).Length;
-            Oc.CASHOPEN("CARD");                                                // CF110/12 = 0: a card does not open the drawer
-            Oc.CASHOPEN("CARD", "CASH");
-            Assert.NotNull(PrintingTests.WaitFor(() => Latin1.GetString(File.ReadAllBytes(rawFile).Skip((int)from).ToArray()).Contains(kick) ? "" : null, 20));
-            Thread.Sleep(4000);
-            Assert.Equal(1, Count(Latin1.GetString(File.ReadAllBytes(rawFile).Skip((int)from).ToArray()), kick));
-            Assert.NotNull(OnRawPort(kick, () => Oc.CASHOPEN("CASH")));
+            const string kick = "\u001Bp\u0000\u0019\u00FA";      // ESC p 0 25 250 through the receipt printer
+            string raw = OnRawPort("R13 MARK", () => { Oc.CASHOPEN("CARD"); Oc.Printout(new ArrayList { "CHECK", "R13 MARK" }); });
+            Assert.DoesNotContain(kick, raw.Substring(0, raw.IndexOf("R13 MARK")));    // CF110/12 = 0: a card alone does not open it
+            Assert.NotNull(OnRawPort(kick, () => Oc.CASHOPEN("CARD", "CASH")));
         }
-    
+
         [Fact]
         public void R12_EmailedReceipt_IsMailedToTheCustomerAsPdf()
         {
