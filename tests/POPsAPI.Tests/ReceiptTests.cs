@@ -128,9 +128,10 @@ namespace POPsAPI.Tests
         {
             Sale("R01", "0101");
             PAYINFO pay = new PAYINFO();
-            string[] pdf = OnQueue("R00", "R01 BURGER", () => Oc.MakeFinalCheck(HD, "0101", new ArrayList(), pay, false, PrintTypeEnum.Receipt, true));
-            Assert.Single(pdf);
-            HasSale(pdf[0], "R01");
+            // by the check link, as InsertFinalPay asks for it: printed on R00, or drawn as an image for a device
+            HasSale(OnQueue("R00", "R01 BURGER", () => Oc.MakeFinalCheck(HD + "10101", new ArrayList(), "CASH", pay, PrintTypeEnum.Receipt, 0, "", false)).Single(), "R01");
+            using (System.Drawing.Bitmap image = Oc.MakeFinalCheck(HD + "10101", new ArrayList(), "CASH", pay, PrintTypeEnum.Receipt, 0, "", true))
+                Assert.True(image.Height > image.Width);
 
             ArrayList al = new ArrayList();
             HasSale(OnRawPort("R01 BURGER", () => { Oc.MakeFinalCheck(HD, "0101", al, pay, false, PrintTypeEnum.Receipt, true); Oc.Printout(al); }), "R01");
