@@ -23,7 +23,8 @@ namespace POPsAPI.Tests
         public ReceiptTests() { Sql("UPDATE BAS_D SET FILED6 = '1' WHERE BASH_CODE = 'CF' AND BASD_CODE = '124'"); }
         public void Dispose() { Sql("UPDATE BAS_D SET FILED6 = '0' WHERE BASH_CODE = 'CF' AND BASD_CODE = '124'"); }
 
-        // the shared OrdCommon after the start; the table being settled is set as the front end (or InsertOrder) sets it
+        // the shared OrdCommon after the start; the current table set as the front end (or InsertOrder) sets it: the raw
+        // MakeFinalCheck reads m_tinfo.TablePagerNo and throws while no table was ever set
         private static OrdCommon Oc { get { Initializer.Initialize(); Initializer.clsOrdCommon.settinfo(new POPs.TABLEINFO()); return Initializer.clsOrdCommon; } }
 
         private static void Sql(string sql) { Assert.Equal(0, clsDBProcess.DBExec(sql)); }
