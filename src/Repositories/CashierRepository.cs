@@ -204,8 +204,8 @@ namespace POPsAPI.Repositories
                                     " AND CASHBOX = '" + cashBox + "' ";
                 if (clsDBProcess.DBSelect(query, dt_Print, true, true) == 0)
                 {
-                    G_OutData.PayIn = cmm.FN_Qty_Display(dt_Print.Rows[0]["PAYIN"].ToString(), BASQTY.BASEAMT);
-                    G_OutData.PayOut = cmm.FN_Qty_Display(dt_Print.Rows[0]["PAYOUT"].ToString(), BASQTY.BASEAMT);
+                    G_OutData.PayIn = cmm.FN_Qty_Display(dt_Print.Rows[dt_Print.Rows.Count - 1]["PAYIN"].ToString(), BASQTY.BASEAMT);
+                    G_OutData.PayOut = cmm.FN_Qty_Display(dt_Print.Rows[dt_Print.Rows.Count - 1]["PAYOUT"].ToString(), BASQTY.BASEAMT);
                     G_OutData.Diffamt = cmm.FN_Qty_Display((totalAmt - clsUtil.str2float(cashInOut)), BASQTY.BASEAMT);
 
                     sb = new StringBuilder();
@@ -319,7 +319,7 @@ namespace POPsAPI.Repositories
                         int cc = SettleTransactions(cashierFormCallBack);
 
 
-                        if (cc != -1) //결제모듈에서 취소가 아니면
+                        if (cc != -1 && cc != -100) //결제모듈에서 취소가 아니면
                         {
                             if (cc == 0)
                             {
@@ -920,7 +920,7 @@ namespace POPsAPI.Repositories
                             criGroup.m_batchTranType = BatchTranType.BATCHCLOSE;
 
                             DateTime dtlocal = DateTime.Now;
-                            string DateForPOSLink = dtlocal.ToString("yyyyMMddhhmmss");
+                            string DateForPOSLink = dtlocal.ToString("yyyyMMddHHmmss");
                             criGroup.TranDate = DateForPOSLink;
                             criGroup.ECRRefNum = lanechannel;
 
@@ -1170,6 +1170,7 @@ namespace POPsAPI.Repositories
                                     clsUtil.writecreditlog(Environment.NewLine + "[SETTLEMENT ERROR] - " +
                                         "Vancode : " + vanCode + Environment.NewLine + settlementResult);
 
+                                    if (formCallBack != null)
                                     using (var fm = new F_BAS_MESSAGE(clsConfig.getmsg("1309"), "The settlement wasn't succeeded. Please try again."))
                                     {
                                         ((Form)fm).ShowDialog();
@@ -1183,6 +1184,7 @@ namespace POPsAPI.Repositories
                                 clsUtil.writecreditlog(Environment.NewLine + "[SETTLEMENT ERROR] - " +
                                         "Vancode : " + vanCode + Environment.NewLine + "There are no transactions for the settlement.");
 
+                                if (formCallBack != null)
                                 using (var fm = new F_BAS_MESSAGE(clsConfig.getmsg("1309"), "There are no transactions for the settlement."))
                                 {
                                     ((Form)fm).ShowDialog();
@@ -1248,6 +1250,7 @@ namespace POPsAPI.Repositories
                                 "Error Message : " + rsp_pm.ErrorMessage.ToString());
 
                             string msgBox = "Result Code : " + rsp_pm.ResultCode.ToString() + "\r\n" + rsp_pm.ErrorMessage.ToString();
+                            if (formCallBack != null)
                             using (var fm = new F_BAS_MESSAGE(clsConfig.getmsg("1309"), msgBox))
                             {
                                 ((Form)fm).ShowDialog();

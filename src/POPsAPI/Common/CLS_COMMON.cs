@@ -132,6 +132,7 @@ namespace POPsAPI.Common
                     posts = "102";	//재고 소수점 표시
                     break;
                 case BASQTY.AMT_0:
+                case BASQTY.BASEAMT:
                     posts = "100";	//금액 소수점 표시
                     break;
                 case BASQTY.AMT_1:
