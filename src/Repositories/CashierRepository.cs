@@ -1570,7 +1570,7 @@ namespace POPsAPI.Repositories
             result.CashierIn = ReportsRepository.F_CASHIERBANK_CASHIERIN(hdate_from, hno, cashbox);
             result.CashierOut = ReportsRepository.F_CASHIERBANK_CASHIEROUT(hdate_from, hno, cashbox);
             result.saletotal = result.salecash + result.salecard + result.salecheck + result.salegift + result.salepoint + result.salehouse;
-            result.pre_saletotal = result.pre_salecash + result.pre_salecard + result.pre_salecheck + result.pre_salegift + result.pre_salepoint;
+            result.pre_saletotal = result.pre_salecash + result.pre_salecard + result.pre_salecheck + result.pre_salegift + result.pre_salepoint + result.pre_salehouse;
             result.etotal = result.salecash + result.salecard + result.salecheck;
 
             if (string.IsNullOrEmpty(cashbox))

@@ -1141,7 +1141,7 @@ namespace POPsAPI.Repositories
             rernobj.Add(new string[] { "lbCeHouseAccountCount", Util.GetNumberByCurrentPrecision(data.salehousecnt) });
             rernobj.Add(new string[] { "lbCfPointCount", Util.GetNumberByCurrentPrecision(data.salepointcnt) });
 
-            rernobj.Add(new string[] { "lbDPartialPaid", Util.GetNumberByCurrentPrecision(data.saletotal) });
+            rernobj.Add(new string[] { "lbDPartialPaid", Util.GetNumberByCurrentPrecision(data.pre_saletotal) });
             rernobj.Add(new string[] { "lbDaCash", Util.GetNumberByCurrentPrecision(data.pre_salecash) });
             rernobj.Add(new string[] { "lbDbCard", Util.GetNumberByCurrentPrecision(data.pre_salecard) });
             rernobj.Add(new string[] { "lbDcCheck", Util.GetNumberByCurrentPrecision(data.pre_salecheck) });
@@ -1341,7 +1341,7 @@ namespace POPsAPI.Repositories
             rernobj.CashierIn = F_CASHIERBANK_CASHIERIN(hdate, hno, cashbox);
             rernobj.CashierOut = F_CASHIERBANK_CASHIEROUT(hdate, hno, cashbox);
             rernobj.saletotal = rernobj.salecash + rernobj.salecard + rernobj.salecheck + rernobj.salegift + rernobj.salepoint + rernobj.salehouse;
-            rernobj.pre_saletotal = rernobj.pre_salecash + rernobj.pre_salecard + rernobj.pre_salecheck + rernobj.pre_salegift + rernobj.pre_salepoint;
+            rernobj.pre_saletotal = rernobj.pre_salecash + rernobj.pre_salecard + rernobj.pre_salecheck + rernobj.pre_salegift + rernobj.pre_salepoint + rernobj.pre_salehouse;
             rernobj.etotal = rernobj.salecash + rernobj.salecard + rernobj.salecheck;
             rernobj.CashRegister = rernobj.cashinamt + rernobj.CashTotal + rernobj.CashPayIn - rernobj.CashPayOut + rernobj.CharityAmt + rernobj.CashCollections;
 
