@@ -791,7 +791,7 @@ namespace POPsAPI.Repositories
             query.AppendLine("BETWEEN @datefrom ");
             query.AppendLine("AND @dateto ");
             query.AppendLine("   AND TIP_AMT <> '0' ");
-            query.AppendLine("   AND SERVER_EMPCODE = @employee_code ");
+            query.AppendLine("   AND (@employee_code = '' OR SERVER_EMPCODE = @employee_code) ");
             query.AppendLine("ORDER BY SERVER_EMPCODE ");
             query.AppendLine(" ");
             query.AppendLine("SELECT SERVER_EMPCODE,dbo.F_GETEMPNAME(SERVER_EMPCODE) EMPNAME, SUM(TAMT) SUMTAMT, SUM(TIP_AMT) SUMTIP ");
@@ -983,18 +983,19 @@ namespace POPsAPI.Repositories
                 string check = clsDBProcess.DBSelect(checkCmd);
 
                 SqlCommand posCmd = new SqlCommand();
-                posCmd.CommandText = "select NAME from POS where POS_ID=@posid";
-                posCmd.Parameters.AddWithValue("@posid", Convert.ToString(clsUtil.getposid()));
+                posCmd.CommandText = "select P.NAME from POS P inner join SALE_H H on H.POS_ID=P.POS_ID where H.HDATE=@hdate and H.HNO=@hno";
+                posCmd.Parameters.AddWithValue("@hdate", dr["HDATE"].ToString());
+                posCmd.Parameters.AddWithValue("@hno", dr["HNO"].ToString());
                 string pos = clsDBProcess.DBSelect(posCmd);
 
                 SqlCommand empCmd = new SqlCommand();
                 empCmd.CommandText = @"select E.LASTNAME from EMPLOYEE E
-                        inner join SALE_DC D on  D.HDATE between @datefrom and @dateto
+                        inner join SALE_DC D on  D.HDATE = @hdate AND D.HNO = @hno
                         inner join SALE_H H on H.HDATE = D.HDATE
                             AND H.HNO = D.HNO
-                        WHERE E.REG_EMPCODE = E.EMPLOYEE_CODE";
-                empCmd.Parameters.AddWithValue("@datefrom", frm);
-                empCmd.Parameters.AddWithValue("@dateto", toData);
+                        WHERE H.REG_EMPCODE = E.EMPLOYEE_CODE";
+                empCmd.Parameters.AddWithValue("@hdate", dr["HDATE"].ToString());
+                empCmd.Parameters.AddWithValue("@hno", dr["HNO"].ToString());
                 string emp = clsDBProcess.DBSelect(empCmd);
                 string type = string.Empty;
                 string price = string.Empty;

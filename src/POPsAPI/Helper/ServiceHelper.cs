@@ -385,9 +385,9 @@ namespace POPsAPI.Helper
                 dataItems.AppendLine(" INTO #T7 FROM SALE_AC ");
                 dataItems.AppendLine(" WHERE HDATE=CONVERT(VARCHAR,GETDATE(),112) AND PAY_TYPE='PY102' ");
                 dataItems.AppendLine(" SELECT Isnull(SUM(AMT),0) AS TotalSales ");
-                dataItems.AppendLine(" INTO #T8 FROM SALE_AC ");
-                dataItems.AppendLine(" SELECT isnull(sum(TAMT), 0) LastMonth INTO #T9 from SALE_H where DATEPART(Month,Convert(datetime,HDATE))=DATEPART(MONTH,DATEADD(MONTH,-1,GETDATE())) ");
-                dataItems.AppendLine(" SELECT isnull(sum(TAMT), 0) CurrMonth INTO #T10 from SALE_H where DATEPART(Month,Convert(datetime,HDATE))=DATEPART(MONTH,GETDATE()) ");
+                dataItems.AppendLine(" INTO #T8 FROM SALE_AC WHERE HDATE=CONVERT(VARCHAR,GETDATE(),112) ");
+                dataItems.AppendLine(" SELECT isnull(sum(TAMT), 0) LastMonth INTO #T9 from SALE_H where LEFT(HDATE,6)=CONVERT(VARCHAR(6),DATEADD(MONTH,-1,GETDATE()),112) ");
+                dataItems.AppendLine(" SELECT isnull(sum(TAMT), 0) CurrMonth INTO #T10 from SALE_H where LEFT(HDATE,6)=CONVERT(VARCHAR(6),GETDATE(),112) ");
                 dataItems.AppendLine(" SELECT * FROM #T1");
                 dataItems.AppendLine(" CROSS JOIN #T2");
                 dataItems.AppendLine(" CROSS JOIN #T3");
