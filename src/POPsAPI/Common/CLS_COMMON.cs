@@ -627,7 +627,7 @@ namespace POPsAPI.Common
                                 }
                                 if (strSQL != "X" && strSQL != "")
                                 {
-                                    if (strSQL2 != "X" && strSQL != "")
+                                    if (strSQL2 != "X" && strSQL2 != "")
                                     {
                                         if (bPosUse)
                                         {
@@ -676,7 +676,7 @@ namespace POPsAPI.Common
                                 }
                                 if (strSQL != "X" && strSQL != "")
                                 {
-                                    if (strSQL2 != "X" && strSQL != "")
+                                    if (strSQL2 != "X" && strSQL2 != "")
                                     {
                                         if (bPosUse)
                                         {
@@ -1068,9 +1068,9 @@ namespace POPsAPI.Common
                                         , alAssType) == 0 && alAssType.Count > 0)
                 {
                     string strPosID = ((string[])alAssType[0])[1].ToString().Trim();
-                    if (Environment.UserInteractive == true)
+                    if (strPosID != clsUtil.getposid() || Chg == -1)
                     {
-                        if (strPosID != clsUtil.getposid() || Chg == -1)
+                        if (Environment.UserInteractive == true)
                         {
                             //2013-08-28 v1.3.1.1b 1.테이블 락시 본인락이어도 신규 주문이 가능하도록 변경하였습니다.
                             if (Chg == 0)
@@ -1095,8 +1095,8 @@ namespace POPsAPI.Common
                                         return "";
                                 }
                             }
-                            return strPosID;
                         }
+                        return strPosID;
                     }
                     return "";
                 }
@@ -1112,9 +1112,9 @@ namespace POPsAPI.Common
                 if (iRet == 0 && alAssType2.Count > 0)
                 {
                     string strPosID = ((string[])alAssType2[0])[1].ToString().Trim();
-                    if (Environment.UserInteractive == true)
+                    if (strPosID != clsUtil.getposid() || Chg == -1)
                     {
-                        if (strPosID != clsUtil.getposid() || Chg == -1)
+                        if (Environment.UserInteractive == true)
                         {
                             if (Chg == 0)
                             {
@@ -1136,8 +1136,8 @@ namespace POPsAPI.Common
                                         return "";
                                 }
                             }
-                            return strPosID;
                         }
+                        return strPosID;
                     }
 
                     return "";
