@@ -14,8 +14,10 @@ namespace POPsAPI.Tests
     // SEC1-SEC3 and the CLS_COMMON utilities (issue 16) on rows of their own: staff Z16001 (SC101, password 16a1),
     // manager Z16002 (SC102, password 16a2, card C16), SU 916 (manager) / 917 (administrator) / 918 (not protected), POS 96, table Z16T
     [Collection("UI")]
-    public class SecurityTests
+    public class SecurityTests : IDisposable
     {
+        public void Dispose() { clsUtil.setempno(null); }
+
         internal static void Exec(string sql) { Assert.Equal(0, clsDBProcess.DBExec(sql, true)); }
 
         private static CLS_COMMON Start()
@@ -31,7 +33,7 @@ namespace POPsAPI.Tests
         }
 
         // plays the user on the dialogs the job opens (the newest visible one in Application.OpenForms), one answer each:
-        // "pw:<text>" types and presses OK, "card:<text>" swipes a card (the dialog closes with Ignore), "ok", "cancel" (also when answers run out).
+        // "pw:<text>" types and presses OK, "sel:<text>" presses the button whose text starts so, "card:<text>" swipes a card (the dialog closes with Ignore), "ok", "cancel" (also when answers run out).
         // Returns "<form>:<message>" of every dialog seen.
         internal static List<string> Answer(Action job, params string[] answers)
         {
@@ -45,6 +47,7 @@ namespace POPsAPI.Tests
                 Func<string, Control> c = n => f.Controls.Find(n, true).FirstOrDefault();
                 string a = q.Count > 0 ? q.Dequeue() : "cancel";
                 seen.Add(f.GetType().Name + ":" + c("lblMessage")?.Text);
+                if (a.StartsWith("sel:")) { f.Controls.OfType<Button>().First(b => b.Text.StartsWith(a.Substring(4))).PerformClick(); return; }
                 if (a.StartsWith("card:")) { c("txtInput").Text = a.Substring(5); f.DialogResult = DialogResult.Ignore; return; }
                 if (a.StartsWith("pw:")) { c("txtInput").Text = a.Substring(3); a = "ok"; }
                 ((Button)(c(a == "ok" ? "btnOK" : "btnCancel") ?? c("btnOK"))).PerformClick();
@@ -156,6 +159,40 @@ namespace POPsAPI.Tests
             Assert.Equal("96", cls.FN_LockCheck("Z16T", "19000101", "00016", -100, OrdCommon.TableCheckLockType.CheckNO));
             cls.FN_Unlock("Z16T", "19000101", "00016", false);
             Assert.Equal("", cls.FN_LockCheck("Z16T", "19000101", "00016", -1, OrdCommon.TableCheckLockType.CheckNO));
+        }
+    
+        [Fact]
+        public void Utilities_IniPingFormatsBusinessDateAndFtp()
+        {
+            CLS_COMMON cls = Start();
+            string dir = Path.Combine(Path.GetTempPath(), "z16ini"), cwd = Directory.GetCurrentDirectory();
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "Version.ini"), "[VERSION]\nPOS=4.1.106\n[UPDATE]\nUPDATE SERVER=files.example|1|A1\n");
+            Directory.SetCurrentDirectory(dir);
+            try { Assert.Equal("4.1.106", new CLS_COMMON().readini("VERSION", "POS")); }
+            finally { Directory.SetCurrentDirectory(cwd); }
+            Assert.Equal("files.example|1|A1", CLS_COMMON.readini(Path.Combine(dir, "Version.ini"), "UPDATE", "UPDATE SERVER"));
+            Assert.Equal("", CLS_COMMON.readini(Path.Combine(dir, "Version.ini"), "UPDATE", "NONE"));
+
+            Assert.True(CLS_COMMON.PingTest());   // CF135 FILED16: this machine
+
+            Assert.Equal("Cola  ", cls.Print_String(" Cola ", 6));
+            Assert.Equal("Hambu", cls.Print_String("Hamburger", 5));
+            Assert.Equal("12.345", cls.FN_Qty_Display(12345));                 // typed digits, 3 decimals of FM102
+            Assert.Equal("12.345", cls.FN_Qty_Display("12.345", true));
+            Assert.Equal("1,234.5", cls.FN_Qty_Display("1,234.5"));
+            Assert.Equal("1,234.50", cls.FN_Qty_Display(1234.5, BASQTY.AMT_0));
+            Assert.Equal("2.12", cls.FN_strRound("2.125"));                    // FM101: 2 places, to even
+            Assert.Equal("a|b|0|0", cls.FN_ArraytoString(new ArrayList { "a", "b" }, "|", 4));
+            Assert.Equal("1000.5", cls.FN_strSUM("1,000.5", ""));
+            Assert.Equal("10", cls.FN_strMulti("2.5", "4"));
+            Assert.Equal(DateTime.Now.AddHours(-6).ToString("yyyyMMdd"), cls.FN_HDATE());   // CF110 FILED2 0600
+            Assert.Equal(DateTime.Now.AddHours(-6).AddDays(-1).ToString("yyyyMMdd"), cls.FN_HDATE(-1));
+
+            // the FTP update: no FTP server here; the request is made and its failure reported as false
+            string dest = Path.Combine(dir, "POPs.zip");
+            Assert.False(cls.Download("ftp://127.0.0.1:1/POPSR/", "POPs.zip", dest, "user", "pw"));
+            Assert.False(File.Exists(dest));
         }
     }
 }
