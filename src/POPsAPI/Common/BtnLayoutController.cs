@@ -145,20 +145,20 @@ namespace POPsAPI.Common
                     {
                         if (q.Length == 0 || this.htBtns[q[0]["CODE"].ToString()] == null)
                         {
-                            if (_defaultSampleControl != null && this.btnLocations[0, y, x] != Point.Empty)
+                            if (_defaultSampleControl != null && this.btnLocations[_intpage, y, x] != Point.Empty)
                             {
                                 Control btn = CopyControlObject((Control)_defaultSampleControl);
-                                btn.Location = this.btnLocations[0, y, x];
+                                btn.Location = this.btnLocations[_intpage, y, x];
                                 ((ScrollableControl)_container).Controls.Add(btn);
                                 ((ScrollableControl)_container).Controls.SetChildIndex(btn, 0);
                             }
                         }
                         else
                         {
-                            if (this.btnLocations[0, y, x] != Point.Empty)
+                            if (this.btnLocations[_intpage, y, x] != Point.Empty)
                             {
                                 Control btn = (Control)this.htBtns[q[0]["CODE"].ToString()];
-                                btn.Location = this.btnLocations[0, y, x];
+                                btn.Location = this.btnLocations[_intpage, y, x];
                                 btn.Visible = true;
                                 ((ScrollableControl)_container).Controls.SetChildIndex(btn, 0);
                                 if (_bApplyFont)
