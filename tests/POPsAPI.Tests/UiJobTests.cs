@@ -151,5 +151,21 @@ namespace POPsAPI.Tests
                 Assert.Equal(new byte[] { 0, 1, 1 }, Util.ImageToBlackWhite(bmp));
             }
         }
+    
+        [Fact]
+        public void TwoLanguageLine_UntranslatedWordKeepsTheWord()
+        {
+            Initializer.Initialize();
+            Exec("DELETE FROM LANGUAGE WHERE ENG IN ('Z16 Tip', 'Z16 Note'); INSERT INTO LANGUAGE (ENG, ARA) VALUES ('Z16 Tip', N'إكرامية'); " +
+                 "UPDATE POS SET SECOUNDLANGUAGE = 'ARA' WHERE POS_ID = '" + clsUtil.getposid() + "'");
+            try
+            {
+                List<string[]> rows = new List<string[]>();
+                Initializer.clsOrdCommon.PrintLineInTwoLanguages(rows, "Z16 Tip");
+                Initializer.clsOrdCommon.PrintLineInTwoLanguages(rows, "Z16 Note");
+                Assert.Equal(new[] { "إكرامية", "Z16 Tip", "Z16 Note", "Z16 Note" }, rows.Where(r => r[0] == "STR").Select(r => r[2]));
+            }
+            finally { Exec("UPDATE POS SET SECOUNDLANGUAGE = NULL WHERE POS_ID = '" + clsUtil.getposid() + "'"); }
+        }
     }
 }

@@ -20,9 +20,10 @@ namespace POPsAPI.Helper
 
         public static string GetWordBySecondaryLanguage(string word)
         {
-            return !string.IsNullOrEmpty(Current2ndPOSLanguage) ?
+            string translation = !string.IsNullOrEmpty(Current2ndPOSLanguage) ?
                    ZENMETOR.Util.clsDBProcess.DBSelect($"select {Current2ndPOSLanguage} From LANGUAGE where ENG = '{word?.Replace("'", "''")}'", true) :
                    GetWordByPrimaryLanguage(word);
+            return translation == "" ? word : translation;
         }
     }
 }
