@@ -103,6 +103,12 @@ namespace POPsAPI.Tests
             Assert.Equal(new[] { Pwd, "F_BAS_MESSAGE:This card is not registered.", Pwd },
                 Answer(() => r[4] = CLS_COMMON.FN_Security(916, "Z16001"), "card:C99", "ok", "card:C16"));
             Assert.True(r[4]);
+            // POS security mode (POS.SECURITY 1): a password is always asked and the granting employee becomes the current one
+            Exec("UPDATE POS SET SECURITY = '1' WHERE POS_ID = '" + clsUtil.getposid() + "'");
+            try { Assert.Equal(new[] { Pwd }, Answer(() => r[5] = CLS_COMMON.FN_Security(916), "pw:16a2")); }
+            finally { Exec("UPDATE POS SET SECURITY = '0' WHERE POS_ID = '" + clsUtil.getposid() + "'"); }
+            Assert.True(r[5]);
+            Assert.Equal("Z16002", clsUtil.getempno());
         }
 
         [Fact]

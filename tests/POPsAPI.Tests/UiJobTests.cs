@@ -86,6 +86,15 @@ namespace POPsAPI.Tests
             Assert.Equal("Z16 Bowl" + Environment.NewLine + "3 ", r.bText);
             Answer(() => r = new CLS_COMMON().Weight_List("Z16W"), "cancel");
             Assert.Null(r.bName);
+            // CF118 FILED16 base weight 2: weights that are not a multiple are left out, with a warning
+            Exec("UPDATE BAS_D SET FILED16 = '2' WHERE BASH_CODE = 'CF' AND BASD_CODE = '118'");
+            try
+            {
+                Assert.Equal(new[] { "F_BAS_MESSAGE:The weight is not a multiple of the base weight.", "F_BAS_SEL:" },
+                    Answer(() => r = new CLS_COMMON().Weight_List("Z16W"), "ok", "sel:Z16 Tray"));
+                Assert.Equal("CW916", r.bName);
+            }
+            finally { Exec("UPDATE BAS_D SET FILED16 = '0' WHERE BASH_CODE = 'CF' AND BASD_CODE = '118'"); }
         }
 
         [Fact]
