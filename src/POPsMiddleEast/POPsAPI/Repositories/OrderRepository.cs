@@ -214,9 +214,9 @@ namespace POPsAPI.Repositories
                 }
 
                 var obj = new Dictionary<string, object>();
-                obj.Add("TAB_CODE", m_tinfo.tablecode);
-                obj.Add("SALEDATE", m_tinfo.saledate);
-                obj.Add("CHECK_NO", m_tinfo.check_num);
+                obj.Add("TAB_CODE", GetValueOrNULL(m_tinfo.tablecode));
+                obj.Add("SALEDATE", GetValueOrNULL(m_tinfo.saledate));
+                obj.Add("CHECK_NO", GetValueOrNULL(m_tinfo.check_num));
 
                 obj.Add("PERSON", (string.IsNullOrWhiteSpace(m_tinfo.numguest)? "0" : m_tinfo.numguest));
 
