@@ -1098,7 +1098,7 @@ namespace POPsAPI.Common
                             return strPosID;
                         }
                     }
-                    return "";
+                    return Environment.UserInteractive || (strPosID == clsUtil.getposid() && Chg != -1) ? "" : strPosID; // 서비스(비대화형)에서는 대화상자 없이 잠근 POS 를 돌려준다
                 }
             }
             else if (checkType != OrdCommon.TableCheckLockType.Table)//On No에 의한 Lock Check
@@ -1140,7 +1140,7 @@ namespace POPsAPI.Common
                         }
                     }
 
-                    return "";
+                    return Environment.UserInteractive || (strPosID == clsUtil.getposid() && Chg != -1) ? "" : strPosID;
                 }
             }
 

@@ -725,16 +725,15 @@ namespace POPsAPI.Helper
                 sql.AppendLine();
                 idx++;
             }
-            clsDBProcess.DBExec(sql.ToString(), true);
-            return true;
+            return clsDBProcess.DBExec(sql.ToString(), true) == 0;
         }
 
         public static byte[] GetLog()
         {
             try
             {
-                string zipName = AppDomain.CurrentDomain.BaseDirectory + "\\Log.zip";
-                string folderName = AppDomain.CurrentDomain.BaseDirectory + "\\Log";
+                string zipName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log.zip");
+                string folderName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
                 var c1z = new C1ZipFile();
                 c1z.Create(zipName);
                 c1z.Entries.AddFolder(folderName);
