@@ -73,6 +73,7 @@ namespace POPsAPI.Tests
             Assert.Equal("Q14G3", item["CATEGORY_CODE"]);
             Assert.Equal(5m, item["PRICE"]);
             Assert.True(CommandReceiverUtil.SetChangePriceCommand("PRICE = 7.5, DINEINPRICE = 8", "914003"));
+            Assert.False(CommandReceiverUtil.SetChangePriceCommand("PRICE = 'free'", "914003"));
             Assert.Equal("7.500 8.000", Q("SELECT CONVERT(varchar, PRICE) + ' ' + CONVERT(varchar, DINEINPRICE) FROM ITEM WHERE ITEM_CODE = '914003'"));
         }
 
@@ -82,11 +83,17 @@ namespace POPsAPI.Tests
             Exec("DELETE FROM ITEM_PRINT WHERE ITEM_CODE IN (SELECT ITEM_CODE FROM MENU_ITEM WHERE GROUP_CODE = 'Q14G4'); " +
                  "DELETE FROM ITEM WHERE ITEM_CODE IN (SELECT ITEM_CODE FROM MENU_ITEM WHERE GROUP_CODE = 'Q14G4'); " +
                  "DELETE FROM MENU_ITEM WHERE GROUP_CODE = 'Q14G4'; DELETE FROM MENU_GROUP WHERE GROUP_CODE = 'Q14G4'; DELETE FROM ITEM_CATEGORY WHERE CATEGORY_CODE = 'Q14C4'; " +
+                 "DELETE FROM ITEM WHERE ITEM_CODE = 'Q14X'; INSERT INTO ITEM (ITEM_CODE, NAME1) VALUES ('Q14X', N'Letter code'); " +
                  "DELETE FROM MODIFIER_H WHERE MODIFIER_HCODE = 'Q14M'; INSERT INTO MODIFIER_H (MODIFIER_HCODE, NAME) VALUES ('Q14M', N'Sauces')");
             Assert.True(CommandReceiverUtil.SetOrderScreenCategory("2", "Q14 Drinks", "Q14G4", "Q14C4", "3", "1"));
+            Assert.False(CommandReceiverUtil.SetOrderScreenCategory("2", "Q14 Drinks", "Q14G4", "Q14C4", "3", "1"));
             Assert.True(CommandReceiverUtil.SetOrderScreenCategory("1", "Q14 Cold drinks", "Q14G4", "Q14C4", "3", "1"));
             Assert.Equal("Q14 Cold drinks", Q("SELECT CATEGORY_NAME FROM ITEM_CATEGORY WHERE CATEGORY_CODE = 'Q14C4'"));
-            Assert.True(CommandReceiverUtil.SetOrderScreenMenu("2", "Q14 Cola", "2.5", "PT101", "1", "0", "", "Q14C4", "Q14G4", "2", "4", "1"));
+            // the new code is MAX(ITEM_CODE) + 1: with a letter code in ITEM nothing is written; other tests' letter codes are put aside meanwhile
+            Assert.False(CommandReceiverUtil.SetOrderScreenMenu("2", "Q14 Cola", "2.5", "PT101", "1", "0", "", "Q14C4", "Q14G4", "2", "4", "1"));
+            Exec("SELECT * INTO Q14_ITEM_ASIDE FROM ITEM WHERE ISNUMERIC(ITEM_CODE) = 0; DELETE FROM ITEM WHERE ISNUMERIC(ITEM_CODE) = 0");
+            try { Assert.True(CommandReceiverUtil.SetOrderScreenMenu("2", "Q14 Cola", "2.5", "PT101", "1", "0", "", "Q14C4", "Q14G4", "2", "4", "1")); }
+            finally { Exec("INSERT INTO ITEM SELECT * FROM Q14_ITEM_ASIDE; DROP TABLE Q14_ITEM_ASIDE"); }
             string code = Q("SELECT ITEM_CODE FROM MENU_ITEM WHERE GROUP_CODE = 'Q14G4'");
             Assert.Equal("Q14C4 2.500 PT101", Q($"SELECT I.CATEGORY_CODE + ' ' + CONVERT(varchar, I.DELIVERYPRICE) + ' ' + P.BAS_PT FROM ITEM I JOIN ITEM_PRINT P ON P.ITEM_CODE = I.ITEM_CODE WHERE I.ITEM_CODE = '{code}'"));
             Assert.True(CommandReceiverUtil.SetOrderScreenMenu("1", "Q14 Cola Zero", "3", "PT101", "1", "0", code, "Q14C4", "Q14G4", "2", "4", "1"));

@@ -121,8 +121,7 @@ namespace POPsAPI.Helper
         {
             try
             {
-                clsDBProcess.DBExec("update ITEM set " + parameter + " where ITEM_CODE='" + SqlText(itemCode) + "'", true);
-                return true;
+                return clsDBProcess.DBExec("update ITEM set " + parameter + " where ITEM_CODE='" + SqlText(itemCode) + "'", true) == 0;
             }
             catch
             {
@@ -192,8 +191,7 @@ namespace POPsAPI.Helper
                     sql.Append("VALUES (@ITEM_CODE,'" + SqlText(Printer) + "'); ");
                     sql.AppendLine("END ");
                 }
-                clsDBProcess.DBExec(sql.ToString(), true);
-                return true;
+                return clsDBProcess.DBExec(sql.ToString(), true) == 0;
             }
             catch (Exception)
             {
@@ -323,8 +321,7 @@ namespace POPsAPI.Helper
                     sql.Append(",'0'");
                     sql.AppendLine(",GETDATE()); ");
                 }
-                clsDBProcess.DBExec(sql.ToString(), true);
-                return true;
+                return clsDBProcess.DBExec(sql.ToString(), true) == 0;
             }
             catch (Exception)
             {
