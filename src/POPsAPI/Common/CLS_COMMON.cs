@@ -1068,9 +1068,9 @@ namespace POPsAPI.Common
                                         , alAssType) == 0 && alAssType.Count > 0)
                 {
                     string strPosID = ((string[])alAssType[0])[1].ToString().Trim();
-                    if (Environment.UserInteractive == true)
+                    if (strPosID != clsUtil.getposid() || Chg == -1)
                     {
-                        if (strPosID != clsUtil.getposid() || Chg == -1)
+                        if (Environment.UserInteractive == true)
                         {
                             //2013-08-28 v1.3.1.1b 1.테이블 락시 본인락이어도 신규 주문이 가능하도록 변경하였습니다.
                             if (Chg == 0)
@@ -1095,10 +1095,10 @@ namespace POPsAPI.Common
                                         return "";
                                 }
                             }
-                            return strPosID;
                         }
+                        return strPosID;
                     }
-                    return Environment.UserInteractive || (strPosID == clsUtil.getposid() && Chg != -1) ? "" : strPosID; // 서비스(비대화형)에서는 대화상자 없이 잠근 POS 를 돌려준다
+                    return "";
                 }
             }
             else if (checkType != OrdCommon.TableCheckLockType.Table)//On No에 의한 Lock Check
@@ -1112,9 +1112,9 @@ namespace POPsAPI.Common
                 if (iRet == 0 && alAssType2.Count > 0)
                 {
                     string strPosID = ((string[])alAssType2[0])[1].ToString().Trim();
-                    if (Environment.UserInteractive == true)
+                    if (strPosID != clsUtil.getposid() || Chg == -1)
                     {
-                        if (strPosID != clsUtil.getposid() || Chg == -1)
+                        if (Environment.UserInteractive == true)
                         {
                             if (Chg == 0)
                             {
@@ -1136,11 +1136,11 @@ namespace POPsAPI.Common
                                         return "";
                                 }
                             }
-                            return strPosID;
                         }
+                        return strPosID;
                     }
 
-                    return Environment.UserInteractive || (strPosID == clsUtil.getposid() && Chg != -1) ? "" : strPosID;
+                    return "";
                 }
             }
 
