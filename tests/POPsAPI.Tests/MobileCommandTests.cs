@@ -24,9 +24,10 @@ namespace POPsAPI.Tests
         private static void Exec(string sql) { Assert.Equal(0, clsDBProcess.DBExec(sql, true)); }
         private static string Q(string sql) { return clsDBProcess.DBSelect(sql, true); }
         // internal commands are called as the (missing) dispatcher would, after the licence gate
-        private static object Call(string name, params object[] args)
+        private static object Call(string name, params object[] args) { return CallOn(typeof(CommandReceiverUtil), name, args); }
+        private static object CallOn(Type type, string name, params object[] args)
         {
-            return typeof(CommandReceiverUtil).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+            return type.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
         }
         private static void Item(string code, string group, string more = "", string values = "")
         {
@@ -51,6 +52,8 @@ namespace POPsAPI.Tests
             Assert.Equal(ClientActiveEnum.Inactive, CommandReceiverUtil.IsPOSDeviceNumberActive("DEV-Q2", PosTypeEnum.Kitchen, true, out posID));
             Assert.Equal(ClientActiveEnum.Inactive, CommandReceiverUtil.IsPOSDeviceNumberActive("DEV-Q2", PosTypeEnum.Mobile, false, out posID));
             Assert.Null(posID);
+            Assert.Equal(PosTypeEnum.Kitchen, CallOn(typeof(Util), "GetPosTypeByDeviceNumber", "DEV-Q2"));
+            Assert.Null(CallOn(typeof(Util), "GetPosTypeByDeviceNumber", "DEV-Q9"));
         }
 
         [Fact]
@@ -140,6 +143,7 @@ namespace POPsAPI.Tests
             Call("Lock", "Q14T6", "21140106", "00001", "Q2", "M14001", OrdCommon.TableCheckLockType.Both);
             Assert.Equal("Q2 1", Q("SELECT LOCK + ' ' + CONVERT(varchar, (SELECT COUNT(*) FROM CHECK_LOCK WHERE TAB_CODE = 'Q14T6')) FROM TAB WHERE TAB_CODE = 'Q14T6'"));
             Assert.Equal("Q2", Call("IsLock", "Q14T6", null, null, OrdCommon.TableCheckLockType.Table));
+            Assert.Equal("Q2", CallOn(typeof(Util), "IsLock", "Q14T6", null, null, OrdCommon.TableCheckLockType.Table));
 
             Call("UnLock", "Q14T6", "21140106", "00001", OrdCommon.TableCheckLockType.Both);
             Assert.Equal("N 0", Q("SELECT LOCK + ' ' + CONVERT(varchar, (SELECT COUNT(*) FROM CHECK_LOCK WHERE TAB_CODE = 'Q14T6')) FROM TAB WHERE TAB_CODE = 'Q14T6'"));
