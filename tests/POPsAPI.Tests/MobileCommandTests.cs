@@ -193,7 +193,8 @@ namespace POPsAPI.Tests
             clsUtil.writeerrlog("Q14 M10 marker");
             using (var zip = new ZipArchive(new MemoryStream(CommandReceiverUtil.GetLog())))
                 Assert.Contains(zip.Entries, e => new StreamReader(e.Open()).ReadToEnd().Contains("Q14 M10 marker"));
-            // "Update Manager.exe" is not installed here: starting it throws before Environment.Exit(0)
+            // "Update Manager.exe" is not installed here: starting it throws before Environment.Exit(0) would end the test run
+            Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Update Manager.exe")));
             Assert.Throws<Win32Exception>(() => CommandReceiverUtil.AutoUpdate());
         }
 
