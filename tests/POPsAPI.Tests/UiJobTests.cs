@@ -152,7 +152,7 @@ namespace POPsAPI.Tests
             Assert.Equal(next.AddDays(-1), Util.GetPreviousClosingTime());
             Assert.Equal("06:00", Util.GetOpenningTime());
             Assert.Equal("1,234.50", Util.GetNumberByCurrentPrecision(1234.5));
-            Assert.Equal(100, Util.GetPOPsVersion());                                  // ProductVersion 1.0.0 of POPsAPI.dll (no entry assembly here)
+            Assert.Equal(411069, Util.GetPOPsVersion());                               // ProductVersion 4.11.069 of POPsAPI.dll (no entry assembly here)
 
             using (Bitmap bmp = new Bitmap(3, 1))
             {

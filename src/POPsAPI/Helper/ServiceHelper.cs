@@ -121,8 +121,7 @@ namespace POPsAPI.Helper
         {
             try
             {
-                clsDBProcess.DBExec("update ITEM set " + parameter + " where ITEM_CODE='" + SqlText(itemCode) + "'", true);
-                return true;
+                return clsDBProcess.DBExec("update ITEM set " + parameter + " where ITEM_CODE='" + SqlText(itemCode) + "'", true) == 0;
             }
             catch
             {
@@ -192,8 +191,7 @@ namespace POPsAPI.Helper
                     sql.Append("VALUES (@ITEM_CODE,'" + SqlText(Printer) + "'); ");
                     sql.AppendLine("END ");
                 }
-                clsDBProcess.DBExec(sql.ToString(), true);
-                return true;
+                return clsDBProcess.DBExec(sql.ToString(), true) == 0;
             }
             catch (Exception)
             {
@@ -323,8 +321,7 @@ namespace POPsAPI.Helper
                     sql.Append(",'0'");
                     sql.AppendLine(",GETDATE()); ");
                 }
-                clsDBProcess.DBExec(sql.ToString(), true);
-                return true;
+                return clsDBProcess.DBExec(sql.ToString(), true) == 0;
             }
             catch (Exception)
             {
@@ -725,16 +722,15 @@ namespace POPsAPI.Helper
                 sql.AppendLine();
                 idx++;
             }
-            clsDBProcess.DBExec(sql.ToString(), true);
-            return true;
+            return clsDBProcess.DBExec(sql.ToString(), true) == 0;
         }
 
         public static byte[] GetLog()
         {
             try
             {
-                string zipName = AppDomain.CurrentDomain.BaseDirectory + "\\Log.zip";
-                string folderName = AppDomain.CurrentDomain.BaseDirectory + "\\Log";
+                string zipName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log.zip");
+                string folderName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
                 var c1z = new C1ZipFile();
                 c1z.Create(zipName);
                 c1z.Entries.AddFolder(folderName);
