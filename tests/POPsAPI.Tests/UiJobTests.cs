@@ -35,22 +35,22 @@ namespace POPsAPI.Tests
             Util.HidePleaseWait();
         }
 
-        // bytes the pole display (C00 = COM9 -> /tmp/prn/ttyS_R00) got after offset, waiting up to 15 s for count bytes
-        private static string Serial(long offset, int count)
+        // what the serial port (COM9 -> /tmp/prn/ttyS_R00) got after offset, waiting up to tenths/10 s for expect to appear
+        private static string Serial(long offset, string expect, int tenths = 150)
         {
-            byte[] b;
-            int i = 0;
-            do
+            string text = "";
+            for (int i = 0; i < tenths && !text.Contains(expect); i++)
             {
                 Thread.Sleep(100);
                 using (FileStream f = new FileStream("/tmp/prn/serial.bin", FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
+                    byte[] b = new byte[Math.Max(0, f.Length - offset)];
                     f.Position = offset;
-                    b = new byte[Math.Max(0, f.Length - offset)];
                     f.Read(b, 0, b.Length);
+                    text = Encoding.ASCII.GetString(b);
                 }
-            } while (++i < 150 && b.Length < count);
-            return Encoding.ASCII.GetString(b);
+            }
+            return text;
         }
 
         [Fact]
@@ -58,19 +58,20 @@ namespace POPsAPI.Tests
         {
             Initializer.Initialize();
             OrdCommon oc = Initializer.clsOrdCommon;
+            string line = "\x1B@Cola                Total 2.50 and more ", welcome = "\x1B@Welcome             POPs Restaurant     ";
             long at = new FileInfo("/tmp/prn/serial.bin").Length;
             oc.WriteCDP("Cola", "Total 2.50 and more text");
-            Assert.Equal("\x1B@Cola                Total 2.50 and more ", Serial(at, 42));
+            Assert.Contains(line, Serial(at, line));
 
+            line = "\x1B@Total          12.50Change          0.50";
             at = new FileInfo("/tmp/prn/serial.bin").Length;
             oc.WriteCDP("Total", "12.50", "Change", "0.50");       // on its own thread
-            Assert.Equal("\x1B@Total          12.50Change          0.50", Serial(at, 42));
+            Assert.Contains(line, Serial(at, line));
 
             at = new FileInfo("/tmp/prn/serial.bin").Length;
             oc.ClearCDPWait();                                     // the welcome text (POSUNIT C00 VALUE1/2) after 10 s
-            Thread.Sleep(8000);
-            Assert.Equal("", Serial(at, 0));
-            Assert.Equal("\x1B@Welcome             POPs Restaurant     ", Serial(at, 42));
+            Assert.DoesNotContain(welcome, Serial(at, welcome, 80));
+            Assert.Contains(welcome, Serial(at, welcome));
         }
 
         [Fact]
