@@ -627,7 +627,7 @@ namespace POPsAPI.Common
                                 }
                                 if (strSQL != "X" && strSQL != "")
                                 {
-                                    if (strSQL2 != "X" && strSQL2 != "")
+                                    if (strSQL2 != "X" && strSQL != "")
                                     {
                                         if (bPosUse)
                                         {
@@ -676,7 +676,7 @@ namespace POPsAPI.Common
                                 }
                                 if (strSQL != "X" && strSQL != "")
                                 {
-                                    if (strSQL2 != "X" && strSQL2 != "")
+                                    if (strSQL2 != "X" && strSQL != "")
                                     {
                                         if (bPosUse)
                                         {
