@@ -53,7 +53,7 @@ namespace POPsAPI.Repositories
                 sb.AppendLine(", MARRIAGEDATE");
                 sb.AppendLine(", BAS_JB)");
                 sb.AppendLine("VALUES (");
-                sb.AppendLine("'" + ZENMETOR.Util.clsUtil.getposid() + "'");
+                sb.AppendLine("@code");
                 sb.AppendLine(", '" + ZENMETOR.Util.clsUtil.getempno() + "'");
                 sb.AppendLine(", NULL");
                 sb.AppendLine(", NULL");

@@ -139,7 +139,7 @@ namespace POPsAPI.Repositories
 
                 Initializer.clsOrdCommon.settinfo(m_tinfo);
                 Initializer.clsOrdCommon.StartCalcSurcharge(ref overrideAmtPlusOtherCharges, ref overrideSumTax);
-                Initializer.clsOrdCommon.StartCalcDelivery(ref overrideAmtPlusOtherCharges, ref overrideSumTax, "");
+                Initializer.clsOrdCommon.StartCalcDelivery(ref overrideAmtPlusOtherCharges, ref overrideSumTax, Initializer.clsOrdCommon.m_takeProcess);
                 m_tinfo = Initializer.clsOrdCommon.gettinfo();
 
                 if (isUpdate)
@@ -210,13 +210,13 @@ namespace POPsAPI.Repositories
 
                 if (order.NoTax)
                 {
-                    m_tinfo.dDelChargeTax = m_tinfo.dSurcharge_Tax = 0;
+                    m_tinfo.dDelChargeTax = m_tinfo.dSurcharge_Tax = overrideSumTax = 0;
                 }
 
                 var obj = new Dictionary<string, object>();
-                obj.Add("TAB_CODE", m_tinfo.tablecode);
-                obj.Add("SALEDATE", m_tinfo.saledate);
-                obj.Add("CHECK_NO", m_tinfo.check_num);
+                obj.Add("TAB_CODE", GetValueOrNULL(m_tinfo.tablecode));
+                obj.Add("SALEDATE", GetValueOrNULL(m_tinfo.saledate));
+                obj.Add("CHECK_NO", GetValueOrNULL(m_tinfo.check_num));
 
                 obj.Add("PERSON", (string.IsNullOrWhiteSpace(m_tinfo.numguest)? "0" : m_tinfo.numguest));
 
@@ -249,7 +249,7 @@ namespace POPsAPI.Repositories
                 obj.Add("DC_RATE_BAS", GetValueOrNULL(m_tinfo.dc_ratebas));
                 obj.Add("BUSI_TYPE", "'" + OrderHelper.FromProcType(order.OrderType) + "'");
                 obj.Add("SOURCE_TYPE", (int)sourceType);
-                obj.Add("BRANCH_CODE", sourceType == SourceTypeEnum.Window ? m_tinfo.branch : "NULL");
+                obj.Add("BRANCH_CODE", sourceType == SourceTypeEnum.Window ? GetValueOrNULL(m_tinfo.branch) : "NULL");
                 obj.Add("SOURCE_ID", GetValueOrNULL(sourceID, true));
                 obj.Add("NOTE", GetValueOrNULL(order.Note, true));
                 obj.Add("CUSTOMER_CODE", "@CUSTOMERCODE");
@@ -288,7 +288,7 @@ namespace POPsAPI.Repositories
                     sbQuery.AppendLine("");
                 }
 
-                if (order.OrderType == Order.OrderTypeEnum.takeOut)
+                if (order.OrderType == Order.OrderTypeEnum.takeOut || order.OrderType == Order.OrderTypeEnum.delivery)
                 {
                     sbQuery.AppendLine(string.Format("DELETE FROM ORDER_TAX WHERE SALEDATE = '{0}' AND CHECK_NO = '{1}'", saledate, checkno));
                     sbQuery.AppendLine("INSERT INTO ORDER_TAX (TAB_CODE, SALEDATE");
@@ -340,7 +340,7 @@ namespace POPsAPI.Repositories
                        , isUpdate, ref cancelledItemsDates, true);
                 }
 
-                if (order.OrderType == Order.OrderTypeEnum.takeOut && order.DeliveryInfo != null)
+                if ((order.OrderType == Order.OrderTypeEnum.takeOut || order.OrderType == Order.OrderTypeEnum.delivery) && order.DeliveryInfo != null)
                 {
                     sbQuery.AppendLine(string.Format("DELETE FROM ORDER_DEL WHERE SALEDATE = '{0}' AND CHECK_NO = '{1}'", saledate, checkno));
                     sbQuery.AppendLine("INSERT INTO ORDER_DEL( TAB_CODE, SALEDATE");
