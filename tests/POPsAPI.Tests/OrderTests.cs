@@ -137,6 +137,20 @@ namespace POPsAPI.Tests
         }
 
         [Fact]
+        public void InsertOrder_Update_RewritesTheSameCheck()
+        {
+            Order order = NewOrder(OT.TAKEOUT, null, "I127");
+            OrderID id = Place(order);
+            order.OrderItems[1].Qty = 3;
+            order.OverrideAmt = 32;
+            OrderID again = OrderRepository.InsertOrder(order, new InsertOrderBundle(), SourceTypeEnum.MYPOPS_MOBILE, null, id.SaleDate, id.CheckNo);
+
+            Assert.Equal(id.CheckNo, again.CheckNo);
+            Assert.Equal(32m, (decimal)Head(id)["AMT"]);
+            Assert.Equal("2,3", string.Join(",", Rows("SELECT QTY FROM ORDER_D WHERE " + Key(id) + " ORDER BY SNO").Rows.Cast<DataRow>().Select(r => (int)(decimal)r[0])));
+        }
+
+        [Fact]
         public void InsertOrder_Delivery_WritesChargeAddressAndProvider()
         {
             string phone = Phone();
