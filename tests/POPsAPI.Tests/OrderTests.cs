@@ -196,14 +196,16 @@ namespace POPsAPI.Tests
         [Fact]
         public void CancelOrder_MovesTheItemsToOrderCancelAndFreesTheTable()
         {
+            Exec("IF NOT EXISTS (SELECT 1 FROM TAB WHERE TAB_CODE = 'I123') INSERT INTO TAB (TAB_CODE, NAME) VALUES ('I123', N'IS12')");
             OrderID id = Place(NewOrder(OT.DINEIN, null, "I123"));
-            Assert.Equal("1", clsDBProcess.DBSelect("SELECT STATE FROM TAB WHERE TAB_CODE = 'I123'", true).PadLeft(1, '1'));
+            Assert.Equal("1", clsDBProcess.DBSelect("SELECT STATE FROM TAB WHERE TAB_CODE = 'I123'", true));
 
             OrderRepository.CancelOrder("I123", id.SaleDate, id.CheckNo, "IS12 changed mind", true, "000001");
 
             Assert.Equal("0", Rows("SELECT COUNT(*) FROM ORDER_H WHERE " + Key(id)).Rows[0][0].ToString());
             Assert.Equal(2, Rows("SELECT * FROM ORDER_CANCEL WHERE CANCEL_EMP = '000001' AND " + Key(id)).Rows.Count);
             Assert.Equal("IS12 changed mind", clsDBProcess.DBSelect("SELECT NOTE FROM REASON_H WHERE HDATE_LINK = 'I123" + id.SaleDate + id.CheckNo + "'", true));
+            Assert.Equal("0", clsDBProcess.DBSelect("SELECT STATE FROM TAB WHERE TAB_CODE = 'I123'", true));
         }
 
         [Fact]
