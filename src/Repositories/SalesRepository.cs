@@ -205,6 +205,12 @@ namespace POPsAPI.Repositories
                     var hDate = dt.Rows[0]["HDATE"].ToString();
                     var hNo = dt.Rows[0]["HNO"].ToString();
 
+                    if (isSuccess == false)
+                    {
+                        clsUtil.writeerrlog("Process filed.. unable to finish the Procedure... ");
+                        return new Tuple<bool, List<Bitmap>>(false, null);
+                    }
+
                     if ((strprocess == "DELIVERY" && _payinfo.shortage != 0) ||    // when sucess add entry to DELSHORT table 
                       _payinfo.cashover != 0)
                     {
@@ -235,12 +241,6 @@ namespace POPsAPI.Repositories
                                 });
                             }
                         }
-                    }
-
-                    if (isSuccess == false)
-                    {
-                        clsUtil.writeerrlog("Process filed.. unable to finish the Procedure... ");
-                        return new Tuple<bool, List<Bitmap>>(false, null);
                     }
 
                     DentryInfo.Add(new KeyValuePair<string, string>(hDate, hNo));

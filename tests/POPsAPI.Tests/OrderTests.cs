@@ -66,12 +66,12 @@ namespace POPsAPI.Tests
             using (Process p = Process.Start(psi)) { string s = p.StandardOutput.ReadToEnd(); p.WaitForExit(); return s; }
         }
 
-        // the text of the first PDF of the queue written after 'since' that holds 'token'
-        internal static string Printed(string queue, DateTime since, string token)
+        // the text of the first PDF of the queue written after 'since' that holds 'token' and 'and'
+        internal static string Printed(string queue, DateTime since, string token, int seconds = 25, string and = "")
         {
             string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
             return PrintingTests.WaitFor(() => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > since)
-                .Select(PdfText).FirstOrDefault(t => t.Contains(token)), 25);
+                .Select(PdfText).FirstOrDefault(t => t.Contains(token) && t.Contains(and)), seconds);
         }
 
         internal static string Key(OrderID id) { return "SALEDATE = '" + id.SaleDate + "' AND CHECK_NO = '" + id.CheckNo + "'"; }
@@ -315,7 +315,11 @@ namespace POPsAPI.Tests
             WithSetting("124", 6, "1", () =>   // CF124/6: items on the check
             {
                 sale = Pay(id, "TAKEOUT", "I125", 25.92);
-                text = Printed("R00", since, id.SaleDate + "-" + id.CheckNo);
+                text = Printed("R00", since, id.SaleDate + "-" + id.CheckNo, 25, "IS12 BURGER");
+                // the check is closed: paying it again fails and prints nothing
+                DateTime again = DateTime.Now;
+                Assert.False(SalesRepository.InsertFinalPay(new List<SCHKINFO> { new SCHKINFO { tab_code = "I125", saledate = id.SaleDate, check_num = id.CheckNo } }, "", SettleType.ORDER, "TAKEOUT", false, true, true, new PAYINFO(), 0, "", 25.92));
+                Assert.Null(Printed("R00", again, id.SaleDate + "-" + id.CheckNo, 8, "IS12 BURGER"));
             });
 
             Assert.Equal(12, sale.Length);
