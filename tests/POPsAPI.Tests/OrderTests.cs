@@ -389,6 +389,7 @@ namespace POPsAPI.Tests
             Assert.NotNull(text);
             Assert.Contains(sale, text);
             Assert.Contains("29.16", text);
+            Assert.Contains(": " + since.ToString("dd/MM/yyyy HH:"), text);   // printed on the 24-hour clock
         }
 
         [Fact]

@@ -30,7 +30,7 @@ namespace POPsAPI.Common
             {
                 builder.AddDoubleAlignmentRichString(clsConfig.getprintmsg("6057"), "", 1, 1);
             }
-            builder.AddDoubleAlignmentRichString(clsConfig.getprintmsg("6057"), string.Concat(" : ", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss")), 1, 1);
+            builder.AddDoubleAlignmentRichString(clsConfig.getprintmsg("6057"), string.Concat(" : ", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss")), 1, 1);
             builder.AddLine();
 
             //Print Tin No.
@@ -158,7 +158,7 @@ namespace POPsAPI.Common
             {
                 builder.AddDoubleAlignmentRichString(clsConfig.getprintmsg("6057"), "", 1, 1);
             }
-            builder.AddDoubleAlignmentRichString(clsConfig.getprintmsg("6057"), string.Concat(" : ", DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss")), 1, 1);
+            builder.AddDoubleAlignmentRichString(clsConfig.getprintmsg("6057"), string.Concat(" : ", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss")), 1, 1);
             builder.AddLine();
 
             foreach (string item in employees)
