@@ -36,7 +36,8 @@ namespace POPsAPI.Tests
             return dt;
         }
 
-        internal static string Phone() { return "555-12" + new Random().Next(100000, 999999); }
+        private static readonly Random Rnd = new Random();
+        internal static string Phone() { return "555-12" + Rnd.Next(100000, 999999); }
 
         // an order of 2 burgers (10 each) and 1 fries (4): AMT 24
         internal static Order NewOrder(OT type, string phone = null, string table = null)
@@ -370,7 +371,7 @@ namespace POPsAPI.Tests
         // a delivery order of driver 'emp' paid in cash; returns HDATE+HNO
         private static string DeliverySale(string emp)
         {
-            Exec("INSERT INTO EMPLOYEE (EMPLOYEE_CODE, LASTNAME) VALUES ('" + emp + "', N'DRIVER " + emp + "')");
+            Exec("IF NOT EXISTS (SELECT 1 FROM EMPLOYEE WHERE EMPLOYEE_CODE = '" + emp + "') INSERT INTO EMPLOYEE (EMPLOYEE_CODE, LASTNAME) VALUES ('" + emp + "', N'DRIVER " + emp + "')");
             OrderID id = Place(Delivery(Phone()));
             Exec("UPDATE ORDER_DEL SET DEL_EMPCODE = '" + emp + "' WHERE " + Key(id));
             string sale = null;
@@ -382,7 +383,7 @@ namespace POPsAPI.Tests
         public void InsertFinalPay_Delivery_PrintsTheDriverSettlement()
         {
             DateTime since = DateTime.Now.AddSeconds(-1);
-            string emp = "D" + new Random().Next(10000, 99999);
+            string emp = "D" + Rnd.Next(10000, 99999);
             string sale = DeliverySale(emp);
             Assert.Equal(emp, clsDBProcess.DBSelect("SELECT DEL_EMPCODE FROM SALE_DEL WHERE HDATE + HNO = '" + sale + "'", true));
             string text = Printed("R00", since, "DRIVER " + emp);
@@ -395,7 +396,7 @@ namespace POPsAPI.Tests
         [Fact]
         public void PrintDeliverySummery_PrintsCountAndAmountPerDriver()
         {
-            string emp = "E" + new Random().Next(10000, 99999);
+            string emp = "E" + Rnd.Next(10000, 99999);
             string sale = DeliverySale(emp);
             DateTime since = DateTime.Now.AddSeconds(-1);
             Initializer.clsOrdCommon.PrintDeliverySummery(new[] { emp }, sale.Substring(0, 8));
