@@ -19,7 +19,6 @@ namespace POPsAPI.Example
         {
             Initializer.Initialize();
             clsDBProcess.DBExec("IF NOT EXISTS (SELECT 1 FROM ITEM WHERE ITEM_CODE = 'EX0001') INSERT INTO ITEM (ITEM_CODE, NAME1, PRICE) VALUES ('EX0001', N'CHEESEBURGER', 9.5)", true);
-            clsDBProcess.DBExec("UPDATE BAS_D SET FILED6 = '1' WHERE BASH_CODE = 'CF' AND BASD_CODE = '124'", true);   // store setting: checks list their items
             clsDBProcess.DBExec("IF NOT EXISTS (SELECT 1 FROM ITEM WHERE ITEM_CODE = 'EX0002') INSERT INTO ITEM (ITEM_CODE, NAME1, PRICE) VALUES ('EX0002', N'LEMONADE', 3)", true);
 
             Order order = new Order
