@@ -27,6 +27,7 @@ namespace PrintXP.POSPrinter
         private readonly string _port;
         private readonly bool _rtl, _slip;
         private readonly float _scale;
+        private float _fit;                           // FONT1 sized so that ReceiptChars fill the receipt width
         private List<string[]> _rows;
         private int _index;
         private float _y;
@@ -166,12 +167,18 @@ namespace PrintXP.POSPrinter
             _rows = rows;
             _index = 0;
             _align = StringAlignment.Near;
-            SetFont("FONT1");
+            _fit = 0;
         }
 
         // draws rows from _index until the page is full; true = more pages
         private bool Render(Graphics g, float width, float height, bool draw)
         {
+            if (_fit == 0)
+            {
+                using (Font f1 = new Font(FontFamily.GenericMonospace, Sizes[1]))
+                    _fit = Math.Min(1f, ReceiptWidth / g.MeasureString(new string('0', ReceiptChars), f1).Width);
+                SetFont("FONT1");
+            }
             for (_y = 0; _index < _rows.Count; _index++)
             {
                 float h = Row(g, _rows[_index], width, false);
@@ -188,7 +195,7 @@ namespace PrintXP.POSPrinter
             if (!int.TryParse(option.Substring(option.Length - 1), out n)) return;
             FontStyle style = option.StartsWith("BOLD") ? FontStyle.Bold : option.StartsWith("UNDERLINE") ? FontStyle.Underline : FontStyle.Regular;
             Dispose();
-            _font = new Font(FontFamily.GenericMonospace, Sizes[Math.Min(n, Sizes.Length - 1)] * _scale, style);
+            _font = new Font(FontFamily.GenericMonospace, Sizes[Math.Min(n, Sizes.Length - 1)] * _scale * _fit, style);
         }
 
         private float Row(Graphics g, string[] r, float w, bool draw)
