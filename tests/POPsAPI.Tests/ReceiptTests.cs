@@ -15,13 +15,9 @@ namespace POPsAPI.Tests
 {
     // R1-R13 (jobs.md 2.1): each job from Initializer.Initialize() on a sale/order of its own, printed on R00 (CUPS) or COM9 (raw)
     [Collection("UI")]
-    public class ReceiptTests : IDisposable
+    public class ReceiptTests
     {
         private const string HD = "19010110";   // business day of these tests' sales and orders
-
-        // CF124/6 = 1: receipts list the items (the settings rows ship with 0)
-        public ReceiptTests() { Sql("UPDATE BAS_D SET FILED6 = '1' WHERE BASH_CODE = 'CF' AND BASD_CODE = '124'"); }
-        public void Dispose() { Sql("UPDATE BAS_D SET FILED6 = '0' WHERE BASH_CODE = 'CF' AND BASD_CODE = '124'"); }
 
         // the shared OrdCommon after the start; the current table set as the front end (or InsertOrder) sets it: the raw
         // MakeFinalCheck reads m_tinfo.TablePagerNo and throws while no table was ever set
