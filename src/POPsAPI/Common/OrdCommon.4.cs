@@ -122,6 +122,7 @@ namespace POPsAPI.Common
                     foreach (string key in orditem.Keys)
                     {
                         lstRuleStringKitchen = new List<string[]>();
+                        recpKitchen = new ReceiptBuilder<DocumentPrinter>(lstRuleStringKitchen);
                         ArrayList orditemSouce = (ArrayList)orditem[key];
                         if (_saledate != "")
                         {

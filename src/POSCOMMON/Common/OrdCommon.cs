@@ -28,7 +28,7 @@ namespace POPsAPI.Common
         public OrderFormState orderformstate = OrderFormState.CLOSED;
         string line = "------------------------------------------";
 
-        POPs.TABLEINFO m_tinfo;
+        POPs.TABLEINFO m_tinfo = new POPs.TABLEINFO();
 
         // Hold
         int PRTMAXWITH = 42;

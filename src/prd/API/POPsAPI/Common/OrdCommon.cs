@@ -545,6 +545,10 @@ namespace POPsAPI.Common
 
                     prttimer.Start();
                 }
+                else
+                {
+                    Serial_KitchenPrintContent(_basname, _basmodel, _retsl, makeoption, _tablename, _saledate, _check_no, AllCanceled, custinfo, Rush, ordList, _dtl, format, mealCoursePrintType, isCF122, _key, isReprint, update);
+                }
             }
 
             return _dtl;
