@@ -53,39 +53,171 @@ namespace POPsAPI.Tests
         }
 
         // texts of the PDFs of queue K01 written since `since` that contain all of `tokens` (waits for at least one)
-        private static string[] K01(DateTime since, params string[] tokens)
+        private static string[] K01(DateTime since, string token, int seconds = 30)
         {
             string dir = Path.Combine(PrintingTests.PrnDir, "pdf", "K01");
             Func<string[]> found = () => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > since).Select(PdfText)
-                .Where(t => tokens.All(t.Contains)).ToArray();
-            PrintingTests.WaitFor(() => found().Length > 0 ? "" : null);
+                .Where(t => t.Contains(token)).ToArray();
+            PrintingTests.WaitFor(() => found().Length > 0 ? "" : null, seconds);
             System.Threading.Thread.Sleep(1500);
             return found();
         }
 
         // what reached LPT1 after `offset`, once it holds all of `tokens`
-        private static string K02(long offset, params string[] tokens)
+        private static string K02(long offset, string token, int seconds = 30)
         {
             Func<string> tail = () =>
             {
                 byte[] b = File.ReadAllBytes(Lpt);
                 return b.Length > offset ? Bytes.GetString(b, (int)offset, b.Length - (int)offset) : "";
             };
-            return PrintingTests.WaitFor(() => tokens.All(tail().Contains) ? tail() : null) ?? tail();
+            return PrintingTests.WaitFor(() => tail().Contains(token) ? tail() : null, seconds) ?? tail();
+        }
+
+        private static POPsAPI.Common.OrdCommon Common => Initializer.clsOrdCommon;
+
+        // runs the job; returns the K01 tickets (PDF texts holding pdfToken) and what reached K02 (LPT1) once it holds rawToken
+        private static (string[] k01, string k02) Tickets(Action job, string pdfToken, string rawToken, int seconds = 30)
+        {
+            DateTime since = DateTime.Now.AddSeconds(-1);
+            long offset = new FileInfo(Lpt).Length;
+            job();
+            return (K01(since, pdfToken, seconds), K02(offset, rawToken, seconds));
+        }
+
+        private static string Hold(string check, int sno) => clsDBProcess.DBSelect($"SELECT ISNULL(CONVERT(VARCHAR(30), HOLDTIME), 'NULL') FROM ORDER_D WHERE SALEDATE = '{Day}' AND CHECK_NO = '{check}' AND SNO = {sno}", true);
+
+        private static void Cf122(int field, string value) => Sql($"UPDATE BAS_D SET FILED{field} = '{value}' WHERE BASH_CODE = 'CF' AND BASD_CODE = '122'");
+
+        [Fact]
+        public void K1_PrintOrderAndKitchen_PrintsEachItemOnBothKitchenPrinters()
+        {
+            Order("K1001", "C");   // carry-out
+            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "K1001", false, false, true), "K1001", "K1001");
+            Assert.Equal(2, t.k01.Length);   // one ticket per item (CF122/6 = 0)
+            string burger = t.k01.Single(x => x.Contains("KT BURGER"));
+            Assert.Matches(@"2\s+KT BURGER", burger);
+            Assert.Contains("NO CHEESE", burger);
+            Assert.Contains("WELL DONE", burger);
+            Assert.Contains("K1001", burger);
+            Assert.Contains("Manager", burger);
+            Assert.DoesNotContain("KT SALAD", burger);
+            Assert.Contains("1 KT SALAD", t.k02);
+            Assert.Contains("2 KT BURGER", t.k02);
+            Assert.Contains("NO CHEESE", t.k02);
+            Assert.Contains("WELL DONE", t.k02);
+            Assert.Matches(@"KT TABLE 11\s+K1001", t.k02);
         }
 
         [Fact]
-        public void K1_PrintOrderAndKitchen_PrintsTheOrderOnBothKitchenPrinters()
+        public void K1_Update_PrintsOnlyLinesAddedSinceTheLastSave()
         {
-            Order("K1001");
-            DateTime since = DateTime.Now.AddSeconds(-1);
-            long offset = new FileInfo(Lpt).Length;
-            OrderHelper.PrintOrderAndKitchen(Day, "K1001", false, false, true);
-            string[] pdf = K01(since, "KT TABLE 11", "KT BURGER");
-            Assert.NotEmpty(pdf);
-            string raw = K02(offset, "KT BURGER", "KT SALAD");
-            Assert.Contains("NO CHEESE", raw);
-            Assert.Contains("WELL DONE", raw);
+            Order("K1002");
+            Sql($"UPDATE ORDER_D SET REG_DATE = DATEADD(minute, -10, GETDATE()) WHERE SALEDATE = '{Day}' AND CHECK_NO = 'K1002' AND SNO = 1");
+            Sql($"UPDATE ORDER_H SET LAST_DATE = DATEADD(minute, -5, GETDATE()) WHERE SALEDATE = '{Day}' AND CHECK_NO = 'K1002'");
+            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "K1002", true, false, true), "K1002", "K1002");
+            Assert.Contains("UPDATE", Assert.Single(t.k01));
+            Assert.Contains("KT SALAD", t.k01[0]);
+            Assert.Contains("KT SALAD", t.k02);
+            Assert.DoesNotContain("KT BURGER", t.k01[0] + t.k02);
+        }
+
+        [Fact]
+        public void K2_PrintKitchenNow_FiresTheHeldItem()
+        {
+            Order("K2001", holdTime: DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss"));
+            var t = Tickets(() => Common.Printout(Common.PrintKitchenNow(Day, "K2001", "2", true)), "K2001", "K2001");
+            Assert.Contains("KT SALAD", Assert.Single(t.k01));
+            Assert.Contains("KT TABLE 11", t.k01[0]);
+            Assert.Contains("1 KT SALAD", t.k02);
+            Assert.DoesNotContain("KT BURGER", t.k01[0] + t.k02);
+            Assert.Equal("NULL", Hold("K2001", 2));
+        }
+
+        [Fact]
+        public void K3_PrintKitchenNow_Reprint_ReprintsTheChosenItemsMarkedReprintAndRush()
+        {
+            Order("K3001");
+            var t = Tickets(() => Common.kitchenPrintout(Common.PrintKitchenNow_Reprint(Day, "K3001", new ArrayList { "1" }, false, true)), "K3001", "K3001");
+            foreach (string ticket in new[] { Assert.Single(t.k01), t.k02 })
+            {
+                Assert.Contains("KT BURGER", ticket);
+                Assert.Contains("REPRINT", ticket);
+                Assert.Contains("RUSH", ticket);
+                Assert.DoesNotContain("KT SALAD", ticket);
+            }
+        }
+
+        [Fact]
+        public void K4_PrintTimer_ReleasesDueHeldItems()
+        {
+            Order("K4001", holdTime: DateTime.Now.AddSeconds(-2).ToString("yyyy-MM-dd HH:mm:ss"));
+            var t = Tickets(() => Common.setPrintTimer(true), "K4001", "K4001", 70);   // every 30th tick (48 s) of the print timer
+            Assert.Contains("KT SALAD", Assert.Single(t.k01));
+            Assert.Contains("Manager", t.k01[0]);
+            Assert.Contains("1 KT SALAD", t.k02);
+            Assert.DoesNotContain("KT BURGER", t.k01[0] + t.k02);
+            Assert.Equal("NULL", Hold("K4001", 2));
+        }
+
+        [Fact]
+        public void K4_OneTicketPerCheck_EachHeldCheckGetsItsOwnTicketWithTableAndCheckBelow()
+        {
+            Order("K4101", holdTime: DateTime.Now.AddSeconds(-2).ToString("yyyy-MM-dd HH:mm:ss"));
+            Order("K4102", holdTime: DateTime.Now.AddSeconds(-2).ToString("yyyy-MM-dd HH:mm:ss"));
+            Cf122(6, "1");    // one ticket per check
+            Cf122(14, "1");   // table and check at the foot of the ticket
+            try
+            {
+                var t = Tickets(() => { }, "K410", "K4102", 70);
+                Assert.Equal(2, t.k01.Length);
+                Assert.Single(t.k01, x => x.Contains("K4101"));
+                Assert.Single(t.k01, x => x.Contains("K4102"));
+                Assert.All(t.k01, x => Assert.Matches(@"Manager[\s\S]*KT TABLE 11\s+K410", x));
+                Assert.Matches(@"Manager[\s\S]*KT TABLE 11\s+K4101[\s\S]*Manager[\s\S]*KT TABLE 11\s+K4102", t.k02);
+            }
+            finally
+            {
+                Cf122(6, "0");
+                Cf122(14, "0");
+            }
+        }
+
+        [Fact]
+        public void K5_MakeAllVOID_PrintsVoidTicketsOfAnOpenOrderAndOfASale()
+        {
+            Order("K5001");
+            var t = Tickets(() => Common.Printout(Common.MakeAllVOID(Day, "K5001")), "K5001", "K5001");
+            Assert.All(t.k01, x => Assert.Contains("ALL CANCELED", x));
+            Assert.Contains(t.k01, x => x.Contains("KT BURGER"));
+            Assert.Contains("ALL CANCELED", t.k02);
+            Assert.Contains("KT SALAD", t.k02);
+
+            Sql("DELETE FROM SALE_H WHERE HDATE = '20991112' AND HNO = 'K501'; DELETE FROM SALE_D WHERE HDATE = '20991112' AND HNO = 'K501'");
+            Sql($"INSERT INTO SALE_H (HDATE, HNO, CHECK_LINK, TAB_CODE, POS_ID, SERVER_EMPCODE) VALUES ('20991112', 'K501', '{Day}K5002', 'K11', '01', '100000')");
+            Sql("INSERT INTO SALE_D (HDATE, HNO, SNO, LNO, ITEM_CODE, ITEM_SUBMENU, QTY, PRICE) VALUES ('20991112', 'K501', 1, 0, 'KT1101', 'KT1101', 3, 9)");
+            t = Tickets(() => Common.Printout(Common.MakeAllVOID_SALE("20991112", "K501")), "K5002", "K5002");
+            Assert.Contains("ALL CANCELED", Assert.Single(t.k01));
+            Assert.Contains("KT BURGER", t.k01[0]);
+            Assert.Contains("ALL CANCELED", t.k02);
+            Assert.Contains("KT BURGER", t.k02);
+        }
+
+        [Fact]
+        public void K6_MoveTabBill_PrintsTheTableMoveAndJoinNotices()
+        {
+            System.Data.DataRow[] ports = clsConfig.getPorts();
+            SortedList raw = new SortedList();
+            var t = Tickets(() =>
+            {
+                Common.Direct_MakeMoveTabBill("KT SRC 11", "KT DST 12", true, ports.Single(r => r["UNITTYPE"].ToString() == "K01"));
+                Common.MakeMoveTabBill("KT SRC 13", "KT DST 14", false, ref raw, ports.Single(r => r["UNITTYPE"].ToString() == "K02"));
+                Common.kitchenPrintout(raw);
+            }, "KT SRC 11", "KT SRC 13");
+            Assert.Contains("TABLE MOVE", Assert.Single(t.k01));
+            Assert.Contains("KT DST 12", t.k01[0]);
+            Assert.Contains("TABLE JOIN", t.k02);
+            Assert.Contains("TARGET TABLE : KT DST 14", t.k02);
         }
     }
 }

@@ -463,7 +463,10 @@ namespace POPsAPI.Common
                             }
                         }
 
-                        InsertTail(lstRuleStringKitchen, _custinfo, _tablename, _saledate, _check_no, _m_tinfo, ttlarrProtItemList);
+                        if (_saledate != "")
+                            InsertTail(lstRuleStringKitchen, _custinfo, _tablename, _saledate, _check_no, _m_tinfo, ttlarrProtItemList);
+                        else
+                            InsertTail(lstRuleStringKitchen, _custinfo, ((string[])orditemSouce[0])[12], key.Substring(0, 8), key.Substring(8, 5), _m_tinfo, ttlarrProtItemList);
                         arrPrinters.Add(lstRuleStringKitchen);
                     }           // end printerlist
                 }
@@ -835,6 +838,7 @@ namespace POPsAPI.Common
 
                         foreach (string key in orditem.Keys)
                         {
+                            lstRuleStringKitchen = new List<string[]>();
                             ArrayList orditemSouce = (ArrayList)orditem[key];
 
                             // 프린터별 리스트 출력 (KEY값 첫 값은 TAG)
@@ -1081,7 +1085,7 @@ namespace POPsAPI.Common
                                 }
                             }
 
-                            InsertTail(lstRuleStringKitchen, _custinfo, _tablename, _saledate, _check_no, _m_tinfo, ttlarrProtItemList);
+                            InsertTail(lstRuleStringKitchen, _custinfo, ((string[])orditemSouce[0])[12], key.Substring(0, 8), key.Substring(8, 5), _m_tinfo, ttlarrProtItemList);
                             arrPrinters.Add(lstRuleStringKitchen);
                         }
                     }

@@ -67,6 +67,9 @@ namespace POPsAPI.Helper
                 case OrderTypeEnum.DELIVERY:
                     kitchenBill = "DELIVERY";
                     break;
+                case OrderTypeEnum.CARRYOUT:
+                    kitchenBill = "CARRYOUT";
+                    break;
             }
 
             if (printOrder)

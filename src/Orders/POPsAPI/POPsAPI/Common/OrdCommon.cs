@@ -412,7 +412,10 @@ namespace POPsAPI.Common
 
                                 }
                             }
-                            InsertTail(al, custinfo, _tablename, _saledate, _check_no);
+                            if (_saledate != "")
+                                InsertTail(al, custinfo, _tablename, _saledate, _check_no);
+                            else
+                                InsertTail(al, custinfo, ((string[])ze[0])[12], cusl.Substring(0, 8), cusl.Substring(8, 5));
                         }
                     }
                     else if (makeoption == 1)
@@ -1049,7 +1052,7 @@ namespace POPsAPI.Common
                                     }
 
                                 }
-                                InsertTail(al, custinfo, _tablename, _saledate, _check_no);
+                                InsertTail(al, custinfo, ((string[])ze[0])[12], cusl.Substring(0, 8), cusl.Substring(8, 5));
                             } //for cusl end
                         }
                     }

@@ -499,8 +499,15 @@ namespace POPsAPI.Common
 
 		private int CheckPort(string _port)
 		{
-			new SerialPort(_port);
-			return 0;
+			try
+			{
+				new SerialPOSPrinter(_port, 9600, 8, Parity.None, Handshake.None, PRINTTYPE.LPT, clsConfig.CFLang).Dispose();
+				return 0;
+			}
+			catch (Exception)
+			{
+				return -1;
+			}
 		}
 
 		public void Printout(ArrayList _al)
@@ -699,7 +706,7 @@ namespace POPsAPI.Common
 						zoak.Add(row);
 				}
 
-				return MakeKitchenContent(zoak, sortedList2, subPrintNames, sublPrintModels, sortedList, num, BusinessType, strsaledate, strcheck_no, false, CustomerPhone, false, null, false);
+				return MakeKitchenContent(zoak, sortedList2, subPrintNames, sublPrintModels, sortedList, num, BusinessType, strsaledate, strcheck_no, false, CustomerPhone, Rush, null, true, false, "0.000");
 			}
 			throw new DataProcessException("re-print");
 		}

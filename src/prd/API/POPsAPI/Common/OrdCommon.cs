@@ -488,7 +488,7 @@ namespace POPsAPI.Common
 
         private SortedList MakeKitchenContent(ArrayList _al, SortedList _basport, SortedList _basname, SortedList _basmodel, SortedList _retsl, int makeoption, string _tablename, string _saledate, string _check_no, bool AllCanceled, string custinfo, bool Rush, OrderList ordList, bool update)
         {
-            return MakeKitchenContent(_al, _basport, _basname, _basmodel, _retsl, makeoption, _tablename, _saledate, _check_no, AllCanceled, custinfo, Rush, null, false, update, "0.000");
+            return MakeKitchenContent(_al, _basport, _basname, _basmodel, _retsl, makeoption, _tablename, _saledate, _check_no, AllCanceled, custinfo, Rush, ordList, false, update, "0.000");
         }
 
         private SortedList MakeKitchenContent(ArrayList _al, SortedList _basport, SortedList _basname, SortedList _basmodel, SortedList _retsl, 
