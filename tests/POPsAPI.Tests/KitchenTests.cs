@@ -123,6 +123,25 @@ namespace POPsAPI.Tests
         }
 
         [Fact]
+        public void K1_OneTicketPerCheck_MarksTheItemsEditedInTheKitchenMemoList()
+        {
+            Order("K1003");
+            var memo = new Models.KitchenMemo.OrderList();
+            memo.Orders.Add(new Models.KitchenMemo.OrderList.Order(new Models.KitchenMemo.MenuItem("1", "9", "0", "KT1101", "KT BURGER", Models.KitchenMemo.SubProcessType.NORMAL) { IsEdit = true }));
+            Cf122(6, "1");
+            try
+            {
+                var t = Tickets(() => Common.kitchenPrintout(Common.MakeKitchenBill(Day, "K1003", false, 1, "DINEIN", "D", false, memo, "01")), "K1003", "K1003");
+                foreach (string ticket in new[] { Assert.Single(t.k01), t.k02 })
+                    Assert.Matches(@"CHANGE[\s\S]{0,30}2\s+KT BURGER[\s\S]*1\s+KT SALAD", ticket);
+            }
+            finally
+            {
+                Cf122(6, "0");
+            }
+        }
+
+        [Fact]
         public void K2_PrintKitchenNow_FiresTheHeldItem()
         {
             Order("K2001", holdTime: DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss"));
@@ -218,6 +237,58 @@ namespace POPsAPI.Tests
             Assert.Contains("KT DST 12", t.k01[0]);
             Assert.Contains("TABLE JOIN", t.k02);
             Assert.Contains("TARGET TABLE : KT DST 14", t.k02);
+        }
+
+        [Fact]
+        public void P1_Printout_QueuesListsThatThePrintTimerPrintsInTurn()
+        {
+            string cash = "KT P1 CASH " + Guid.NewGuid().ToString("N").Substring(0, 6), kitchen = "KT P1 KITCHEN " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            long offset = new FileInfo(Lpt).Length;
+            Common.Printout(new ArrayList { "CASH", cash, "PRTF(CUT,F)" });                                           // "CASH" lists go to LPT1
+            Common.Printout(new SortedList { { "PT102", new ArrayList { "PRTF(@)", kitchen, "PRTF(CUT,F)" } } });   // kitchen lists by printer key
+            string raw = K02(offset, kitchen);
+            Assert.InRange(raw.IndexOf(cash), 0, raw.IndexOf(kitchen));
+        }
+
+        [Fact]
+        public void P2_RemotePrinter_PrintsRowsOnANamedPortOrPrinter()
+        {
+            var rows = new System.Collections.Generic.List<string[]> { PrintXP.POSPrinter.DocumentPrinter.GetContent("STR", "", "KT P2 PORT K01") };
+            DateTime since = DateTime.Now.AddSeconds(-1);
+            RemotePrinter.PrintByPortName("K01", rows, 1, Models.Enum.PrintSizeEnum.Option0);   // POSUNIT unit type K01 -> printer K01
+            rows[0] = PrintXP.POSPrinter.DocumentPrinter.GetContent("STR", "", "KT P2 PRINTER K01");
+            RemotePrinter.Print("K01", rows, 1, Models.Enum.PrintSizeEnum.Default);
+            Assert.Single(K01(since, "KT P2 PORT K01"));
+            Assert.Single(K01(since, "KT P2 PRINTER K01"));
+            Assert.Throws<POPsAPI.Exceptions.PrintFailedException>(() => RemotePrinter.Print("KT_NO_PRINTER", rows, 1, Models.Enum.PrintSizeEnum.Default));
+        }
+
+        [Fact]
+        public void P3_CheckPorts_WarnsOfAComPortThatCannotBeOpened()
+        {
+            Sql("DELETE FROM POSUNIT WHERE POS_ID = '01' AND UNITTYPE IN ('K05', 'K06')");
+            Sql("INSERT INTO POSUNIT (POS_ID, UNITTYPE, BAS_PT, PORT, NAME) VALUES ('01', 'K05', 'PT105', 'COM9', 'KT COM KITCHEN'), ('01', 'K06', 'PT106', 'COM8', 'KT DEAD KITCHEN')");
+            var seen = new System.Collections.Generic.List<string>();
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (var f in System.Windows.Forms.Application.OpenForms.OfType<F_BAS_MESSAGE>().ToList())
+                {
+                    seen.Add(f.Controls.Find("lblMessage", true)[0].Text);
+                    f.Close();
+                }
+            };
+            try
+            {
+                timer.Start();
+                Common.CheckPorts();
+            }
+            finally
+            {
+                timer.Dispose();
+                Sql("DELETE FROM POSUNIT WHERE POS_ID = '01' AND UNITTYPE IN ('K05', 'K06')");
+            }
+            Assert.Equal(new[] { "The port of KT DEAD KITCHEN cannot be opened." }, seen);
         }
     }
 }
