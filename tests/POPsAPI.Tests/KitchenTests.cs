@@ -52,10 +52,10 @@ namespace POPsAPI.Tests
             }
         }
 
-        // texts of the PDFs of queue K01 written since `since` that contain all of `tokens` (waits for at least one)
-        private static string[] K01(DateTime since, string token, int seconds = 30)
+        // texts of the PDFs of a driver queue written since `since` that contain `token` (waits for the first one, then a little longer)
+        private static string[] Pdfs(DateTime since, string token, int seconds = 30, string queue = "K01")
         {
-            string dir = Path.Combine(PrintingTests.PrnDir, "pdf", "K01");
+            string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
             Func<string[]> found = () => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > since).Select(PdfText)
                 .Where(t => t.Contains(token)).ToArray();
             PrintingTests.WaitFor(() => found().Length > 0 ? "" : null, seconds);
@@ -63,8 +63,8 @@ namespace POPsAPI.Tests
             return found();
         }
 
-        // what reached LPT1 after `offset`, once it holds all of `tokens`
-        private static string K02(long offset, string token, int seconds = 30)
+        // what reached LPT1 (K02) after `offset`, once it holds `token`
+        private static string Lpt1(long offset, string token, int seconds = 30)
         {
             Func<string> tail = () =>
             {
@@ -77,12 +77,12 @@ namespace POPsAPI.Tests
         private static POPsAPI.Common.OrdCommon Common => Initializer.clsOrdCommon;
 
         // runs the job; returns the K01 tickets (PDF texts holding pdfToken) and what reached K02 (LPT1) once it holds rawToken
-        private static (string[] k01, string k02) Tickets(Action job, string pdfToken, string rawToken, int seconds = 30)
+        private static (string[] k01, string k02) Tickets(Action job, string pdfToken, string rawToken = null, int seconds = 30)
         {
             DateTime since = DateTime.Now.AddSeconds(-1);
             long offset = new FileInfo(Lpt).Length;
             job();
-            return (K01(since, pdfToken, seconds), K02(offset, rawToken, seconds));
+            return (Pdfs(since, pdfToken, seconds), Lpt1(offset, rawToken ?? pdfToken, seconds));
         }
 
         private static string Hold(string check, int sno) => clsDBProcess.DBSelect($"SELECT ISNULL(CONVERT(VARCHAR(30), HOLDTIME), 'NULL') FROM ORDER_D WHERE SALEDATE = '{Day}' AND CHECK_NO = '{check}' AND SNO = {sno}", true);
@@ -93,7 +93,7 @@ namespace POPsAPI.Tests
         public void K1_PrintOrderAndKitchen_PrintsEachItemOnBothKitchenPrinters()
         {
             Order("K1001", "C");   // carry-out
-            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "K1001", false, false, true), "K1001", "K1001");
+            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "K1001", false, false, true), "K1001");
             Assert.Equal(2, t.k01.Length);   // one ticket per item (CF122/6 = 0)
             string burger = t.k01.Single(x => x.Contains("KT BURGER"));
             Assert.Matches(@"2\s+KT BURGER", burger);
@@ -115,7 +115,7 @@ namespace POPsAPI.Tests
             Order("K1002");
             Sql($"UPDATE ORDER_D SET REG_DATE = DATEADD(minute, -10, GETDATE()) WHERE SALEDATE = '{Day}' AND CHECK_NO = 'K1002' AND SNO = 1");
             Sql($"UPDATE ORDER_H SET LAST_DATE = DATEADD(minute, -5, GETDATE()) WHERE SALEDATE = '{Day}' AND CHECK_NO = 'K1002'");
-            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "K1002", true, false, true), "K1002", "K1002");
+            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "K1002", true, false, true), "K1002");
             Assert.Contains("UPDATE", Assert.Single(t.k01));
             Assert.Contains("KT SALAD", t.k01[0]);
             Assert.Contains("KT SALAD", t.k02);
@@ -131,7 +131,7 @@ namespace POPsAPI.Tests
             Cf122(6, "1");
             try
             {
-                var t = Tickets(() => Common.kitchenPrintout(Common.MakeKitchenBill(Day, "K1003", false, 1, "DINEIN", "D", false, memo, "01")), "K1003", "K1003");
+                var t = Tickets(() => Common.kitchenPrintout(Common.MakeKitchenBill(Day, "K1003", false, 1, "DINEIN", "D", false, memo, "01")), "K1003");
                 foreach (string ticket in new[] { Assert.Single(t.k01), t.k02 })
                     Assert.Matches(@"CHANGE[\s\S]{0,30}2\s+KT BURGER[\s\S]*1\s+KT SALAD", ticket);
             }
@@ -142,10 +142,31 @@ namespace POPsAPI.Tests
         }
 
         [Fact]
+        public void K1_LabelPrinterPT103_PrintsOneLabelPerItem()
+        {
+            Order("K1004");
+            Sql("DELETE FROM POSUNIT WHERE POS_ID = '01' AND UNITTYPE = 'K03'; INSERT INTO POSUNIT (POS_ID, UNITTYPE, BAS_PT, PORT, NAME) VALUES ('01', 'K03', 'PT103', 'K04', 'KT LABEL')");
+            Sql("INSERT INTO ITEM_PRINT (ITEM_CODE, BAS_PT) VALUES ('KT1101', 'PT103'), ('KT1102', 'PT103')");
+            try
+            {
+                DateTime since = DateTime.Now.AddSeconds(-1);
+                OrderHelper.PrintOrderAndKitchen(Day, "K1004", false, false, true);
+                string[] labels = Pdfs(since, "KT SALAD", queue: "K04").Concat(Pdfs(since, "KT BURGER", queue: "K04")).ToArray();
+                Assert.Equal(2, labels.Length);
+                Assert.Matches(@"2\s+KT BURGER[\s\S]*NO CHEESE[\s\S]*WELL DONE[\s\S]*Manager", labels[1]);
+                Assert.DoesNotContain("KT SALAD", labels[1]);
+            }
+            finally
+            {
+                Sql("DELETE FROM POSUNIT WHERE POS_ID = '01' AND UNITTYPE = 'K03'; DELETE FROM ITEM_PRINT WHERE BAS_PT = 'PT103'");
+            }
+        }
+
+        [Fact]
         public void K2_PrintKitchenNow_FiresTheHeldItem()
         {
             Order("K2001", holdTime: DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss"));
-            var t = Tickets(() => Common.Printout(Common.PrintKitchenNow(Day, "K2001", "2", true)), "K2001", "K2001");
+            var t = Tickets(() => Common.Printout(Common.PrintKitchenNow(Day, "K2001", "2", true)), "K2001");
             Assert.Contains("KT SALAD", Assert.Single(t.k01));
             Assert.Contains("KT TABLE 11", t.k01[0]);
             Assert.Contains("1 KT SALAD", t.k02);
@@ -157,7 +178,7 @@ namespace POPsAPI.Tests
         public void K3_PrintKitchenNow_Reprint_ReprintsTheChosenItemsMarkedReprintAndRush()
         {
             Order("K3001");
-            var t = Tickets(() => Common.kitchenPrintout(Common.PrintKitchenNow_Reprint(Day, "K3001", new ArrayList { "1" }, false, true)), "K3001", "K3001");
+            var t = Tickets(() => Common.kitchenPrintout(Common.PrintKitchenNow_Reprint(Day, "K3001", new ArrayList { "1" }, false, true)), "K3001");
             foreach (string ticket in new[] { Assert.Single(t.k01), t.k02 })
             {
                 Assert.Contains("KT BURGER", ticket);
@@ -171,7 +192,7 @@ namespace POPsAPI.Tests
         public void K4_PrintTimer_ReleasesDueHeldItems()
         {
             Order("K4001", holdTime: DateTime.Now.AddSeconds(-2).ToString("yyyy-MM-dd HH:mm:ss"));
-            var t = Tickets(() => Common.setPrintTimer(true), "K4001", "K4001", 70);   // every 30th tick (48 s) of the print timer
+            var t = Tickets(() => Common.setPrintTimer(true), "K4001", seconds: 70);   // every 30th tick (48 s) of the print timer
             Assert.Contains("KT SALAD", Assert.Single(t.k01));
             Assert.Contains("Manager", t.k01[0]);
             Assert.Contains("1 KT SALAD", t.k02);
@@ -188,11 +209,11 @@ namespace POPsAPI.Tests
             Cf122(14, "1");   // table and check at the foot of the ticket
             try
             {
-                var t = Tickets(() => { }, "K410", "K4102", 70);
-                Assert.Equal(2, t.k01.Length);
-                Assert.Single(t.k01, x => x.Contains("K4101"));
-                Assert.Single(t.k01, x => x.Contains("K4102"));
-                Assert.All(t.k01, x => Assert.Matches(@"Manager[\s\S]*KT TABLE 11\s+K410", x));
+                DateTime since = DateTime.Now.AddSeconds(-1);
+                var t = Tickets(() => { }, "K4102", seconds: 70);
+                Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+K4102", Assert.Single(t.k01));
+                Assert.DoesNotContain("K4101", t.k01[0]);
+                Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+K4101", Assert.Single(Pdfs(since, "K4101")));
                 Assert.Matches(@"Manager[\s\S]*KT TABLE 11\s+K4101[\s\S]*Manager[\s\S]*KT TABLE 11\s+K4102", t.k02);
             }
             finally
@@ -206,7 +227,7 @@ namespace POPsAPI.Tests
         public void K5_MakeAllVOID_PrintsVoidTicketsOfAnOpenOrderAndOfASale()
         {
             Order("K5001");
-            var t = Tickets(() => Common.Printout(Common.MakeAllVOID(Day, "K5001")), "K5001", "K5001");
+            var t = Tickets(() => Common.Printout(Common.MakeAllVOID(Day, "K5001")), "K5001");
             Assert.All(t.k01, x => Assert.Contains("ALL CANCELED", x));
             Assert.Contains(t.k01, x => x.Contains("KT BURGER"));
             Assert.Contains("ALL CANCELED", t.k02);
@@ -215,7 +236,7 @@ namespace POPsAPI.Tests
             Sql("DELETE FROM SALE_H WHERE HDATE = '20991112' AND HNO = 'K501'; DELETE FROM SALE_D WHERE HDATE = '20991112' AND HNO = 'K501'");
             Sql($"INSERT INTO SALE_H (HDATE, HNO, CHECK_LINK, TAB_CODE, POS_ID, SERVER_EMPCODE) VALUES ('20991112', 'K501', '{Day}K5002', 'K11', '01', '100000')");
             Sql("INSERT INTO SALE_D (HDATE, HNO, SNO, LNO, ITEM_CODE, ITEM_SUBMENU, QTY, PRICE) VALUES ('20991112', 'K501', 1, 0, 'KT1101', 'KT1101', 3, 9)");
-            t = Tickets(() => Common.Printout(Common.MakeAllVOID_SALE("20991112", "K501")), "K5002", "K5002");
+            t = Tickets(() => Common.Printout(Common.MakeAllVOID_SALE("20991112", "K501")), "K5002");
             Assert.Contains("ALL CANCELED", Assert.Single(t.k01));
             Assert.Contains("KT BURGER", t.k01[0]);
             Assert.Contains("ALL CANCELED", t.k02);
@@ -246,7 +267,7 @@ namespace POPsAPI.Tests
             long offset = new FileInfo(Lpt).Length;
             Common.Printout(new ArrayList { "CASH", cash, "PRTF(CUT,F)" });                                           // "CASH" lists go to LPT1
             Common.Printout(new SortedList { { "PT102", new ArrayList { "PRTF(@)", kitchen, "PRTF(CUT,F)" } } });   // kitchen lists by printer key
-            string raw = K02(offset, kitchen);
+            string raw = Lpt1(offset, kitchen);
             Assert.InRange(raw.IndexOf(cash), 0, raw.IndexOf(kitchen));
         }
 
@@ -258,8 +279,8 @@ namespace POPsAPI.Tests
             RemotePrinter.PrintByPortName("K01", rows, 1, Models.Enum.PrintSizeEnum.Option0);   // POSUNIT unit type K01 -> printer K01
             rows[0] = PrintXP.POSPrinter.DocumentPrinter.GetContent("STR", "", "KT P2 PRINTER K01");
             RemotePrinter.Print("K01", rows, 1, Models.Enum.PrintSizeEnum.Default);
-            Assert.Single(K01(since, "KT P2 PORT K01"));
-            Assert.Single(K01(since, "KT P2 PRINTER K01"));
+            Assert.Single(Pdfs(since, "KT P2 PORT K01"));
+            Assert.Single(Pdfs(since, "KT P2 PRINTER K01"));
             Assert.Throws<POPsAPI.Exceptions.PrintFailedException>(() => RemotePrinter.Print("KT_NO_PRINTER", rows, 1, Models.Enum.PrintSizeEnum.Default));
         }
 
