@@ -791,7 +791,7 @@ namespace POPsAPI.Repositories
             query.AppendLine("BETWEEN @datefrom ");
             query.AppendLine("AND @dateto ");
             query.AppendLine("   AND TIP_AMT <> '0' ");
-            query.AppendLine("   AND SERVER_EMPCODE = @employee_code ");
+            query.AppendLine("   AND (@employee_code = '' OR SERVER_EMPCODE = @employee_code) ");
             query.AppendLine("ORDER BY SERVER_EMPCODE ");
             query.AppendLine(" ");
             query.AppendLine("SELECT SERVER_EMPCODE,dbo.F_GETEMPNAME(SERVER_EMPCODE) EMPNAME, SUM(TAMT) SUMTAMT, SUM(TIP_AMT) SUMTIP ");
@@ -983,18 +983,19 @@ namespace POPsAPI.Repositories
                 string check = clsDBProcess.DBSelect(checkCmd);
 
                 SqlCommand posCmd = new SqlCommand();
-                posCmd.CommandText = "select NAME from POS where POS_ID=@posid";
-                posCmd.Parameters.AddWithValue("@posid", Convert.ToString(clsUtil.getposid()));
+                posCmd.CommandText = "select P.NAME from POS P inner join SALE_H H on H.POS_ID=P.POS_ID where H.HDATE=@hdate and H.HNO=@hno";
+                posCmd.Parameters.AddWithValue("@hdate", dr["HDATE"].ToString());
+                posCmd.Parameters.AddWithValue("@hno", dr["HNO"].ToString());
                 string pos = clsDBProcess.DBSelect(posCmd);
 
                 SqlCommand empCmd = new SqlCommand();
                 empCmd.CommandText = @"select E.LASTNAME from EMPLOYEE E
-                        inner join SALE_DC D on  D.HDATE between @datefrom and @dateto
+                        inner join SALE_DC D on  D.HDATE = @hdate AND D.HNO = @hno
                         inner join SALE_H H on H.HDATE = D.HDATE
                             AND H.HNO = D.HNO
-                        WHERE E.REG_EMPCODE = E.EMPLOYEE_CODE";
-                empCmd.Parameters.AddWithValue("@datefrom", frm);
-                empCmd.Parameters.AddWithValue("@dateto", toData);
+                        WHERE H.REG_EMPCODE = E.EMPLOYEE_CODE";
+                empCmd.Parameters.AddWithValue("@hdate", dr["HDATE"].ToString());
+                empCmd.Parameters.AddWithValue("@hno", dr["HNO"].ToString());
                 string emp = clsDBProcess.DBSelect(empCmd);
                 string type = string.Empty;
                 string price = string.Empty;
@@ -1141,7 +1142,7 @@ namespace POPsAPI.Repositories
             rernobj.Add(new string[] { "lbCeHouseAccountCount", Util.GetNumberByCurrentPrecision(data.salehousecnt) });
             rernobj.Add(new string[] { "lbCfPointCount", Util.GetNumberByCurrentPrecision(data.salepointcnt) });
 
-            rernobj.Add(new string[] { "lbDPartialPaid", Util.GetNumberByCurrentPrecision(data.saletotal) });
+            rernobj.Add(new string[] { "lbDPartialPaid", Util.GetNumberByCurrentPrecision(data.pre_saletotal) });
             rernobj.Add(new string[] { "lbDaCash", Util.GetNumberByCurrentPrecision(data.pre_salecash) });
             rernobj.Add(new string[] { "lbDbCard", Util.GetNumberByCurrentPrecision(data.pre_salecard) });
             rernobj.Add(new string[] { "lbDcCheck", Util.GetNumberByCurrentPrecision(data.pre_salecheck) });
@@ -1341,7 +1342,7 @@ namespace POPsAPI.Repositories
             rernobj.CashierIn = F_CASHIERBANK_CASHIERIN(hdate, hno, cashbox);
             rernobj.CashierOut = F_CASHIERBANK_CASHIEROUT(hdate, hno, cashbox);
             rernobj.saletotal = rernobj.salecash + rernobj.salecard + rernobj.salecheck + rernobj.salegift + rernobj.salepoint + rernobj.salehouse;
-            rernobj.pre_saletotal = rernobj.pre_salecash + rernobj.pre_salecard + rernobj.pre_salecheck + rernobj.pre_salegift + rernobj.pre_salepoint;
+            rernobj.pre_saletotal = rernobj.pre_salecash + rernobj.pre_salecard + rernobj.pre_salecheck + rernobj.pre_salegift + rernobj.pre_salepoint + rernobj.pre_salehouse;
             rernobj.etotal = rernobj.salecash + rernobj.salecard + rernobj.salecheck;
             rernobj.CashRegister = rernobj.cashinamt + rernobj.CashTotal + rernobj.CashPayIn - rernobj.CashPayOut + rernobj.CharityAmt + rernobj.CashCollections;
 

@@ -132,6 +132,7 @@ namespace POPsAPI.Common
                     posts = "102";	//재고 소수점 표시
                     break;
                 case BASQTY.AMT_0:
+                case BASQTY.BASEAMT:
                     posts = "100";	//금액 소수점 표시
                     break;
                 case BASQTY.AMT_1:
@@ -1068,9 +1069,9 @@ namespace POPsAPI.Common
                                         , alAssType) == 0 && alAssType.Count > 0)
                 {
                     string strPosID = ((string[])alAssType[0])[1].ToString().Trim();
-                    if (Environment.UserInteractive == true)
+                    if (strPosID != clsUtil.getposid() || Chg == -1)
                     {
-                        if (strPosID != clsUtil.getposid() || Chg == -1)
+                        if (Environment.UserInteractive == true)
                         {
                             //2013-08-28 v1.3.1.1b 1.테이블 락시 본인락이어도 신규 주문이 가능하도록 변경하였습니다.
                             if (Chg == 0)
@@ -1095,8 +1096,8 @@ namespace POPsAPI.Common
                                         return "";
                                 }
                             }
-                            return strPosID;
                         }
+                        return strPosID;
                     }
                     return "";
                 }
@@ -1112,9 +1113,9 @@ namespace POPsAPI.Common
                 if (iRet == 0 && alAssType2.Count > 0)
                 {
                     string strPosID = ((string[])alAssType2[0])[1].ToString().Trim();
-                    if (Environment.UserInteractive == true)
+                    if (strPosID != clsUtil.getposid() || Chg == -1)
                     {
-                        if (strPosID != clsUtil.getposid() || Chg == -1)
+                        if (Environment.UserInteractive == true)
                         {
                             if (Chg == 0)
                             {
@@ -1136,8 +1137,8 @@ namespace POPsAPI.Common
                                         return "";
                                 }
                             }
-                            return strPosID;
                         }
+                        return strPosID;
                     }
 
                     return "";

@@ -121,8 +121,7 @@ namespace POPsAPI.Helper
         {
             try
             {
-                clsDBProcess.DBExec("update ITEM set " + parameter + " where ITEM_CODE='" + SqlText(itemCode) + "'", true);
-                return true;
+                return clsDBProcess.DBExec("update ITEM set " + parameter + " where ITEM_CODE='" + SqlText(itemCode) + "'", true) == 0;
             }
             catch
             {
@@ -192,8 +191,7 @@ namespace POPsAPI.Helper
                     sql.Append("VALUES (@ITEM_CODE,'" + SqlText(Printer) + "'); ");
                     sql.AppendLine("END ");
                 }
-                clsDBProcess.DBExec(sql.ToString(), true);
-                return true;
+                return clsDBProcess.DBExec(sql.ToString(), true) == 0;
             }
             catch (Exception)
             {
@@ -323,8 +321,7 @@ namespace POPsAPI.Helper
                     sql.Append(",'0'");
                     sql.AppendLine(",GETDATE()); ");
                 }
-                clsDBProcess.DBExec(sql.ToString(), true);
-                return true;
+                return clsDBProcess.DBExec(sql.ToString(), true) == 0;
             }
             catch (Exception)
             {
@@ -385,9 +382,9 @@ namespace POPsAPI.Helper
                 dataItems.AppendLine(" INTO #T7 FROM SALE_AC ");
                 dataItems.AppendLine(" WHERE HDATE=CONVERT(VARCHAR,GETDATE(),112) AND PAY_TYPE='PY102' ");
                 dataItems.AppendLine(" SELECT Isnull(SUM(AMT),0) AS TotalSales ");
-                dataItems.AppendLine(" INTO #T8 FROM SALE_AC ");
-                dataItems.AppendLine(" SELECT isnull(sum(TAMT), 0) LastMonth INTO #T9 from SALE_H where DATEPART(Month,Convert(datetime,HDATE))=DATEPART(MONTH,DATEADD(MONTH,-1,GETDATE())) ");
-                dataItems.AppendLine(" SELECT isnull(sum(TAMT), 0) CurrMonth INTO #T10 from SALE_H where DATEPART(Month,Convert(datetime,HDATE))=DATEPART(MONTH,GETDATE()) ");
+                dataItems.AppendLine(" INTO #T8 FROM SALE_AC WHERE HDATE=CONVERT(VARCHAR,GETDATE(),112) ");
+                dataItems.AppendLine(" SELECT isnull(sum(TAMT), 0) LastMonth INTO #T9 from SALE_H where LEFT(HDATE,6)=CONVERT(VARCHAR(6),DATEADD(MONTH,-1,GETDATE()),112) ");
+                dataItems.AppendLine(" SELECT isnull(sum(TAMT), 0) CurrMonth INTO #T10 from SALE_H where LEFT(HDATE,6)=CONVERT(VARCHAR(6),GETDATE(),112) ");
                 dataItems.AppendLine(" SELECT * FROM #T1");
                 dataItems.AppendLine(" CROSS JOIN #T2");
                 dataItems.AppendLine(" CROSS JOIN #T3");
@@ -725,16 +722,15 @@ namespace POPsAPI.Helper
                 sql.AppendLine();
                 idx++;
             }
-            clsDBProcess.DBExec(sql.ToString(), true);
-            return true;
+            return clsDBProcess.DBExec(sql.ToString(), true) == 0;
         }
 
         public static byte[] GetLog()
         {
             try
             {
-                string zipName = AppDomain.CurrentDomain.BaseDirectory + "\\Log.zip";
-                string folderName = AppDomain.CurrentDomain.BaseDirectory + "\\Log";
+                string zipName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log.zip");
+                string folderName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Log");
                 var c1z = new C1ZipFile();
                 c1z.Create(zipName);
                 c1z.Entries.AddFolder(folderName);
