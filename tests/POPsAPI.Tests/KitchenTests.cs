@@ -11,7 +11,7 @@ using Xunit;
 namespace POPsAPI.Tests
 {
     // Kitchen tickets (K1-K6) and the print queue (P1-P3): K01 is a CUPS queue (PDF), K02 is LPT1 (raw bytes in lpt1.bin).
-    // Orders of these tests: SALEDATE 20991111, table K11.
+    // Rows of these tests: orders of SALEDATE 20991111 on table K11 (checks 9xxxx), items 911101/911102, sale 20991112-9501.
     public class KitchenTests
     {
         private const string Day = "20991111";
@@ -22,9 +22,9 @@ namespace POPsAPI.Tests
         {
             Initializer.Initialize();
             Sql("IF NOT EXISTS (SELECT 1 FROM TAB WHERE TAB_CODE = 'K11') INSERT INTO TAB (TAB_CODE, NAME, LOCK, STATE) VALUES ('K11', 'KT TABLE 11', 'N', '0')");
-            Sql("DELETE FROM ITEM_PRINT WHERE ITEM_CODE LIKE 'KT11%'; DELETE FROM ITEM WHERE ITEM_CODE LIKE 'KT11%'");
-            Sql("INSERT INTO ITEM (ITEM_CODE, NAME1, NAME2, PRICE) VALUES ('KT1101', 'KT BURGER', 'BURGER 2', 9), ('KT1102', 'KT SALAD', NULL, 5)");
-            Sql("INSERT INTO ITEM_PRINT (ITEM_CODE, BAS_PT) VALUES ('KT1101', 'PT101'), ('KT1101', 'PT102'), ('KT1102', 'PT101'), ('KT1102', 'PT102')");
+            Sql("DELETE FROM ITEM_PRINT WHERE ITEM_CODE IN ('911101', '911102'); DELETE FROM ITEM WHERE ITEM_CODE IN ('911101', '911102')");
+            Sql("INSERT INTO ITEM (ITEM_CODE, NAME1, NAME2, PRICE) VALUES ('911101', 'KT BURGER', 'BURGER 2', 9), ('911102', 'KT SALAD', NULL, 5)");
+            Sql("INSERT INTO ITEM_PRINT (ITEM_CODE, BAS_PT) VALUES ('911101', 'PT101'), ('911101', 'PT102'), ('911102', 'PT101'), ('911102', 'PT102')");
         }
 
         private static void Sql(string sql) => Assert.Equal(0, clsDBProcess.DBExec(sql));
@@ -36,8 +36,8 @@ namespace POPsAPI.Tests
                 Sql($"DELETE FROM {t} WHERE SALEDATE = '{Day}' AND CHECK_NO = '{check}'");
             Sql($"INSERT INTO ORDER_H (TAB_CODE, SALEDATE, CHECK_NO, PERSON, BUSI_TYPE, SERVER_EMPCODE, STATE) VALUES ('K11', '{Day}', '{check}', 2, '{busiType}', '100000', '0')");
             Sql($"INSERT INTO ORDER_D (TAB_CODE, SALEDATE, CHECK_NO, SNO, LNO, POS_ID, ITEM_CODE, ITEM_SUBMENU, QTY, PRICE, BUSI_TYPE, HOLDTIME) VALUES "
-                + $"('K11', '{Day}', '{check}', 1, 0, '01', 'KT1101', 'KT1101', 2, 9, '{busiType}', NULL), "
-                + $"('K11', '{Day}', '{check}', 2, 0, '01', 'KT1102', 'KT1102', 1, 5, '{busiType}', {(holdTime == null ? "NULL" : "'" + holdTime + "'")})");
+                + $"('K11', '{Day}', '{check}', 1, 0, '01', '911101', '911101', 2, 9, '{busiType}', NULL), "
+                + $"('K11', '{Day}', '{check}', 2, 0, '01', '911102', '911102', 1, 5, '{busiType}', {(holdTime == null ? "NULL" : "'" + holdTime + "'")})");
             Sql($"INSERT INTO ORDER_M (TAB_CODE, SALEDATE, CHECK_NO, SNO, LNO, TNO, MODIFIER_HCODE, MODIFIER_ECODE, MODIFIER_ENTITY_UNAME) VALUES ('K11', '{Day}', '{check}', 1, 0, 1, '9999', '999999', 'NO CHEESE')");
             Sql($"INSERT INTO ORDER_K (TAB_CODE, SALEDATE, CHECK_NO, SNO, LNO, TNO, USEMEMO) VALUES ('K11', '{Day}', '{check}', 1, 0, 2, 'WELL DONE')");
         }
@@ -92,30 +92,30 @@ namespace POPsAPI.Tests
         [Fact]
         public void K1_PrintOrderAndKitchen_PrintsEachItemOnBothKitchenPrinters()
         {
-            Order("K1001", "C");   // carry-out
-            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "K1001", false, false, true), "K1001");
+            Order("91001", "C");   // carry-out
+            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "91001", false, false, true), "91001");
             Assert.Equal(2, t.k01.Length);   // one ticket per item (CF122/6 = 0)
             string burger = t.k01.Single(x => x.Contains("KT BURGER"));
             Assert.Matches(@"2\s+KT BURGER", burger);
             Assert.Contains("NO CHEESE", burger);
             Assert.Contains("WELL DONE", burger);
-            Assert.Contains("K1001", burger);
+            Assert.Contains("91001", burger);
             Assert.Contains("Manager", burger);
             Assert.DoesNotContain("KT SALAD", burger);
             Assert.Contains("1 KT SALAD", t.k02);
             Assert.Contains("2 KT BURGER", t.k02);
             Assert.Contains("NO CHEESE", t.k02);
             Assert.Contains("WELL DONE", t.k02);
-            Assert.Matches(@"KT TABLE 11\s+K1001", t.k02);
+            Assert.Matches(@"KT TABLE 11\s+91001", t.k02);
         }
 
         [Fact]
         public void K1_Update_PrintsOnlyLinesAddedSinceTheLastSave()
         {
-            Order("K1002");
-            Sql($"UPDATE ORDER_D SET REG_DATE = DATEADD(minute, -10, GETDATE()) WHERE SALEDATE = '{Day}' AND CHECK_NO = 'K1002' AND SNO = 1");
-            Sql($"UPDATE ORDER_H SET LAST_DATE = DATEADD(minute, -5, GETDATE()) WHERE SALEDATE = '{Day}' AND CHECK_NO = 'K1002'");
-            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "K1002", true, false, true), "K1002");
+            Order("91002");
+            Sql($"UPDATE ORDER_D SET REG_DATE = DATEADD(minute, -10, GETDATE()) WHERE SALEDATE = '{Day}' AND CHECK_NO = '91002' AND SNO = 1");
+            Sql($"UPDATE ORDER_H SET LAST_DATE = DATEADD(minute, -5, GETDATE()) WHERE SALEDATE = '{Day}' AND CHECK_NO = '91002'");
+            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "91002", true, false, true), "91002");
             Assert.Contains("UPDATE", Assert.Single(t.k01));
             Assert.Contains("KT SALAD", t.k01[0]);
             Assert.Contains("KT SALAD", t.k02);
@@ -125,13 +125,13 @@ namespace POPsAPI.Tests
         [Fact]
         public void K1_OneTicketPerCheck_MarksTheItemsEditedInTheKitchenMemoList()
         {
-            Order("K1003");
+            Order("91003");
             var memo = new Models.KitchenMemo.OrderList();
-            memo.Orders.Add(new Models.KitchenMemo.OrderList.Order(new Models.KitchenMemo.MenuItem("1", "9", "0", "KT1101", "KT BURGER", Models.KitchenMemo.SubProcessType.NORMAL) { IsEdit = true }));
+            memo.Orders.Add(new Models.KitchenMemo.OrderList.Order(new Models.KitchenMemo.MenuItem("1", "9", "0", "911101", "KT BURGER", Models.KitchenMemo.SubProcessType.NORMAL) { IsEdit = true }));
             Cf122(6, "1");
             try
             {
-                var t = Tickets(() => Common.kitchenPrintout(Common.MakeKitchenBill(Day, "K1003", false, 1, "DINEIN", "D", false, memo, "01")), "K1003");
+                var t = Tickets(() => Common.kitchenPrintout(Common.MakeKitchenBill(Day, "91003", false, 1, "DINEIN", "D", false, memo, "01")), "91003");
                 foreach (string ticket in new[] { Assert.Single(t.k01), t.k02 })
                     Assert.Matches(@"CHANGE[\s\S]{0,30}2\s+KT BURGER[\s\S]*1\s+KT SALAD", ticket);
             }
@@ -144,13 +144,13 @@ namespace POPsAPI.Tests
         [Fact]
         public void K1_LabelPrinterPT103_PrintsOneLabelPerItem()
         {
-            Order("K1004");
+            Order("91004");
             Sql("DELETE FROM POSUNIT WHERE POS_ID = '01' AND UNITTYPE = 'K03'; INSERT INTO POSUNIT (POS_ID, UNITTYPE, BAS_PT, PORT, NAME) VALUES ('01', 'K03', 'PT103', 'K04', 'KT LABEL')");
-            Sql("INSERT INTO ITEM_PRINT (ITEM_CODE, BAS_PT) VALUES ('KT1101', 'PT103'), ('KT1102', 'PT103')");
+            Sql("INSERT INTO ITEM_PRINT (ITEM_CODE, BAS_PT) VALUES ('911101', 'PT103'), ('911102', 'PT103')");
             try
             {
                 DateTime since = DateTime.Now.AddSeconds(-1);
-                OrderHelper.PrintOrderAndKitchen(Day, "K1004", false, false, true);
+                OrderHelper.PrintOrderAndKitchen(Day, "91004", false, false, true);
                 string[] labels = Pdfs(since, "KT SALAD", queue: "K04").Concat(Pdfs(since, "KT BURGER", queue: "K04")).ToArray();
                 Assert.Equal(2, labels.Length);
                 Assert.Matches(@"2\s+KT BURGER[\s\S]*NO CHEESE[\s\S]*WELL DONE[\s\S]*Manager", labels[1]);
@@ -165,20 +165,20 @@ namespace POPsAPI.Tests
         [Fact]
         public void K2_PrintKitchenNow_FiresTheHeldItem()
         {
-            Order("K2001", holdTime: DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss"));
-            var t = Tickets(() => Common.Printout(Common.PrintKitchenNow(Day, "K2001", "2", true)), "K2001");
+            Order("92001", holdTime: DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss"));
+            var t = Tickets(() => Common.Printout(Common.PrintKitchenNow(Day, "92001", "2", true)), "92001");
             Assert.Contains("KT SALAD", Assert.Single(t.k01));
             Assert.Contains("KT TABLE 11", t.k01[0]);
             Assert.Contains("1 KT SALAD", t.k02);
             Assert.DoesNotContain("KT BURGER", t.k01[0] + t.k02);
-            Assert.Equal("NULL", Hold("K2001", 2));
+            Assert.Equal("NULL", Hold("92001", 2));
         }
 
         [Fact]
         public void K3_PrintKitchenNow_Reprint_ReprintsTheChosenItemsMarkedReprintAndRush()
         {
-            Order("K3001");
-            var t = Tickets(() => Common.kitchenPrintout(Common.PrintKitchenNow_Reprint(Day, "K3001", new ArrayList { "1" }, false, true)), "K3001");
+            Order("93001");
+            var t = Tickets(() => Common.kitchenPrintout(Common.PrintKitchenNow_Reprint(Day, "93001", new ArrayList { "1" }, false, true)), "93001");
             foreach (string ticket in new[] { Assert.Single(t.k01), t.k02 })
             {
                 Assert.Contains("KT BURGER", ticket);
@@ -191,30 +191,30 @@ namespace POPsAPI.Tests
         [Fact]
         public void K4_PrintTimer_ReleasesDueHeldItems()
         {
-            Order("K4001", holdTime: DateTime.Now.AddSeconds(-2).ToString("yyyy-MM-dd HH:mm:ss"));
-            var t = Tickets(() => Common.setPrintTimer(true), "K4001", seconds: 70);   // every 30th tick (48 s) of the print timer
+            Order("94001", holdTime: DateTime.Now.AddSeconds(-2).ToString("yyyy-MM-dd HH:mm:ss"));
+            var t = Tickets(() => Common.setPrintTimer(true), "94001", seconds: 70);   // every 30th tick (48 s) of the print timer
             Assert.Contains("KT SALAD", Assert.Single(t.k01));
             Assert.Contains("Manager", t.k01[0]);
             Assert.Contains("1 KT SALAD", t.k02);
             Assert.DoesNotContain("KT BURGER", t.k01[0] + t.k02);
-            Assert.Equal("NULL", Hold("K4001", 2));
+            Assert.Equal("NULL", Hold("94001", 2));
         }
 
         [Fact]
         public void K4_OneTicketPerCheck_EachHeldCheckGetsItsOwnTicketWithTableAndCheckBelow()
         {
-            Order("K4101", holdTime: DateTime.Now.AddSeconds(-2).ToString("yyyy-MM-dd HH:mm:ss"));
-            Order("K4102", holdTime: DateTime.Now.AddSeconds(-2).ToString("yyyy-MM-dd HH:mm:ss"));
+            Order("94101", holdTime: DateTime.Now.AddSeconds(-2).ToString("yyyy-MM-dd HH:mm:ss"));
+            Order("94102", holdTime: DateTime.Now.AddSeconds(-2).ToString("yyyy-MM-dd HH:mm:ss"));
             Cf122(6, "1");    // one ticket per check
             Cf122(14, "1");   // table and check at the foot of the ticket
             try
             {
                 DateTime since = DateTime.Now.AddSeconds(-1);
-                var t = Tickets(() => { }, "K4102", seconds: 70);
-                Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+K4102", Assert.Single(t.k01));
-                Assert.DoesNotContain("K4101", t.k01[0]);
-                Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+K4101", Assert.Single(Pdfs(since, "K4101")));
-                Assert.Matches(@"Manager[\s\S]*KT TABLE 11\s+K4101[\s\S]*Manager[\s\S]*KT TABLE 11\s+K4102", t.k02);
+                var t = Tickets(() => { }, "94102", seconds: 70);
+                Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94102", Assert.Single(t.k01));
+                Assert.DoesNotContain("94101", t.k01[0]);
+                Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94101", Assert.Single(Pdfs(since, "94101")));
+                Assert.Matches(@"Manager[\s\S]*KT TABLE 11\s+94101[\s\S]*Manager[\s\S]*KT TABLE 11\s+94102", t.k02);
             }
             finally
             {
@@ -226,17 +226,17 @@ namespace POPsAPI.Tests
         [Fact]
         public void K5_MakeAllVOID_PrintsVoidTicketsOfAnOpenOrderAndOfASale()
         {
-            Order("K5001");
-            var t = Tickets(() => Common.Printout(Common.MakeAllVOID(Day, "K5001")), "K5001");
+            Order("95001");
+            var t = Tickets(() => Common.Printout(Common.MakeAllVOID(Day, "95001")), "95001");
             Assert.All(t.k01, x => Assert.Contains("ALL CANCELED", x));
             Assert.Contains(t.k01, x => x.Contains("KT BURGER"));
             Assert.Contains("ALL CANCELED", t.k02);
             Assert.Contains("KT SALAD", t.k02);
 
-            Sql("DELETE FROM SALE_H WHERE HDATE = '20991112' AND HNO = 'K501'; DELETE FROM SALE_D WHERE HDATE = '20991112' AND HNO = 'K501'");
-            Sql($"INSERT INTO SALE_H (HDATE, HNO, CHECK_LINK, TAB_CODE, POS_ID, SERVER_EMPCODE) VALUES ('20991112', 'K501', '{Day}K5002', 'K11', '01', '100000')");
-            Sql("INSERT INTO SALE_D (HDATE, HNO, SNO, LNO, ITEM_CODE, ITEM_SUBMENU, QTY, PRICE) VALUES ('20991112', 'K501', 1, 0, 'KT1101', 'KT1101', 3, 9)");
-            t = Tickets(() => Common.Printout(Common.MakeAllVOID_SALE("20991112", "K501")), "K5002");
+            Sql("DELETE FROM SALE_H WHERE HDATE = '20991112' AND HNO = '9501'; DELETE FROM SALE_D WHERE HDATE = '20991112' AND HNO = '9501'");
+            Sql($"INSERT INTO SALE_H (HDATE, HNO, CHECK_LINK, TAB_CODE, POS_ID, SERVER_EMPCODE) VALUES ('20991112', '9501', '{Day}95002', 'K11', '01', '100000')");
+            Sql("INSERT INTO SALE_D (HDATE, HNO, SNO, LNO, ITEM_CODE, ITEM_SUBMENU, QTY, PRICE) VALUES ('20991112', '9501', 1, 0, '911101', '911101', 3, 9)");
+            t = Tickets(() => Common.Printout(Common.MakeAllVOID_SALE("20991112", "9501")), "95002");
             Assert.Contains("ALL CANCELED", Assert.Single(t.k01));
             Assert.Contains("KT BURGER", t.k01[0]);
             Assert.Contains("ALL CANCELED", t.k02);
