@@ -93,20 +93,14 @@ namespace POPsAPI.Tests
         public void K1_PrintOrderAndKitchen_PrintsEachItemOnBothKitchenPrinters()
         {
             Order("91001", "C");   // carry-out
-            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "91001", false, false, true), "91001");
+            DateTime since = DateTime.Now.AddSeconds(-1);
+            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "91001", false), "91001");
+            Assert.Matches(@"2\s+KT BURGER[\s\S]*1\s+KT SALAD", Assert.Single(Pdfs(since, "Check# 91-001", queue: "B00")));   // the order bill
             Assert.Equal(2, t.k01.Length);   // one ticket per item (CF122/6 = 0)
             string burger = t.k01.Single(x => x.Contains("KT BURGER"));
-            Assert.Matches(@"2\s+KT BURGER", burger);
-            Assert.Contains("NO CHEESE", burger);
-            Assert.Contains("WELL DONE", burger);
-            Assert.Contains("91001", burger);
-            Assert.Contains("Manager", burger);
+            Assert.Matches(@"KT TABLE 11\s*91001[\s\S]*2\s+KT BURGER\s+NO CHEESE\s+WELL DONE[\s\S]*Manager", burger);
             Assert.DoesNotContain("KT SALAD", burger);
-            Assert.Contains("1 KT SALAD", t.k02);
-            Assert.Contains("2 KT BURGER", t.k02);
-            Assert.Contains("NO CHEESE", t.k02);
-            Assert.Contains("WELL DONE", t.k02);
-            Assert.Matches(@"KT TABLE 11\s+91001", t.k02);
+            Assert.Matches(@"KT TABLE 11\s+91001[\s\S]*2 KT BURGER[\s\S]*NO CHEESE[\s\S]*WELL DONE[\s\S]*Manager[\s\S]*KT TABLE 11\s+91001[\s\S]*1 KT SALAD[\s\S]*Manager", t.k02);
         }
 
         [Fact]
