@@ -204,7 +204,7 @@ namespace POPsAPI.Tests
             try
             {
                 DateTime since = DateTime.Now.AddSeconds(-1);
-                var t = Tickets(() => { }, "94102", seconds: 70);
+                var t = Tickets(() => Common.setPrintTimer(true), "94102", seconds: 70);
                 Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94102", Assert.Single(t.k01));
                 Assert.DoesNotContain("94101", t.k01[0]);
                 Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94101", Assert.Single(Pdfs(since, "94101")));
