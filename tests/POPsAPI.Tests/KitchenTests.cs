@@ -95,7 +95,9 @@ namespace POPsAPI.Tests
             Order("91001", "C");   // carry-out
             DateTime since = DateTime.Now.AddSeconds(-1);
             var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "91001", false), "91001");
-            Assert.Matches(@"2\s+KT BURGER[\s\S]*1\s+KT SALAD", Assert.Single(Pdfs(since, "Check# 91-001", queue: "B00")));   // the order bill
+            string bill = Assert.Single(Pdfs(since, "Check# 91-001", queue: "B00"));   // the order bill (lines of one time in any order)
+            Assert.Matches(@"2\s+KT BURGER", bill);
+            Assert.Matches(@"1\s+KT SALAD", bill);
             Assert.Equal(2, t.k01.Length);   // one ticket per item (CF122/6 = 0)
             string burger = t.k01.Single(x => x.Contains("KT BURGER"));
             Assert.Matches(@"KT TABLE 11\s*91001[\s\S]*2\s+KT BURGER\s+NO CHEESE\s+WELL DONE[\s\S]*Manager", burger);
