@@ -223,7 +223,7 @@ namespace POPsAPI.Tests
         public void K5_MakeAllVOID_PrintsVoidTicketsOfAnOpenOrderAndOfASale()
         {
             Order("95001");
-            var t = Tickets(() => Common.Printout(Common.MakeAllVOID(Day, "95001")), "95001");
+            var t = Tickets(() => POPsAPI.Repositories.OrderRepository.CancelOrder("K11", Day, "95001", "KT VOID"), "95001");   // K5 through its caller
             Assert.All(t.k01, x => Assert.Contains("ALL CANCELED", x));
             Assert.Contains(t.k01, x => x.Contains("KT BURGER"));
             Assert.Contains("ALL CANCELED", t.k02);

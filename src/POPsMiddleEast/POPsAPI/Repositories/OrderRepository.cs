@@ -614,7 +614,7 @@ namespace POPsAPI.Repositories
 
             if (print)
             {
-                Initializer.clsOrdCommon.MakeAllVOID(saledate, checkno);
+                kit = Initializer.clsOrdCommon.MakeAllVOID(saledate, checkno);
             }
 
             StringBuilder sbQuery = new StringBuilder();
