@@ -53,18 +53,18 @@ namespace POPsAPI.Tests
         }
 
         // texts of the PDFs of a driver queue written since `since` that contain `token` (waits for the first one, then a little longer)
-        private static string[] Pdfs(DateTime since, string token, int seconds = 30, string queue = "K01")
+        private static string[] Pdfs(DateTime since, string token, int seconds = 90, string queue = "K01")
         {
             string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
             Func<string[]> found = () => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > since).Select(PdfText)
                 .Where(t => t.Contains(token)).ToArray();
             PrintingTests.WaitFor(() => found().Length > 0 ? "" : null, seconds);
-            System.Threading.Thread.Sleep(1500);
+            PrintingTests.Printed(queue);
             return found();
         }
 
         // what reached LPT1 (K02) after `offset`, once it holds `token`
-        private static string Lpt1(long offset, string token, int seconds = 30)
+        private static string Lpt1(long offset, string token, int seconds = 90)
         {
             Func<string> tail = () =>
             {
@@ -77,7 +77,7 @@ namespace POPsAPI.Tests
         private static POPsAPI.Common.OrdCommon Common => Initializer.clsOrdCommon;
 
         // runs the job; returns the K01 tickets (PDF texts holding pdfToken) and what reached K02 (LPT1) once it holds rawToken
-        private static (string[] k01, string k02) Tickets(Action job, string pdfToken, string rawToken = null, int seconds = 30)
+        private static (string[] k01, string k02) Tickets(Action job, string pdfToken, string rawToken = null, int seconds = 90)
         {
             DateTime since = DateTime.Now.AddSeconds(-1);
             long offset = new FileInfo(Lpt).Length;

@@ -68,7 +68,7 @@ namespace POPsAPI.Tests
         }
 
         // the text of the first PDF of the queue written after 'since' that holds 'token' and 'and'
-        internal static string Printed(string queue, DateTime since, string token, int seconds = 25, string and = "")
+        internal static string Printed(string queue, DateTime since, string token, int seconds = 90, string and = "")
         {
             string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
             return PrintingTests.WaitFor(() => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > since)

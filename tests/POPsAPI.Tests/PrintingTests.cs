@@ -20,7 +20,7 @@ namespace POPsAPI.Tests
         internal static readonly string PrnDir = Environment.GetEnvironmentVariable("PRN_DIR") ?? "/tmp/prn";
         private static readonly Encoding Bytes = Encoding.GetEncoding(28591);
 
-        internal static string WaitFor(Func<string> probe, int seconds = 30)
+        internal static string WaitFor(Func<string> probe, int seconds = 90)
         {
             for (DateTime end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(200))
             {
@@ -28,6 +28,17 @@ namespace POPsAPI.Tests
                 if (r != null) return r;
             }
             return null;
+        }
+
+        // waits until the CUPS queue has printed every job sent to it (further copies of a printout)
+        internal static void Printed(string queue)
+        {
+            WaitFor(() =>
+            {
+                using (Process p = Process.Start(new ProcessStartInfo("lpstat", "-o " + queue) { UseShellExecute = false, RedirectStandardOutput = true }))
+                    return p.StandardOutput.ReadToEnd().Trim() == "" ? "" : null;
+            });
+            Thread.Sleep(300);
         }
 
         private static void RawTicketArrives(string file, Func<POSPrinter> open)

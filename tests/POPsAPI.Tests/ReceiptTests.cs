@@ -97,8 +97,8 @@ namespace POPsAPI.Tests
             job();
             string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
             Func<string[]> printed = () => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > start).Select(PdfText).Where(t => t.Contains(token)).ToArray();
-            PrintingTests.WaitFor(() => printed().Length > 0 ? "" : null, 20);
-            Thread.Sleep(1500);     // further copies
+            PrintingTests.WaitFor(() => printed().Length > 0 ? "" : null);
+            PrintingTests.Printed(queue);     // further copies
             return printed();
         }
 
@@ -328,7 +328,7 @@ namespace POPsAPI.Tests
             try
             {
                 Oc.MakeFinalCheck(HD, "1201", new ArrayList(), new PAYINFO(), false, PrintTypeEnum.Receipt, true);
-                mail = PrintingTests.WaitFor(() => Directory.GetFiles(dir).Where(f => File.GetLastWriteTime(f) > start).Select(File.ReadAllText).FirstOrDefault(t => t.Contains("r12@guest.example")), 30);
+                mail = PrintingTests.WaitFor(() => Directory.GetFiles(dir).Where(f => File.GetLastWriteTime(f) > start).Select(File.ReadAllText).FirstOrDefault(t => t.Contains("r12@guest.example") && t.TrimEnd().EndsWith("--")));   // the whole mail, not one being written
             }
             finally { Sql("UPDATE POSUNIT SET PORT = 'R00' WHERE POS_ID = '01' AND UNITTYPE = 'R00'"); }
             HasAll(mail, "To: r12@guest.example", "Subject: Final Bill", "content-type: application/pdf; name=\"\\\\" + HD + "1201.pdf\"");
