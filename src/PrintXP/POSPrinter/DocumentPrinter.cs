@@ -23,6 +23,7 @@ namespace PrintXP.POSPrinter
         private const float Dpi = 203f;               // thermal printer resolution for GetBitmap
         private static readonly float[] Sizes = { 7f, 8f, 10f, 12f, 14f, 16f };
         private static readonly Dictionary<char, int> Code39 = new Dictionary<char, int>();
+        private static readonly object Spooler = new object();    // Mono loads its printer list unguarded: one print job at a time
 
         private readonly string _port;
         private readonly bool _rtl, _slip;
@@ -84,7 +85,7 @@ namespace PrintXP.POSPrinter
 
         public static bool CheckPrintDriver(string port)
         {
-            return !string.IsNullOrEmpty(port) && PrinterSettings.InstalledPrinters.Cast<string>().Any(p => string.Equals(p, port, StringComparison.OrdinalIgnoreCase));
+            lock (Spooler) return !string.IsNullOrEmpty(port) && PrinterSettings.InstalledPrinters.Cast<string>().Any(p => string.Equals(p, port, StringComparison.OrdinalIgnoreCase));
         }
 
         public static bool CheckKitchenPrintDriver(string basPt)
@@ -105,6 +106,7 @@ namespace PrintXP.POSPrinter
 
         public void PrintData(List<string[]> rows, int copies)
         {
+            lock (Spooler)
             for (int i = 0; i < copies; i++)
                 using (PrintDocument doc = new PrintDocument())
                 {
