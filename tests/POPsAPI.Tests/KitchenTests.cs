@@ -42,21 +42,12 @@ namespace POPsAPI.Tests
             Sql($"INSERT INTO ORDER_K (TAB_CODE, SALEDATE, CHECK_NO, SNO, LNO, TNO, USEMEMO) VALUES ('K11', '{Day}', '{check}', 1, 0, 2, 'WELL DONE')");
         }
 
-        private static string PdfText(string pdf)
-        {
-            using (Process p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true }))
-            {
-                string s = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                return s;
-            }
-        }
 
         // texts of the PDFs of a driver queue written since `since` that contain `token` (waits for the first one, then a little longer)
         private static string[] Pdfs(DateTime since, string token, int seconds = 90, string queue = "K01")
         {
             string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
-            Func<string[]> found = () => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > since).Select(PdfText)
+            Func<string[]> found = () => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > since).Select(DocumentPrinterTests.PdfText)
                 .Where(t => t.Contains(token)).ToArray();
             PrintingTests.WaitFor(() => found().Length > 0 ? "" : null, seconds);
             PrintingTests.Printed(queue);

@@ -61,18 +61,13 @@ namespace POPsAPI.Tests
             return dt.Rows[0];
         }
 
-        internal static string PdfText(string pdf)
-        {
-            ProcessStartInfo psi = new ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
-            using (Process p = Process.Start(psi)) { string s = p.StandardOutput.ReadToEnd(); p.WaitForExit(); return s; }
-        }
 
         // the text of the first PDF of the queue written after 'since' that holds 'token' and 'and'
         internal static string Printed(string queue, DateTime since, string token, int seconds = 90, string and = "")
         {
             string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
             return PrintingTests.WaitFor(() => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > since)
-                .Select(PdfText).FirstOrDefault(t => t.Contains(token) && t.Contains(and)), seconds);
+                .Select(DocumentPrinterTests.PdfText).FirstOrDefault(t => t.Contains(token) && t.Contains(and)), seconds);
         }
 
         internal static string Key(OrderID id) { return "SALEDATE = '" + id.SaleDate + "' AND CHECK_NO = '" + id.CheckNo + "'"; }

@@ -91,7 +91,7 @@ namespace POPsAPI.Tests
             };
         }
 
-        private static string PdfText(string pdf)
+        internal static string PdfText(string pdf)
         {
             ProcessStartInfo psi = new ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
             using (Process p = Process.Start(psi))

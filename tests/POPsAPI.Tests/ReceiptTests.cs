@@ -84,11 +84,6 @@ namespace POPsAPI.Tests
             finally { Sql("UPDATE POSUNIT SET PORT = 'R00' WHERE POS_ID = '01' AND UNITTYPE = 'R00'"); }
         }
 
-        private static string PdfText(string pdf)
-        {
-            ProcessStartInfo psi = new ProcessStartInfo("pdftotext", "-layout \"" + pdf + "\" -") { UseShellExecute = false, RedirectStandardOutput = true };
-            using (Process p = Process.Start(psi)) { string s = p.StandardOutput.ReadToEnd(); p.WaitForExit(); return s; }
-        }
 
         // runs the job and returns the texts of the PDFs printed on the driver queue since, once one holds the token
         private static string[] OnQueue(string queue, string token, Action job)
@@ -96,7 +91,7 @@ namespace POPsAPI.Tests
             DateTime start = DateTime.Now.AddSeconds(-1);
             job();
             string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
-            Func<string[]> printed = () => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > start).Select(PdfText).Where(t => t.Contains(token)).ToArray();
+            Func<string[]> printed = () => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > start).Select(DocumentPrinterTests.PdfText).Where(t => t.Contains(token)).ToArray();
             PrintingTests.WaitFor(() => printed().Length > 0 ? "" : null);
             PrintingTests.Printed(queue);     // further copies
             return printed();
