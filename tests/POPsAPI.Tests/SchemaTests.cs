@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Data;
 using System.Data.Common;
 using System.Linq;
@@ -12,16 +11,6 @@ namespace POPsAPI.Tests
     public class SchemaTests
     {
         const string Day = "20991231";
-
-        static DbProviderFactory Factory { get { return DbProviderFactories.GetFactory(ConfigurationManager.ConnectionStrings["POPs"].ProviderName); } }
-
-        static DbConnection Open()
-        {
-            var c = Factory.CreateConnection();
-            c.ConnectionString = ConfigurationManager.ConnectionStrings["POPs"].ConnectionString;
-            c.Open();
-            return c;
-        }
 
         static DataTable Query(DbConnection c, string sql, CommandType type = CommandType.Text, params object[] nameValues)
         {
@@ -73,7 +62,7 @@ namespace POPsAPI.Tests
         [Fact]
         public void F_CHECKNO_gives_the_next_check_number_of_the_business_day()
         {
-            using (var c = Open())
+            using (var c = TSqlStandInTests.Open())
             {
                 var t = Query(c, @"declare @ckey char(13)
                     select @ckey = dbo.F_CHECKNO('00:00')
@@ -89,7 +78,7 @@ namespace POPsAPI.Tests
         [Fact]
         public void F_KITCHEN_lists_items_modifiers_and_memos_per_printer_without_ORDER_D_columns()
         {
-            using (var c = Open())
+            using (var c = TSqlStandInTests.Open())
             {
                 OpenCheck(c, "ZS01", "90001");
                 var t = Query(c, @"SELECT PORT, A.QTY, NAME, A.SNO, A.LNO, MEMO, TNO + 1 AS TNO, OD.PRICE, IsEntertainer
@@ -106,7 +95,7 @@ namespace POPsAPI.Tests
         [Fact]
         public void PROC_SALE_PROCESS_posts_the_open_check_as_a_sale_and_frees_the_table()
         {
-            using (var c = Open())
+            using (var c = TSqlStandInTests.Open())
             {
                 OpenCheck(c, "ZS02", "90002");
                 Query(c, "DELETE FROM TAB WHERE TAB_CODE = 'ZS02' INSERT INTO TAB (TAB_CODE, NAME, STATE) VALUES ('ZS02', 'Z2', '1') SELECT 1");
@@ -131,7 +120,7 @@ namespace POPsAPI.Tests
         [Fact]
         public void Settings_give_messages_by_language_and_security_by_class()
         {
-            using (var c = Open())
+            using (var c = TSqlStandInTests.Open())
             {
                 var t = Query(c, @"SELECT (SELECT COALESCE(ARA, ENG) FROM MESSAGE WHERE MSG_ID = '1586') AS CHECK_ARA,
                     (SELECT ENG FROM MESSAGE WHERE MSG_ID = '1137') AS DELIVERY,

@@ -13,7 +13,7 @@ namespace POPsAPI.Tests
     {
         static DbProviderFactory Factory { get { return DbProviderFactories.GetFactory(ConfigurationManager.ConnectionStrings["POPs"].ProviderName); } }
 
-        static DbConnection Open()
+        internal static DbConnection Open()
         {
             var c = Factory.CreateConnection();
             c.ConnectionString = ConfigurationManager.ConnectionStrings["POPs"].ConnectionString;
