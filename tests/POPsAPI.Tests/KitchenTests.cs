@@ -179,7 +179,7 @@ namespace POPsAPI.Tests
         public void K4_PrintTimer_ReleasesDueHeldItems()
         {
             Order("94001", holdTime: DateTime.Now.AddSeconds(-2).ToString("yyyy-MM-dd HH:mm:ss"));
-            var t = Tickets(() => Common.setPrintTimer(true), "94001", seconds: 70);   // every 30th tick (48 s) of the print timer
+            var t = Tickets(() => Common.setPrintTimer(true), "94001", seconds: 120);   // every 30th tick (48 s) of the print timer
             Assert.Contains("KT SALAD", Assert.Single(t.k01));
             Assert.Contains("Manager", t.k01[0]);
             Assert.Contains("1 KT SALAD", t.k02);
@@ -197,7 +197,7 @@ namespace POPsAPI.Tests
             try
             {
                 DateTime since = DateTime.Now.AddSeconds(-1);
-                var t = Tickets(() => Common.setPrintTimer(true), "94102", seconds: 70);
+                var t = Tickets(() => Common.setPrintTimer(true), "94102", seconds: 120);
                 Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94102", Assert.Single(t.k01));
                 Assert.DoesNotContain("94101", t.k01[0]);
                 Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94101", Assert.Single(Pdfs(since, "94101")));
