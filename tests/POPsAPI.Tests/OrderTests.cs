@@ -295,7 +295,7 @@ namespace POPsAPI.Tests
         {
             string phone = Phone(), file = System.Configuration.ConfigurationManager.AppSettings["SmsOutboxFile"];
             OrderHelper.SendStatusSMS(phone, "00012", "Ready");
-            string line = PrintingTests.WaitFor(() => File.Exists(file) ? File.ReadAllLines(file).FirstOrDefault(l => l.Contains("\t" + phone + "\t")) : null);
+            string line = PrintingTests.WaitFor(() => File.Exists(file) ? PrintingTests.ReadShared(file).Split('\n').FirstOrDefault(l => l.Contains("\t" + phone + "\t")) : null);
             Assert.NotNull(line);
             Assert.Contains("Thank you for ordering from POPs Restaurant", line);
             Assert.Contains("Your Order number is: 00012", line);

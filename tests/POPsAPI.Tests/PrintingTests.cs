@@ -30,6 +30,17 @@ namespace POPsAPI.Tests
             return null;
         }
 
+        // reads a file that the library may be appending to at that moment (Mono refuses a writer while a plain reader has it open)
+        internal static string ReadShared(string file)
+        {
+            try
+            {
+                using (StreamReader r = new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                    return r.ReadToEnd();
+            }
+            catch (IOException) { return ""; }    // still held by its writer: read it on the next try
+        }
+
         // waits until the CUPS queue has printed every job sent to it (further copies of a printout)
         internal static void Printed(string queue)
         {

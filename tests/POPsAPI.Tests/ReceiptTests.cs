@@ -323,7 +323,7 @@ namespace POPsAPI.Tests
             try
             {
                 Oc.MakeFinalCheck(HD, "1201", new ArrayList(), new PAYINFO(), false, PrintTypeEnum.Receipt, true);
-                mail = PrintingTests.WaitFor(() => Directory.GetFiles(dir).Where(f => File.GetLastWriteTime(f) > start).Select(File.ReadAllText).FirstOrDefault(t => t.Contains("r12@guest.example") && t.TrimEnd().EndsWith("--")));   // the whole mail, not one being written
+                mail = PrintingTests.WaitFor(() => Directory.GetFiles(dir).Where(f => File.GetLastWriteTime(f) > start).Select(PrintingTests.ReadShared).FirstOrDefault(t => t.Contains("r12@guest.example") && t.TrimEnd().EndsWith("--")));   // the whole mail, not one being written
             }
             finally { Sql("UPDATE POSUNIT SET PORT = 'R00' WHERE POS_ID = '01' AND UNITTYPE = 'R00'"); }
             HasAll(mail, "To: r12@guest.example", "Subject: Final Bill", "content-type: application/pdf; name=\"\\\\" + HD + "1201.pdf\"");
