@@ -43,15 +43,10 @@ namespace POPsAPI.Tests
         }
 
 
-        // texts of the PDFs of a driver queue written since `since` that contain `token` (waits for the first one, then a little longer)
-        private static string[] Pdfs(DateTime since, string token, int seconds = 90, string queue = "K01")
+        // texts of the PDFs of a driver queue that are not in `before` (its files then) and contain `token`
+        private static string[] Pdfs(string[] before, string token, int seconds = 90, string queue = "K01")
         {
-            string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
-            Func<string[]> found = () => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > since).Select(DocumentPrinterTests.PdfText)
-                .Where(t => t.Contains(token)).ToArray();
-            PrintingTests.WaitFor(() => found().Length > 0 ? "" : null, seconds);
-            PrintingTests.Printed(queue);
-            return found();
+            return PrintingTests.NewPdfs(queue, before, seconds, token);
         }
 
         // what reached LPT1 (K02) after `offset`, once it holds `token`
@@ -70,10 +65,10 @@ namespace POPsAPI.Tests
         // runs the job; returns the K01 tickets (PDF texts holding pdfToken) and what reached K02 (LPT1) once it holds rawToken
         private static (string[] k01, string k02) Tickets(Action job, string pdfToken, string rawToken = null, int seconds = 90)
         {
-            DateTime since = DateTime.Now.AddSeconds(-1);
+            string[] before = PrintingTests.Pdfs("K01");
             long offset = new FileInfo(Lpt).Length;
             job();
-            return (Pdfs(since, pdfToken, seconds), Lpt1(offset, rawToken ?? pdfToken, seconds));
+            return (Pdfs(before, pdfToken, seconds), Lpt1(offset, rawToken ?? pdfToken, seconds));
         }
 
         private static string Hold(string check, int sno) => clsDBProcess.DBSelect($"SELECT ISNULL(CONVERT(VARCHAR(30), HOLDTIME), 'NULL') FROM ORDER_D WHERE SALEDATE = '{Day}' AND CHECK_NO = '{check}' AND SNO = {sno}", true);
@@ -84,9 +79,9 @@ namespace POPsAPI.Tests
         public void K1_PrintOrderAndKitchen_PrintsEachItemOnBothKitchenPrinters()
         {
             Order("91001", "C");   // carry-out
-            DateTime since = DateTime.Now.AddSeconds(-1);
+            string[] bills = PrintingTests.Pdfs("B00");
             var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "91001", false), "91001");
-            string bill = Assert.Single(Pdfs(since, "Check# 91-001", queue: "B00"));   // the order bill (lines of one time in any order)
+            string bill = Assert.Single(Pdfs(bills, "Check# 91-001", queue: "B00"));   // the order bill (lines of one time in any order)
             Assert.Matches(@"2\s+KT BURGER", bill);
             Assert.Matches(@"1\s+KT SALAD", bill);
             Assert.Equal(2, t.k01.Length);   // one ticket per item (CF122/6 = 0)
@@ -136,9 +131,9 @@ namespace POPsAPI.Tests
             Sql("INSERT INTO ITEM_PRINT (ITEM_CODE, BAS_PT) VALUES ('911101', 'PT103'), ('911102', 'PT103')");
             try
             {
-                DateTime since = DateTime.Now.AddSeconds(-1);
+                string[] before = PrintingTests.Pdfs("K04");
                 OrderHelper.PrintOrderAndKitchen(Day, "91004", false, false, true);
-                string[] labels = Pdfs(since, "KT SALAD", queue: "K04").Concat(Pdfs(since, "KT BURGER", queue: "K04")).ToArray();
+                string[] labels = Pdfs(before, "KT SALAD", queue: "K04").Concat(Pdfs(before, "KT BURGER", queue: "K04")).ToArray();
                 Assert.Equal(2, labels.Length);
                 Assert.Matches(@"2\s+KT BURGER[\s\S]*NO CHEESE[\s\S]*WELL DONE[\s\S]*Manager", labels[1]);
                 Assert.DoesNotContain("KT SALAD", labels[1]);
@@ -196,11 +191,11 @@ namespace POPsAPI.Tests
             Cf122(14, "1");   // table and check at the foot of the ticket
             try
             {
-                DateTime since = DateTime.Now.AddSeconds(-1);
+                string[] before = PrintingTests.Pdfs("K01");
                 var t = Tickets(() => Common.setPrintTimer(true), "94102", seconds: 120);
                 Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94102", Assert.Single(t.k01));
                 Assert.DoesNotContain("94101", t.k01[0]);
-                Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94101", Assert.Single(Pdfs(since, "94101")));
+                Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94101", Assert.Single(Pdfs(before, "94101")));
                 Assert.Matches(@"Manager[\s\S]*KT TABLE 11\s+94101[\s\S]*Manager[\s\S]*KT TABLE 11\s+94102", t.k02);
             }
             finally
@@ -262,12 +257,12 @@ namespace POPsAPI.Tests
         public void P2_RemotePrinter_PrintsRowsOnANamedPortOrPrinter()
         {
             var rows = new System.Collections.Generic.List<string[]> { PrintXP.POSPrinter.DocumentPrinter.GetContent("STR", "", "KT P2 PORT K01") };
-            DateTime since = DateTime.Now.AddSeconds(-1);
+            string[] before = PrintingTests.Pdfs("K01");
             RemotePrinter.PrintByPortName("K01", rows, 1, Models.Enum.PrintSizeEnum.Option0);   // POSUNIT unit type K01 -> printer K01
             rows[0] = PrintXP.POSPrinter.DocumentPrinter.GetContent("STR", "", "KT P2 PRINTER K01");
             RemotePrinter.Print("K01", rows, 1, Models.Enum.PrintSizeEnum.Default);
-            Assert.Single(Pdfs(since, "KT P2 PORT K01"));
-            Assert.Single(Pdfs(since, "KT P2 PRINTER K01"));
+            Assert.Single(Pdfs(before, "KT P2 PORT K01"));
+            Assert.Single(Pdfs(before, "KT P2 PRINTER K01"));
             Assert.Throws<POPsAPI.Exceptions.PrintFailedException>(() => RemotePrinter.Print("KT_NO_PRINTER", rows, 1, Models.Enum.PrintSizeEnum.Default));
         }
 

@@ -62,12 +62,10 @@ namespace POPsAPI.Tests
         }
 
 
-        // the text of the first PDF of the queue written after 'since' that holds 'token' and 'and'
-        internal static string Printed(string queue, DateTime since, string token, int seconds = 90, string and = "")
+        // the text of the first PDF added to the queue's folder since `before` (its files then) that holds 'token' and 'and'
+        internal static string Printed(string queue, string[] before, string token, int seconds = 90, string and = "")
         {
-            string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
-            return PrintingTests.WaitFor(() => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > since)
-                .Select(DocumentPrinterTests.PdfText).FirstOrDefault(t => t.Contains(token) && t.Contains(and)), seconds);
+            return PrintingTests.NewPdfs(queue, before, seconds, token, and).FirstOrDefault();
         }
 
         internal static string Key(OrderID id) { return "SALEDATE = '" + id.SaleDate + "' AND CHECK_NO = '" + id.CheckNo + "'"; }
@@ -305,15 +303,15 @@ namespace POPsAPI.Tests
         [Fact]
         public void InsertFinalPay_TurnsTheCheckIntoASaleAndPrintsTheFinalCheck()
         {
-            DateTime since = DateTime.Now.AddSeconds(-1);
+            string[] before = PrintingTests.Pdfs("R00");
             OrderID id = Place(NewOrder(OT.TAKEOUT, null, "I125"));
             string sale = null, text = null;
             WithSetting("124", 6, "1", () =>   // CF124/6: items on the check
             {
                 sale = Pay(id, "TAKEOUT", "I125", 25.92);
-                text = Printed("R00", since, id.SaleDate + "-" + id.CheckNo, 25, "IS12 BURGER");
+                text = Printed("R00", before, id.SaleDate + "-" + id.CheckNo, 25, "IS12 BURGER");
                 // the check is closed: paying it again fails and prints nothing
-                DateTime again = DateTime.Now;
+                string[] again = PrintingTests.Pdfs("R00");
                 Assert.False(SalesRepository.InsertFinalPay(new List<SCHKINFO> { new SCHKINFO { tab_code = "I125", saledate = id.SaleDate, check_num = id.CheckNo } }, "", SettleType.ORDER, "TAKEOUT", false, true, true, new PAYINFO(), 0, "", 25.92));
                 Assert.Null(Printed("R00", again, id.SaleDate + "-" + id.CheckNo, 8, "IS12 BURGER"));
             });
@@ -378,10 +376,11 @@ namespace POPsAPI.Tests
         public void InsertFinalPay_Delivery_PrintsTheDriverSettlement()
         {
             DateTime since = DateTime.Now.AddSeconds(-1);
+            string[] before = PrintingTests.Pdfs("R00");
             string emp = "D" + Rnd.Next(10000, 99999);
             string sale = DeliverySale(emp);
             Assert.Equal(emp, clsDBProcess.DBSelect("SELECT DEL_EMPCODE FROM SALE_DEL WHERE HDATE + HNO = '" + sale + "'", true));
-            string text = Printed("R00", since, "DRIVER " + emp);
+            string text = Printed("R00", before, "DRIVER " + emp);
             Assert.NotNull(text);
             Assert.Contains(sale, text);
             Assert.Contains("29.16", text);
@@ -393,9 +392,9 @@ namespace POPsAPI.Tests
         {
             string emp = "E" + Rnd.Next(10000, 99999);
             string sale = DeliverySale(emp);
-            DateTime since = DateTime.Now.AddSeconds(-1);
+            string[] before = PrintingTests.Pdfs("R00");
             Initializer.clsOrdCommon.PrintDeliverySummery(new[] { emp }, sale.Substring(0, 8));
-            string text = Printed("R00", since, "DRIVER " + emp);
+            string text = Printed("R00", before, "DRIVER " + emp);
             Assert.NotNull(text);
             Assert.Contains("29.16", text);
         }
@@ -411,9 +410,9 @@ namespace POPsAPI.Tests
             Assert.Contains("Address : 12 IS12 Road", al.Cast<string>());
             Assert.Contains("Phone   : " + phone, al.Cast<string>());
 
-            DateTime since = DateTime.Now.AddSeconds(-1);
+            string[] before = PrintingTests.Pdfs("K04");
             Initializer.clsOrdCommon.DirectPrint_DeliveryAddress(id.SaleDate, id.CheckNo);
-            string text = Printed("K04", since, phone);
+            string text = Printed("K04", before, phone);
             Assert.NotNull(text);
             Assert.Contains("12 IS12 Road", text);
             Assert.Contains("ring twice", text);

@@ -41,6 +41,22 @@ namespace POPsAPI.Tests
             catch (IOException) { return ""; }    // still held by its writer: read it on the next try
         }
 
+        // the PDFs of a CUPS queue's folder: a job's printouts are the files that were not there before it ran
+        internal static string[] Pdfs(string queue)
+        {
+            return Directory.GetFiles(Path.Combine(PrnDir, "pdf", queue), "*.pdf");
+        }
+
+        // texts of the PDFs added to the queue's folder since `before` (its files then) that hold every part:
+        // waits for the first one, then for the queue to print the rest (further copies)
+        internal static string[] NewPdfs(string queue, string[] before, int seconds, params string[] parts)
+        {
+            Func<string[]> found = () => Pdfs(queue).Except(before).Select(DocumentPrinterTests.PdfText).Where(t => parts.All(t.Contains)).ToArray();
+            WaitFor(() => found().Length > 0 ? "" : null, seconds);
+            Printed(queue);
+            return found();
+        }
+
         // waits until the CUPS queue has printed every job sent to it (further copies of a printout)
         internal static void Printed(string queue)
         {
@@ -117,14 +133,12 @@ namespace POPsAPI.Tests
         public void PrintData_DrawsTheRowsOnTheDriverPrinter()
         {
             string token = "TOKEN" + Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
-            DateTime start = DateTime.Now.AddSeconds(-2);
+            string[] before = PrintingTests.Pdfs("R00");
             Assert.True(DocumentPrinter.CheckPrintDriver("R00"));
             Assert.False(DocumentPrinter.CheckPrintDriver("NO_SUCH_PRINTER"));
             using (DocumentPrinter dp = new DocumentPrinter("R00", CALDEFEN.clsPOSPrint.PRINTTYPE.RCP, "ENG"))
                 dp.PrintData(Receipt(token), 1);
-            string dir = Path.Combine(PrintingTests.PrnDir, "pdf", "R00");
-            string text = PrintingTests.WaitFor(() => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > start).Select(PdfText).FirstOrDefault(t => t.Contains(token)));
-            Assert.NotNull(text);
+            string text = Assert.Single(PrintingTests.NewPdfs("R00", before, 90, token));
             Assert.Contains("TOTAL", text);
             Assert.Contains("12.34", text);
             Assert.Contains("VOID", text);

@@ -85,16 +85,12 @@ namespace POPsAPI.Tests
         }
 
 
-        // runs the job and returns the texts of the PDFs printed on the driver queue since, once one holds the token
+        // runs the job and returns the texts of the PDFs that it added to the driver queue, once one holds the token
         private static string[] OnQueue(string queue, string token, Action job)
         {
-            DateTime start = DateTime.Now.AddSeconds(-1);
+            string[] before = PrintingTests.Pdfs(queue);
             job();
-            string dir = Path.Combine(PrintingTests.PrnDir, "pdf", queue);
-            Func<string[]> printed = () => Directory.GetFiles(dir, "*.pdf").Where(f => File.GetLastWriteTime(f) > start).Select(DocumentPrinterTests.PdfText).Where(t => t.Contains(token)).ToArray();
-            PrintingTests.WaitFor(() => printed().Length > 0 ? "" : null);
-            PrintingTests.Printed(queue);     // further copies
-            return printed();
+            return PrintingTests.NewPdfs(queue, before, 90, token);
         }
 
         private static void HasAll(string text, params string[] parts)
@@ -317,13 +313,13 @@ namespace POPsAPI.Tests
             Sql("UPDATE SALE_H SET CUSTOMER_CODE = '12000012' WHERE HDATE = '" + HD + "' AND HNO = '1201'");
             string dir = System.Configuration.ConfigurationManager.AppSettings["SmtpPickupDirectory"];
             Directory.CreateDirectory(dir);
-            DateTime start = DateTime.Now.AddSeconds(-1);
+            string[] before = Directory.GetFiles(dir);
             string mail;
             Sql("UPDATE POSUNIT SET PORT = 'email' WHERE POS_ID = '01' AND UNITTYPE = 'R00'");
             try
             {
                 Oc.MakeFinalCheck(HD, "1201", new ArrayList(), new PAYINFO(), false, PrintTypeEnum.Receipt, true);
-                mail = PrintingTests.WaitFor(() => Directory.GetFiles(dir).Where(f => File.GetLastWriteTime(f) > start).Select(PrintingTests.ReadShared).FirstOrDefault(t => t.Contains("r12@guest.example") && t.TrimEnd().EndsWith("--")));   // the whole mail, not one being written
+                mail = PrintingTests.WaitFor(() => Directory.GetFiles(dir).Except(before).Select(PrintingTests.ReadShared).FirstOrDefault(t => t.Contains("r12@guest.example") && t.TrimEnd().EndsWith("--")));   // the whole mail, not one being written
             }
             finally { Sql("UPDATE POSUNIT SET PORT = 'R00' WHERE POS_ID = '01' AND UNITTYPE = 'R00'"); }
             HasAll(mail, "To: r12@guest.example", "Subject: Final Bill", "content-type: application/pdf; name=\"\\\\" + HD + "1201.pdf\"");
