@@ -30,28 +30,7 @@ namespace POPsAPI.Tests
                 + "INSERT INTO ITEM (ITEM_CODE, NAME1, PRICE) VALUES ('" + Item + "', 'MS15 Burger', 7.5)\n"
                 + "DELETE FROM TAB WHERE TAB_CODE = '" + Table + "'\n"
                 + "INSERT INTO TAB (TAB_CODE, NAME) VALUES ('" + Table + "', 'MS15')", true);
-            SignalRManager.RegisterHandler(Key, BranchSide);
-        }
-
-        // the branch program's command dispatcher (not in the tree): it answers with the branch's own code;
-        // it prints nothing here (order printing is O1's) so as to leave the shared printer queues alone
-        static object BranchSide(Request r)
-        {
-            CommandsReceiver d = new CommandsReceiver();
-            switch (r.CommandName)
-            {
-                case "get_version":
-                    return Util.GetPOPsVersion();
-                case "get_order_status":
-                    return CommandReceiverUtil.GetOrderStatus(d.GetOptionalCommandData<List<KeyValuePair<string, string>>>(r.CommandData, 0, true));
-                case "place_order":
-                    OrderID id = OrderRepository.InsertOrder(d.GetOptionalCommandData<Order>(r.CommandData, 0, true),
-                        d.GetOptionalCommandData<InsertOrderBundle>(r.CommandData, 2, true) ?? new InsertOrderBundle { PrintKitchen = false, PrintOrder = false },
-                        d.GetOptionalCommandData<SourceTypeEnum>(r.CommandData, 1), d.GetOptionalCommandData<string>(r.CommandData, 5),
-                        d.GetOptionalCommandData<string>(r.CommandData, 3), d.GetOptionalCommandData<string>(r.CommandData, 4));
-                    return id.SaleDate + id.CheckNo;
-            }
-            throw new NotSupportedException(r.CommandName);
+            SignalRManager.RegisterHandler(Key, new CommandsReceiver().Receive);   // the branch's receiver, connected with the branch's key
         }
 
         static string Sql(string sql) { return clsDBProcess.DBSelect(sql, true); }
@@ -108,6 +87,9 @@ namespace POPsAPI.Tests
                 new StatusOrder { RemoteSaleDate = saledate, RemoteCheckNo = checkNo },
                 new StatusOrder { RemoteSaleDate = "20991231", RemoteCheckNo = "99999" } }.GroupBy(o => Branch).Single()).Result;
             Assert.Equal(new ORD_SENDER.StatusEnum?[] { ORD_SENDER.StatusEnum.InProcess, ORD_SENDER.StatusEnum.NotFound }, status.Select(s => s.Key));
+
+            order.OrderItems.Add(new OrderItem { Name = "MS15 NO SUCH ITEM", Qty = 1, OverridePrice = 1 });   // the branch has no such item
+            Assert.Equal(ORD_SENDER.SendOrderEnum.NoItemError, ORD_SENDER.SendToBranch(Branch, order, new OrderID("20991231", "00017"), null, 20).Result.Item1);
         }
 
         [Fact]
