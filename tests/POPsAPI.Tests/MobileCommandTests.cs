@@ -129,6 +129,9 @@ namespace POPsAPI.Tests
             Assert.Equal("10.000 2.000 DC101 -", Q("SELECT CONVERT(varchar, DC_RATE) + ' ' + CONVERT(varchar, DC_ALL) + ' ' + DC_RATE_BAS + ' ' + ISNULL(DC_AMT_BAS, '-') FROM ORDER_H WHERE SALEDATE = '21140105'").TrimEnd());
             Call("ApplyDiscount", "21140105", "00001", 0.0, 5.0);
             Assert.Equal("5.000 5.000 [] DC102", Q("SELECT CONVERT(varchar, DC_AMT) + ' ' + CONVERT(varchar, DC_ALL) + ' [' + RTRIM(DC_RATE_BAS) + '] ' + ISNULL(DC_AMT_BAS, '-') FROM ORDER_H WHERE SALEDATE = '21140105'"));
+            Exec("DELETE FROM BAS_D WHERE BASH_CODE = 'DC' AND BASD_CODE = '114'; INSERT INTO BAS_D (BASH_CODE, BASD_CODE, NAME, FILED2, HIDE) VALUES ('DC', '114', '2.50 OFF', '2.5', '0')");
+            Call("ApplyDiscount", "21140105", "00001", 0.0, 2.5);   // an amount with cents is applied with its code too
+            Assert.Equal("2.500 DC114", Q("SELECT CONVERT(varchar, DC_ALL) + ' ' + ISNULL(DC_AMT_BAS, '-') FROM ORDER_H WHERE SALEDATE = '21140105'"));
         }
 
         [Fact]

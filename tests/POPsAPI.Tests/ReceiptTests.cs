@@ -307,22 +307,29 @@ namespace POPsAPI.Tests
         [Fact]
         public void R12_EmailedReceipt_IsMailedToTheCustomerAsPdf()
         {
-            Sale("R12", "1201");
-            Sql("DELETE FROM CUSTOMER WHERE CUSTOMER_CODE = '12000012'");
-            Sql("INSERT INTO CUSTOMER (CUSTOMER_CODE, LASTNAME, Mail) VALUES ('12000012', 'Mailer', 'r12@guest.example')");
-            Sql("UPDATE SALE_H SET CUSTOMER_CODE = '12000012' WHERE HDATE = '" + HD + "' AND HNO = '1201'");
+            string[] hnos = { "1201", "1202" };     // two customers' final checks, e-mailed one right after the other
+            foreach (string hno in hnos)
+            {
+                Sale("R12", hno);
+                Sql("DELETE FROM CUSTOMER WHERE CUSTOMER_CODE = '1200" + hno + "'");
+                Sql("INSERT INTO CUSTOMER (CUSTOMER_CODE, LASTNAME, Mail) VALUES ('1200" + hno + "', 'Mailer', 'r12-" + hno + "@guest.example')");
+                Sql("UPDATE SALE_H SET CUSTOMER_CODE = '1200" + hno + "' WHERE HDATE = '" + HD + "' AND HNO = '" + hno + "'");
+            }
             string dir = System.Configuration.ConfigurationManager.AppSettings["SmtpPickupDirectory"];
             Directory.CreateDirectory(dir);
-            string[] before = Directory.GetFiles(dir);
-            string mail;
+            string[] before = Directory.GetFiles(dir), mails;
             Sql("UPDATE POSUNIT SET PORT = 'email' WHERE POS_ID = '01' AND UNITTYPE = 'R00'");
             try
             {
-                Oc.MakeFinalCheck(HD, "1201", new ArrayList(), new PAYINFO(), false, PrintTypeEnum.Receipt, true);
-                mail = PrintingTests.WaitFor(() => Directory.GetFiles(dir).Except(before).Select(PrintingTests.ReadShared).FirstOrDefault(t => t.Contains("r12@guest.example") && t.TrimEnd().EndsWith("--")));   // the whole mail, not one being written
+                foreach (string hno in hnos)
+                    Oc.MakeFinalCheck(HD, hno, new ArrayList(), new PAYINFO(), false, PrintTypeEnum.Receipt, true);
+                mails = hnos.Select(hno => PrintingTests.WaitFor(() => Directory.GetFiles(dir).Except(before).Select(PrintingTests.ReadShared)
+                    .FirstOrDefault(t => t.Contains("r12-" + hno + "@guest.example") && t.TrimEnd().EndsWith("--")))).ToArray();   // the whole mail, not one being written
             }
             finally { Sql("UPDATE POSUNIT SET PORT = 'R00' WHERE POS_ID = '01' AND UNITTYPE = 'R00'"); }
-            HasAll(mail, "To: r12@guest.example", "Subject: Final Bill", "content-type: application/pdf; name=\"\\\\" + HD + "1201.pdf\"");
+            for (int i = 0; i < hnos.Length; i++)   // each customer gets one mail, with his own check
+                HasAll(mails[i], "To: r12-" + hnos[i] + "@guest.example", "Subject: Final Bill", "content-type: application/pdf; name=\"\\\\" + HD + hnos[i] + ".pdf\"");
+            string mail = mails[0];
             string b64 = mail.Substring(mail.IndexOf("content-disposition: attachment")).Split(new[] { "\n\n", "\r\n\r\n" }, StringSplitOptions.None)[1];
             string pdf = Latin1.GetString(Convert.FromBase64String(b64.Split('-')[0].Replace("\r", "").Replace("\n", "")));
             HasAll(pdf, "%PDF", "/Subtype/Image");     // the receipt drawn as an image (DocumentPrinter.PrintRec) wrapped in a PDF

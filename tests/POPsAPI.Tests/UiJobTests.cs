@@ -68,6 +68,11 @@ namespace POPsAPI.Tests
             oc.WriteCDP("Total", "12.50", "Change", "0.50");       // on its own thread
             Assert.Contains(line, Serial(at, line));
 
+            line = "\x1B@SU Caf?         5.00Change          0.50";   // é is one letter, one byte, one column
+            at = new FileInfo("/tmp/prn/serial.bin").Length;
+            oc.WriteCDP("SU Café", "5.00", "Change", "0.50");
+            Assert.Contains(line, Serial(at, line));
+
             at = new FileInfo("/tmp/prn/serial.bin").Length;
             oc.ClearCDPWait();                                     // the welcome text (POSUNIT C00 VALUE1/2) after 10 s
             Assert.DoesNotContain(welcome, Serial(at, welcome, 80));
@@ -142,7 +147,7 @@ namespace POPsAPI.Tests
                  "INSERT INTO ORDER_D (TAB_CODE, SALEDATE, CHECK_NO, SNO, LNO, ITEM_CODE, QTY, PRICE) VALUES ('Z16T', '19000116', '00016', 1, 0, 'Z16I', 2, 9)");
             Assert.Equal(SourceTypeEnum.CALLCENTER, Util.GetPlaceType("19000116", "00016"));
             Assert.Equal("P16", Util.GetPagerNumber("19000116", "00016"));
-            Assert.Equal(4.5, double.Parse(Util.GetItemPrice("19000116", "00016", "1", "0")));
+            Assert.Equal(9, double.Parse(Util.GetItemPrice("19000116", "00016", "1", "0")));   // ORDER_D.PRICE is the unit price of the line of 2
             Assert.Equal(new[] { 5.0, 6, 5, 7 }, new[] { ITEM_PRICE.SALES_PRICE, ITEM_PRICE.DISPOSEABLE_PRICE, ITEM_PRICE.TAKEAWAY_PRICE, ITEM_PRICE.DELIVERY_PRICE }
                 .Select(t => double.Parse(Util.GetItemPrice("Z16I", t))));
             TaxInfo tax = Util.GetTaxesInfo();

@@ -202,10 +202,10 @@ namespace POPsAPI.Helper
         {
             StringBuilder sql = new StringBuilder();
             sql.AppendLine("DECLARE @dcRateBas char(5)");
-            sql.AppendLine(string.Format("SELECT @dcRateBas = bash_code + cast(basd_code as varchar) from bas_d where bash_code = 'DC' AND BASD_CODE <> '999' AND cast(FILED1 as decimal) = {0}", dc_rate));
+            sql.AppendLine(string.Format("SELECT @dcRateBas = bash_code + cast(basd_code as varchar) from bas_d where bash_code = 'DC' AND BASD_CODE <> '999' AND cast(FILED1 as decimal(18, 3)) = {0}", dc_rate));
 
             sql.AppendLine("DECLARE @dcAmtBas  char(5)");
-            sql.AppendLine(string.Format("SELECT @dcAmtBas = bash_code + cast(basd_code as varchar) from bas_d where bash_code = 'DC' AND BASD_CODE <> '999' AND cast(FILED2 as decimal) = {0}", dc_amt));
+            sql.AppendLine(string.Format("SELECT @dcAmtBas = bash_code + cast(basd_code as varchar) from bas_d where bash_code = 'DC' AND BASD_CODE <> '999' AND cast(FILED2 as decimal(18, 3)) = {0}", dc_amt));
             sql.AppendLine();
             sql.AppendLine("  UPDATE ORDER_H");
             sql.AppendLine(string.Format("  SET DC_RATE = {0}", dc_rate));

@@ -144,7 +144,7 @@ namespace POPsAPI.Helper
         }
         public static string GetItemPrice(string saleDate, string check_no, string sno, string lno)
         {
-            string result = clsDBProcess.DBSelect($"select (PRICE/cast(Qty as float)) from ORDER_D where SALEDATE='{EscapeSqlValue(saleDate)}' and CHECK_NO='{EscapeSqlValue(check_no)}' and SNO='{EscapeSqlValue(sno)}' and LNO='{EscapeSqlValue(lno)}'", true);
+            string result = clsDBProcess.DBSelect($"select PRICE from ORDER_D where SALEDATE='{EscapeSqlValue(saleDate)}' and CHECK_NO='{EscapeSqlValue(check_no)}' and SNO='{EscapeSqlValue(sno)}' and LNO='{EscapeSqlValue(lno)}'", true);
 
             return result;
         }

@@ -503,13 +503,7 @@ namespace POPsAPI.Common
             bWorker.DoWork += BWorker_DoWork;
             bWorker.RunWorkerCompleted += BWorker_RunWorkerCompleted;
 
-            arrayList = arr;
-            SaleDate = saledate;
-            CheckNumber = check_num;
-            CustEmail = CustomerEmail;
-            EmailTitle = Title;
-
-            bWorker.RunWorkerAsync();
+            bWorker.RunWorkerAsync(new object[] { arr, saledate, check_num, CustomerEmail, Title });
 
         }
 
@@ -522,6 +516,8 @@ namespace POPsAPI.Common
         {
             lock (WorkerLock)
             {
+                object[] mail = (object[])e.Argument;
+                arrayList = (List<string[]>)mail[0]; SaleDate = (string)mail[1]; CheckNumber = (string)mail[2]; CustEmail = (string)mail[3]; EmailTitle = (string)mail[4];
                 if (string.IsNullOrEmpty(CustEmail))
                 {
                     if (!EmailSender.CanSendEmail)

@@ -62,9 +62,12 @@ namespace ZENMETOR.Util
             return DateTime.TryParse(value, out d) ? d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) : null;
         }
 
+        // 영수증 프린터 (raw path) 의 코드 페이지로 센다: 글자당 1 바이트 (Mono 의 Encoding.Default 는 UTF-8)
+        private static readonly Encoding PrinterEncoding = Encoding.GetEncoding(1256);
+
         public static int GetByteLen(string value)
         {
-            return Encoding.Default.GetByteCount(value ?? "");
+            return PrinterEncoding.GetByteCount(value ?? "");
         }
 
         // 바이트 수로 자르기 (글자 단위)
@@ -73,7 +76,7 @@ namespace ZENMETOR.Util
             int bytes = 0, i = 0;
             for (; i < value.Length; i++)
             {
-                bytes += Encoding.Default.GetByteCount(value.Substring(i, 1));
+                bytes += PrinterEncoding.GetByteCount(value.Substring(i, 1));
                 if (bytes > maxBytes) break;
             }
             return value.Substring(0, i);
