@@ -75,6 +75,15 @@ namespace POPsAPI.Tests
 
         private static void Cf122(int field, string value) => Sql($"UPDATE BAS_D SET FILED{field} = '{value}' WHERE BASH_CODE = 'CF' AND BASD_CODE = '122'");
 
+        // runs the action with the label printer PT103 (POSUNIT K03, printed on the CUPS queue K04) for the items
+        private static void WithLabelPrinter(Action action, params string[] items)
+        {
+            Sql("DELETE FROM POSUNIT WHERE POS_ID = '01' AND UNITTYPE = 'K03'; INSERT INTO POSUNIT (POS_ID, UNITTYPE, BAS_PT, PORT, NAME) VALUES ('01', 'K03', 'PT103', 'K04', 'KT LABEL')");
+            Sql("INSERT INTO ITEM_PRINT (ITEM_CODE, BAS_PT) VALUES " + string.Join(", ", items.Select(i => $"('{i}', 'PT103')")));
+            try { action(); }
+            finally { Sql("DELETE FROM POSUNIT WHERE POS_ID = '01' AND UNITTYPE = 'K03'; DELETE FROM ITEM_PRINT WHERE BAS_PT = 'PT103'"); }
+        }
+
         [Fact]
         public void K1_PrintOrderAndKitchen_PrintsEachItemOnBothKitchenPrinters()
         {
@@ -94,14 +103,20 @@ namespace POPsAPI.Tests
         [Fact]
         public void K1_Update_PrintsOnlyLinesAddedSinceTheLastSave()
         {
-            Order("91002");
-            Sql($"UPDATE ORDER_D SET REG_DATE = DATEADD(minute, -10, GETDATE()) WHERE SALEDATE = '{Day}' AND CHECK_NO = '91002' AND SNO = 1");
-            Sql($"UPDATE ORDER_H SET LAST_DATE = DATEADD(minute, -5, GETDATE()) WHERE SALEDATE = '{Day}' AND CHECK_NO = '91002'");
-            var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "91002", true, false, true), "91002");
-            Assert.Contains("UPDATE", Assert.Single(t.k01));
-            Assert.Contains("KT SALAD", t.k01[0]);
-            Assert.Contains("KT SALAD", t.k02);
-            Assert.DoesNotContain("KT BURGER", t.k01[0] + t.k02);
+            // placed, then updated with one more line, through InsertOrder as a front end does
+            var order = new Models.Order { OrderType = Models.Order.OrderTypeEnum.DINEIN, TableCode = "K11" };
+            foreach (double qty in new[] { 2, 4, 1 })
+                order.OrderItems.Add(new Models.OrderItem { ItemCode = "911101", Qty = qty, OverridePrice = 9 });
+            Models.OrderID id = POPsAPI.Repositories.OrderRepository.InsertOrder(order, new POPsAPI.Repositories.Bundle.InsertOrderBundle { PrintKitchen = false, PrintOrder = false }, Models.Enum.SourceTypeEnum.MYPOPS_MOBILE, null);
+            foreach (int qty in new[] { 3, 6 })
+            {
+                order.OrderItems.Add(new Models.OrderItem { ItemCode = "911102", Qty = qty, OverridePrice = 5 });
+                var t = Tickets(() => POPsAPI.Repositories.OrderRepository.InsertOrder(order, new POPsAPI.Repositories.Bundle.InsertOrderBundle { PrintOrder = false }, Models.Enum.SourceTypeEnum.MYPOPS_MOBILE, null, id.SaleDate, id.CheckNo), id.CheckNo);
+                Assert.Contains("UPDATE", Assert.Single(t.k01));
+                Assert.Matches(qty + @"\s+KT SALAD", t.k01[0]);
+                Assert.Contains(qty + " KT SALAD", t.k02);
+                Assert.DoesNotContain("KT BURGER", t.k01[0] + t.k02.Substring(t.k02.IndexOf(id.CheckNo)));
+            }
         }
 
         [Fact]
@@ -127,9 +142,7 @@ namespace POPsAPI.Tests
         public void K1_LabelPrinterPT103_PrintsOneLabelPerItem()
         {
             Order("91004");
-            Sql("DELETE FROM POSUNIT WHERE POS_ID = '01' AND UNITTYPE = 'K03'; INSERT INTO POSUNIT (POS_ID, UNITTYPE, BAS_PT, PORT, NAME) VALUES ('01', 'K03', 'PT103', 'K04', 'KT LABEL')");
-            Sql("INSERT INTO ITEM_PRINT (ITEM_CODE, BAS_PT) VALUES ('911101', 'PT103'), ('911102', 'PT103')");
-            try
+            WithLabelPrinter(() =>
             {
                 string[] before = PrintingTests.Pdfs("K04");
                 OrderHelper.PrintOrderAndKitchen(Day, "91004", false, false, true);
@@ -137,22 +150,28 @@ namespace POPsAPI.Tests
                 Assert.Equal(2, labels.Length);
                 Assert.Matches(@"2\s+KT BURGER[\s\S]*NO CHEESE[\s\S]*WELL DONE[\s\S]*Manager", labels[1]);
                 Assert.DoesNotContain("KT SALAD", labels[1]);
-            }
-            finally
-            {
-                Sql("DELETE FROM POSUNIT WHERE POS_ID = '01' AND UNITTYPE = 'K03'; DELETE FROM ITEM_PRINT WHERE BAS_PT = 'PT103'");
-            }
+            }, "911101", "911102");
         }
 
         [Fact]
         public void K2_PrintKitchenNow_FiresTheHeldItem()
         {
             Order("92001", holdTime: DateTime.Now.AddHours(1).ToString("yyyy-MM-dd HH:mm:ss"));
-            var t = Tickets(() => Common.Printout(Common.PrintKitchenNow(Day, "92001", "2", true)), "92001");
-            Assert.Contains("KT SALAD", Assert.Single(t.k01));
-            Assert.Contains("KT TABLE 11", t.k01[0]);
-            Assert.Contains("1 KT SALAD", t.k02);
-            Assert.DoesNotContain("KT BURGER", t.k01[0] + t.k02);
+            Cf122(14, "1");   // table and check at the foot of the ticket, also on the label of the held cola
+            try
+            {
+                WithLabelPrinter(() =>
+                {
+                    string[] labels = PrintingTests.Pdfs("K04");
+                    var t = Tickets(() => Common.Printout(Common.PrintKitchenNow(Day, "92001", "2", true)), "92001");
+                    Assert.Contains("KT SALAD", Assert.Single(t.k01));
+                    Assert.Contains("KT TABLE 11", t.k01[0]);
+                    Assert.Contains("1 KT SALAD", t.k02);
+                    Assert.DoesNotContain("KT BURGER", t.k01[0] + t.k02);
+                    Assert.Matches(@"1\s+KT SALAD[\s\S]*KT TABLE 11\s+92001", Assert.Single(Pdfs(labels, "KT SALAD", queue: "K04")));
+                }, "911102");
+            }
+            finally { Cf122(14, "0"); }
             Assert.Equal("NULL", Hold("92001", 2));
         }
 
@@ -191,12 +210,17 @@ namespace POPsAPI.Tests
             Cf122(14, "1");   // table and check at the foot of the ticket
             try
             {
-                string[] before = PrintingTests.Pdfs("K01");
-                var t = Tickets(() => Common.setPrintTimer(true), "94102", seconds: 120);
-                Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94102", Assert.Single(t.k01));
-                Assert.DoesNotContain("94101", t.k01[0]);
-                Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94101", Assert.Single(Pdfs(before, "94101")));
-                Assert.Matches(@"Manager[\s\S]*KT TABLE 11\s+94101[\s\S]*Manager[\s\S]*KT TABLE 11\s+94102", t.k02);
+                WithLabelPrinter(() =>   // the held salads go to the label printer too: each label with its own table and check
+                {
+                    string[] before = PrintingTests.Pdfs("K01"), labels = PrintingTests.Pdfs("K04");
+                    var t = Tickets(() => Common.setPrintTimer(true), "94102", seconds: 120);
+                    Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94102", Assert.Single(t.k01));
+                    Assert.DoesNotContain("94101", t.k01[0]);
+                    Assert.Matches(@"KT SALAD[\s\S]*Manager[\s\S]*KT TABLE 11\s+94101", Assert.Single(Pdfs(before, "94101")));
+                    Assert.Matches(@"Manager[\s\S]*KT TABLE 11\s+94101[\s\S]*Manager[\s\S]*KT TABLE 11\s+94102", t.k02);
+                    foreach (string check in new[] { "94101", "94102" })
+                        Assert.Matches(@"KT SALAD[\s\S]*KT TABLE 11\s+" + check, Assert.Single(Pdfs(labels, check, queue: "K04")));
+                }, "911102");
             }
             finally
             {
@@ -251,6 +275,16 @@ namespace POPsAPI.Tests
             Common.Printout(new SortedList { { "PT102", new ArrayList { "PRTF(@)", kitchen, "PRTF(CUT,F)" } } });   // kitchen lists by printer key
             string raw = Lpt1(offset, kitchen);
             Assert.InRange(raw.IndexOf(cash), 0, raw.IndexOf(kitchen));
+
+            // a printer whose COM port cannot be opened is reported and skipped: the printers after it still print
+            Sql("DELETE FROM POSUNIT WHERE POS_ID = '01' AND UNITTYPE = 'K05'; INSERT INTO POSUNIT (POS_ID, UNITTYPE, BAS_PT, PORT, NAME) VALUES ('01', 'K05', 'PT100', 'COM8', 'KT DEAD KITCHEN')");
+            try
+            {
+                offset = new FileInfo(Lpt).Length;
+                Common.kitchenPrintout(new SortedList { { "PT100", new ArrayList { "KT P1 DEAD" } }, { "PT102", new ArrayList { "PRTF(@)", kitchen + " AFTER", "PRTF(CUT,F)" } } });
+                Assert.Contains(kitchen + " AFTER", Lpt1(offset, kitchen + " AFTER", 10));
+            }
+            finally { Sql("DELETE FROM POSUNIT WHERE POS_ID = '01' AND UNITTYPE = 'K05'"); }
         }
 
         [Fact]

@@ -56,13 +56,17 @@ namespace POPsAPI.Common
 			{
 				arr = new List<string[]>();
 				ArrayList alTemp = (ArrayList)slStn[ keys ];
+				// 보류 주문 (_saledate 없음): 티켓마다 자기 테이블, 일자, 체크 번호
+				string tablename = _saledate == string.Empty ? ((string[])alTemp[0])[12] : _tablename;
+				string saledate = _saledate == string.Empty ? keys.Substring( 0, 8 ) : _saledate;
+				string check_no = _saledate == string.Empty ? keys.Substring( 8, 5 ) : _check_no;
 
 				arr.Add( PrintXP.POSPrinter.DocumentPrinter.GetContent ( "STR", "", "" ) );
 
 				StringBuilder sb = new StringBuilder();
 				sb.AppendLine("SELECT dbo.F_GETCUSTOMERNAME(CUSTOMER_CODE) AS NAME");
 				sb.AppendLine("FROM ORDER_H");
-				sb.AppendLine("WHERE SALEDATE + CHECK_NO = '" + EscapeSql( _saledate+_check_no ) + "'");
+				sb.AppendLine("WHERE SALEDATE + CHECK_NO = '" + EscapeSql( saledate+check_no ) + "'");
 				string temps = clsDBProcess.DBSelect( sb.ToString(), true );
 
 				if( temps != string.Empty )
@@ -207,7 +211,7 @@ namespace POPsAPI.Common
 					}
 				}
 
-				InsertTail( arr, _custinfo, _tablename, _saledate, _check_no, _m_tinfo );
+				InsertTail( arr, _custinfo, tablename, saledate, check_no, _m_tinfo );
 				alps.Add( arr );
 			}
 

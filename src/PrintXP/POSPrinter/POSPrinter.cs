@@ -61,6 +61,10 @@ namespace PrintXP.POSPrinter
             {
                 return -4;
             }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                return -1;      // 포트를 열 수 없음
+            }
         }
 
         protected abstract bool Send(byte[] data);
@@ -115,11 +119,11 @@ namespace PrintXP.POSPrinter
             : base(port, printType, language)
         {
             _serial = new SerialPort(DevicePath(port), baudRate, parity, dataBits, StopBits.One) { Handshake = handshake, WriteTimeout = 10000 };
-            _serial.Open();
         }
 
         protected override bool Send(byte[] data)
         {
+            if (!_serial.IsOpen) _serial.Open();
             _serial.Write(data, 0, data.Length);
             return true;
         }

@@ -499,14 +499,9 @@ namespace POPsAPI.Common
 
 		private int CheckPort(string _port)
 		{
-			try
+			using (SerialPOSPrinter printer = new SerialPOSPrinter(_port, 9600, 8, Parity.None, Handshake.None, PRINTTYPE.LPT, clsConfig.CFLang))
 			{
-				new SerialPOSPrinter(_port, 9600, 8, Parity.None, Handshake.None, PRINTTYPE.LPT, clsConfig.CFLang).Dispose();
-				return 0;
-			}
-			catch (Exception)
-			{
-				return -1;
+				return printer.PrintData(new ArrayList(), 0);   // 보낼 것 없이 포트만 연다: 열 수 없으면 -1
 			}
 		}
 
