@@ -82,6 +82,27 @@ BEGIN
 END
 GO
 
+/* ---- taxes ---- */
+/* the part of tax @n (1, 2, 3) in the amount of tax @tax, split over the tax rates of CF101..CF103 (FILED2) in proportion, rounded to
+   3 places, tax 3 taking the rest; all of it tax 1 when no rate counts. @charge 0: every rate (ORDER_H.TAX, see PROC_SALE_PROCESS);
+   5 / 6: the rates of the taxes on the surcharge / on the delivery charge (FILED5 / FILED6 set), the taxes the library computed
+   SURCHARGE_TAX / DEL_CHARGE_TAX with */
+CREATE FUNCTION dbo.F_TAX_SPLIT(@tax numeric(11,3), @n int, @charge int) RETURNS numeric(11,3) AS
+BEGIN
+    DECLARE @R1 numeric(9,4), @R2 numeric(9,4), @R3 numeric(9,4), @T1 numeric(11,3), @T2 numeric(11,3)
+    SELECT @R1 = ISNULL(SUM(CASE WHEN B.BASD_CODE = '101' THEN B.RATE END), 0), @R2 = ISNULL(SUM(CASE WHEN B.BASD_CODE = '102' THEN B.RATE END), 0),
+           @R3 = ISNULL(SUM(CASE WHEN B.BASD_CODE = '103' THEN B.RATE END), 0)
+    FROM (SELECT BASD_CODE, CASE WHEN ISNULL(FILED2, '') = '' THEN 0
+                                 WHEN @charge = 5 AND ISNULL(FILED5, '') IN ('', '0') THEN 0
+                                 WHEN @charge = 6 AND ISNULL(FILED6, '') IN ('', '0') THEN 0
+                                 ELSE CAST(FILED2 AS numeric(9,4)) END AS RATE
+          FROM BAS_D WHERE BASH_CODE = 'CF' AND BASD_CODE IN ('101', '102', '103')) B
+    SET @T1 = CASE WHEN @R1 + @R2 + @R3 = 0 THEN ISNULL(@tax, 0) ELSE ROUND(ISNULL(@tax, 0) * @R1 / (@R1 + @R2 + @R3), 3) END
+    SET @T2 = CASE WHEN @R1 + @R2 + @R3 = 0 THEN 0 ELSE ROUND(ISNULL(@tax, 0) * @R2 / (@R1 + @R2 + @R3), 3) END
+    RETURN CASE @n WHEN 1 THEN @T1 WHEN 2 THEN @T2 ELSE ISNULL(@tax, 0) - @T1 - @T2 END
+END
+GO
+
 /* ---- security: the employee code when the employee's class (BASH_SC) reaches the class the function 'SUnnn'
         requires (its BAS_D FILED1, empty = anybody), 'X' when it does not, NULL when there is no such employee ---- */
 CREATE FUNCTION dbo.F_SECURITY(@password nvarchar(50), @su varchar(5)) RETURNS varchar(6) AS
