@@ -118,6 +118,7 @@ namespace POPsAPI.Tests
             OrderID id = Place(NewOrder(OT.TAKEOUT, phone, "I121"));
 
             Assert.Equal(5, id.CheckNo.Length);
+            Assert.Equal(DateTime.Now.AddHours(-6).ToString("yyyyMMdd"), id.SaleDate);   // the business day (CF110: it starts at 06:00)
             DataRow h = Head(id);
             Assert.Equal(id.CheckNo, h["CHECK_NO"].ToString());
             Assert.Equal("I121", h["TAB_CODE"].ToString());
@@ -304,6 +305,7 @@ namespace POPsAPI.Tests
         public void InsertFinalPay_TurnsTheCheckIntoASaleAndPrintsTheFinalCheck()
         {
             string[] before = PrintingTests.Pdfs("R00");
+            Exec("IF NOT EXISTS (SELECT 1 FROM TAB WHERE TAB_CODE = 'I125') INSERT INTO TAB (TAB_CODE, NAME) VALUES ('I125', N'IS12')");
             OrderID id = Place(NewOrder(OT.TAKEOUT, null, "I125"));
             string sale = null, text = null;
             WithSetting("124", 6, "1", () =>   // CF124/6: items on the check
@@ -322,6 +324,8 @@ namespace POPsAPI.Tests
             Assert.Equal(25.92m, (decimal)h[0]);
             Assert.Equal(1.92m, (decimal)h[1]);
             Assert.Equal(2, Rows("SELECT * FROM SALE_D WHERE HDATE + HNO = '" + sale + "'").Rows.Count);
+            Assert.Equal(25.92m, (decimal)Rows("SELECT SUM(AMT) FROM SALE_AC WHERE HDATE + HNO = '" + sale + "'").Rows[0][0]);   // the tenders go with the sale
+            Assert.Equal("0", clsDBProcess.DBSelect("SELECT STATE FROM TAB WHERE TAB_CODE = 'I125'", true));                      // and the table is free
             Assert.NotNull(text);
             Assert.Contains("IS12 BURGER", text);
             Assert.Contains("IS12 FRIES", text);
