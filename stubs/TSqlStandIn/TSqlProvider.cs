@@ -19,30 +19,24 @@ namespace TSqlStandIn
         public override DbConnection CreateConnection() { return new TSqlConnection(); }
         public override DbCommand CreateCommand() { return new TSqlCommand(); }
         public override DbParameter CreateParameter() { return new TSqlParameter(); }
-        public override DbDataAdapter CreateDataAdapter() { return new TSqlDataAdapter(); }
-        public override DbConnectionStringBuilder CreateConnectionStringBuilder() { return new DbConnectionStringBuilder(); }
     }
 
     public sealed class TSqlConnection : DbConnection
     {
         NpgsqlConnection pg;
         internal Session Session;
-        public TSqlConnection() { }
-        public TSqlConnection(string connectionString) { ConnectionString = connectionString; }
         public override string ConnectionString { get; set; }
         public override string Database { get { return pg != null ? pg.Database : ""; } }
         public override string DataSource { get { return pg != null ? pg.Host : ""; } }
         public override string ServerVersion { get { return pg != null ? pg.ServerVersion : ""; } }
         public override ConnectionState State { get { return pg != null ? pg.State : ConnectionState.Closed; } }
-        public override int ConnectionTimeout { get { return pg != null ? pg.ConnectionTimeout : 15; } }
 
         public override void Open()
         {
-            if (pg != null && pg.State == ConnectionState.Open) return;
             var b = new DbConnectionStringBuilder { ConnectionString = ConnectionString };
-            string dir = b.ContainsKey("Schema") ? Convert.ToString(b["Schema"]) : null;
+            string dir = Convert.ToString(b["Schema"]);
             b.Remove("Schema");
-            if (dir != null && !Path.IsPathRooted(dir)) dir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dir));
+            if (!Path.IsPathRooted(dir)) dir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dir));
             string tz = TimeZoneInfo.Local.Id;
             if (!b.ContainsKey("Timezone") && (tz.Contains("/") || tz == "UTC")) b["Timezone"] = tz;
             pg = new NpgsqlConnection(b.ConnectionString);
@@ -58,26 +52,15 @@ namespace TSqlStandIn
         }
 
         public override void ChangeDatabase(string databaseName) { pg.ChangeDatabase(databaseName); }
-        protected override DbTransaction BeginDbTransaction(IsolationLevel il) { return new TSqlTransaction(this, pg.BeginTransaction(il)); }
+        protected override DbTransaction BeginDbTransaction(IsolationLevel il) { throw new NotSupportedException("transactions are not supported by the stand-in"); }
         protected override DbCommand CreateDbCommand() { return new TSqlCommand { Connection = this }; }
         protected override void Dispose(bool disposing) { if (disposing) Close(); base.Dispose(disposing); }
-    }
-
-    public sealed class TSqlTransaction : DbTransaction
-    {
-        readonly TSqlConnection conn; readonly NpgsqlTransaction tx;
-        internal TSqlTransaction(TSqlConnection c, NpgsqlTransaction t) { conn = c; tx = t; }
-        protected override DbConnection DbConnection { get { return conn; } }
-        public override IsolationLevel IsolationLevel { get { return tx.IsolationLevel; } }
-        public override void Commit() { tx.Commit(); }
-        public override void Rollback() { tx.Rollback(); }
     }
 
     public sealed class TSqlCommand : DbCommand
     {
         readonly TSqlParameterCollection ps = new TSqlParameterCollection();
         public TSqlCommand() { CommandTimeout = 30; CommandType = CommandType.Text; }
-        public TSqlCommand(string text, TSqlConnection conn) : this() { CommandText = text; Connection = conn; }
         public override string CommandText { get; set; }
         public override int CommandTimeout { get; set; }
         public override CommandType CommandType { get; set; }
@@ -116,34 +99,10 @@ namespace TSqlStandIn
         }
     }
 
+    // clsDBProcess sets DbType, Direction and Value of every parameter from its SqlParameter
     public sealed class TSqlParameter : DbParameter
     {
-        DbType? dbType;
-        object value;
-        public TSqlParameter() { Direction = ParameterDirection.Input; }
-        public TSqlParameter(string name, object value) : this() { ParameterName = name; Value = value; }
-        public override DbType DbType
-        {
-            get
-            {
-                if (dbType.HasValue) return dbType.Value;
-                if (value == null || value is DBNull) return DbType.String;
-                switch (Type.GetTypeCode(value.GetType()))
-                {
-                    case TypeCode.Int16: return DbType.Int16;
-                    case TypeCode.Int32: return DbType.Int32;
-                    case TypeCode.Int64: return DbType.Int64;
-                    case TypeCode.Decimal: return DbType.Decimal;
-                    case TypeCode.Double: return DbType.Double;
-                    case TypeCode.Single: return DbType.Single;
-                    case TypeCode.DateTime: return DbType.DateTime;
-                    case TypeCode.Boolean: return DbType.Boolean;
-                    case TypeCode.Byte: return DbType.Byte;
-                }
-                return value is byte[] ? DbType.Binary : value is Guid ? DbType.Guid : DbType.String;
-            }
-            set { dbType = value; }
-        }
+        public override DbType DbType { get; set; }
         public override ParameterDirection Direction { get; set; }
         public override bool IsNullable { get; set; }
         public override string ParameterName { get; set; }
@@ -151,8 +110,8 @@ namespace TSqlStandIn
         public override string SourceColumn { get; set; }
         public override bool SourceColumnNullMapping { get; set; }
         public override DataRowVersion SourceVersion { get; set; }
-        public override object Value { get { return value; } set { this.value = value; } }
-        public override void ResetDbType() { dbType = null; }
+        public override object Value { get; set; }
+        public override void ResetDbType() { DbType = DbType.String; }
     }
 
     public sealed class TSqlParameterCollection : DbParameterCollection
@@ -185,12 +144,6 @@ namespace TSqlStandIn
         protected override DbParameter GetParameter(string parameterName) { return list[Find(parameterName)]; }
         protected override void SetParameter(int index, DbParameter value) { list[index] = value; }
         protected override void SetParameter(string parameterName, DbParameter value) { list[Find(parameterName)] = value; }
-    }
-
-    public sealed class TSqlDataAdapter : DbDataAdapter
-    {
-        public TSqlDataAdapter() { }
-        public TSqlDataAdapter(TSqlCommand selectCommand) { SelectCommand = selectCommand; }
     }
 
     // the result sets of one command as SqlClient hands them over: names as the query spells them (empty or
@@ -241,30 +194,8 @@ namespace TSqlStandIn
         public override int GetInt32(int ordinal) { return Convert.ToInt32(GetValue(ordinal)); }
         public override long GetInt64(int ordinal) { return Convert.ToInt64(GetValue(ordinal)); }
         public override string GetString(int ordinal) { return Convert.ToString(GetValue(ordinal), CultureInfo.CurrentCulture); }
-        public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length)
-        {
-            var b = (byte[])GetValue(ordinal);
-            if (buffer == null) return b.Length;
-            int n = (int)Math.Max(0, Math.Min(length, b.Length - dataOffset));
-            Array.Copy(b, dataOffset, buffer, bufferOffset, n);
-            return n;
-        }
-        public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length)
-        {
-            var s = GetString(ordinal);
-            if (buffer == null) return s.Length;
-            int n = (int)Math.Max(0, Math.Min(length, s.Length - dataOffset));
-            s.CopyTo((int)dataOffset, buffer, bufferOffset, n);
-            return n;
-        }
+        public override long GetBytes(int ordinal, long dataOffset, byte[] buffer, int bufferOffset, int length) { throw new NotSupportedException(); }
+        public override long GetChars(int ordinal, long dataOffset, char[] buffer, int bufferOffset, int length) { throw new NotSupportedException(); }
         public override IEnumerator GetEnumerator() { return new DbEnumerator(this); }
-        public override DataTable GetSchemaTable()
-        {
-            var t = new DataTable("SchemaTable");
-            t.Columns.Add("ColumnName", typeof(string)); t.Columns.Add("ColumnOrdinal", typeof(int)); t.Columns.Add("ColumnSize", typeof(int));
-            t.Columns.Add("DataType", typeof(Type)); t.Columns.Add("AllowDBNull", typeof(bool));
-            for (int i = 0; i < FieldCount; i++) t.Rows.Add(Cur.Names[i], i, -1, Cur.Types[i], true);
-            return t;
-        }
     }
 }

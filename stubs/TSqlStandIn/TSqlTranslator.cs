@@ -56,7 +56,6 @@ namespace TSqlStandIn
     internal sealed class Mod
     {
         public string Name, Kind; public List<string> PNames = new List<string>(); public List<T> PTypes = new List<T>();
-        public List<ProcedureParameter> Params = new List<ProcedureParameter>();
         public T Ret; public QueryExpression Select; public TSqlFragment Body; public string Def;
     }
 
@@ -87,13 +86,13 @@ namespace TSqlStandIn
                 var n = new QBin { A = Query(b.FirstQueryExpression, up), B = Query(b.SecondQueryExpression, up) };
                 n.Op = b.BinaryQueryExpressionType.ToString().ToUpperInvariant() + (b.All ? " ALL" : "");
                 n.Cols = n.A.Cols.Select((c, i) => new Col(c.Name, i < n.B.Cols.Count ? X.Higher(c.T, n.B.Cols[i].T) : c.T)).ToList();
-                n.Tail = OrderBy(b.OrderByClause, n.Cols, null) + Offset(b.OffsetClause, null);
+                n.Tail = OrderBy(b.OrderByClause, n.Cols, null);
                 return n;
             }
             var qs = qe as QuerySpecification;
             if (qs == null) throw NS(qe);
             var sc = new Scope(up);
-            string from = qs.FromClause == null ? "" : " FROM " + string.Join(", ", qs.FromClause.TableReferences.Select(t => From(t, sc, false)));
+            string from = qs.FromClause == null ? "" : " FROM " + string.Join(", ", qs.FromClause.TableReferences.Select(t => From(t, sc)));
             var q = new QSpec { Cols = new List<Col>(), Sqls = new List<string>() };
             foreach (var el in qs.SelectElements)
             {
@@ -110,7 +109,6 @@ namespace TSqlStandIn
                 if (sv != null)
                 {
                     X v = E(sv.Expression, sc);
-                    if (sv.AssignmentKind != AssignmentKind.Equals) v = Arith(sv.AssignmentKind.ToString().Replace("Equals", ""), VarRes(sv.Variable.Name), v);
                     q.Sqls.Add(v.S); q.Cols.Add(new Col(sv.Variable.Name, v.T));
                     continue;
                 }
@@ -121,31 +119,21 @@ namespace TSqlStandIn
                     : cr != null && cr.ColumnType == ColumnType.Regular ? cr.MultiPartIdentifier.Identifiers.Last().Value : "";
                 q.Sqls.Add(x.S); q.Cols.Add(new Col(name, x.T));
             }
-            q.Head = "SELECT " + (qs.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "");
+            q.Head = "SELECT ";
             string tail = from;
             if (qs.WhereClause != null) tail += " WHERE " + B(qs.WhereClause.SearchCondition, sc);
             if (qs.GroupByClause != null)
-                tail += " GROUP BY " + string.Join(", ", qs.GroupByClause.GroupingSpecifications.Select(g =>
-                {
-                    var eg = g as ExpressionGroupingSpecification;
-                    if (eg == null) throw NS(g);
-                    return E(eg.Expression, sc).S;
-                }));
+                tail += " GROUP BY " + string.Join(", ", qs.GroupByClause.GroupingSpecifications.Select(g => E(((ExpressionGroupingSpecification)g).Expression, sc).S));
             if (qs.HavingClause != null) tail += " HAVING " + B(qs.HavingClause.SearchCondition, sc);
-            tail += OrderBy(qs.OrderByClause, q.Cols, sc, q, qs.UniqueRowFilter == UniqueRowFilter.Distinct);
+            tail += OrderBy(qs.OrderByClause, q.Cols, sc, q);
             if (qs.TopRowFilter != null) tail += " LIMIT " + E(qs.TopRowFilter.Expression, sc).S;
-            q.Tail = tail + Offset(qs.OffsetClause, sc);
+            q.Tail = tail;
             return q;
         }
 
-        string Offset(OffsetClause o, Scope sc)
-        {
-            return o == null ? "" : " OFFSET " + E(o.OffsetExpression, sc).S + " ROWS" + (o.FetchExpression != null ? " FETCH NEXT " + E(o.FetchExpression, sc).S + " ROWS ONLY" : "");
-        }
-
-        // ORDER BY: a select-list name becomes its position (or, where PostgreSQL allows it, its expression so that
+        // ORDER BY: a select-list name becomes its position (or, outside a UNION, its expression so that
         // strings sort case-insensitively as in SQL Server's default collation); SQL Server sorts NULLs first
-        string OrderBy(OrderByClause ob, List<Col> cols, Scope sc, QSpec q = null, bool distinct = true)
+        string OrderBy(OrderByClause ob, List<Col> cols, Scope sc, QSpec q = null)
         {
             if (ob == null) return "";
             return " ORDER BY " + string.Join(", ", ob.OrderByElements.Select(o =>
@@ -154,15 +142,14 @@ namespace TSqlStandIn
                 var cr = o.Expression as ColumnReferenceExpression;
                 if (cr != null && (cr.MultiPartIdentifier.Identifiers.Count == 1 || sc == null))
                     i = cols.FindIndex(c => c.Name != null && c.Name.Equals(cr.MultiPartIdentifier.Identifiers.Last().Value, StringComparison.OrdinalIgnoreCase));
-                if (i < 0 && o.Expression is IntegerLiteral) i = int.Parse(((IntegerLiteral)o.Expression).Value) - 1;
-                bool expr = i >= 0 && q != null && !distinct && i < q.Sqls.Count && cols[i].Name != null;
+                bool expr = i >= 0 && q != null && i < q.Sqls.Count && cols[i].Name != null;
                 X x = i >= 0 ? new X(expr ? q.Sqls[i] : (i + 1).ToString(), expr ? cols[i].T : T.Unk)
                     : E(o.Expression, sc ?? new Scope(null));
-                return x.S + (x.T.K == K.Str && !distinct ? " COLLATE \"und-x-icu\"" : "") + (o.SortOrder == SortOrder.Descending ? " DESC NULLS LAST" : " NULLS FIRST");
+                return x.S + (x.T.K == K.Str && q != null ? " COLLATE \"und-x-icu\"" : "") + (o.SortOrder == SortOrder.Descending ? " DESC NULLS LAST" : " NULLS FIRST");
             }));
         }
 
-        public string From(TableReference tr, Scope sc, bool lateral)
+        public string From(TableReference tr, Scope sc)
         {
             var n = tr as NamedTableReference;
             if (n != null)
@@ -174,58 +161,38 @@ namespace TSqlStandIn
             var d = tr as QueryDerivedTable;
             if (d != null)
             {
-                var q = Query(d.QueryExpression, lateral ? sc : sc.Up);
+                var q = Query(d.QueryExpression, sc.Up);
                 string alias = d.Alias.Value.ToLowerInvariant();
                 var cols = d.Columns.Count > 0 ? d.Columns.Select((c, i) => new Col(c.Value, q.Cols[i].T)).ToList() : q.Cols;
                 sc.Srcs.Add(new Src(alias, null, cols));
-                return (lateral ? "LATERAL " : "") + "(" + q.Build(null, false) + ") AS " + Q(alias) + (d.Columns.Count > 0 ? "(" + string.Join(", ", cols.Select(c => Q(c.Name))) + ")" : "");
+                return "(" + q.Build(null, false) + ") AS " + Q(alias) + (d.Columns.Count > 0 ? "(" + string.Join(", ", cols.Select(c => Q(c.Name))) + ")" : "");
             }
             var f = tr as SchemaObjectFunctionTableReference;
-            if (f != null) return Tvf(f, sc, lateral);
+            if (f != null) return Tvf(f, sc);
             var j = tr as QualifiedJoin;
             if (j != null)
-            {
-                string a = From(j.FirstTableReference, sc, lateral), b = From(j.SecondTableReference, sc, false);
-                string kw = j.QualifiedJoinType == QualifiedJoinType.Inner ? "JOIN" : j.QualifiedJoinType == QualifiedJoinType.LeftOuter ? "LEFT JOIN"
-                    : j.QualifiedJoinType == QualifiedJoinType.RightOuter ? "RIGHT JOIN" : "FULL JOIN";
-                return a + " " + kw + " " + b + " ON " + B(j.SearchCondition, sc);
-            }
-            var u = tr as UnqualifiedJoin;
-            if (u != null)
-            {
-                string a = From(u.FirstTableReference, sc, lateral);
-                switch (u.UnqualifiedJoinType)
-                {
-                    case UnqualifiedJoinType.CrossJoin: return a + " CROSS JOIN " + From(u.SecondTableReference, sc, false);
-                    case UnqualifiedJoinType.CrossApply: return a + " CROSS JOIN " + From(u.SecondTableReference, sc, true);
-                    default: return a + " LEFT JOIN " + From(u.SecondTableReference, sc, true) + " ON true";
-                }
-            }
-            var p = tr as JoinParenthesisTableReference;
-            if (p != null) return "(" + From(p.Join, sc, lateral) + ")";
-            throw NS(tr);
+                return From(j.FirstTableReference, sc) + (j.QualifiedJoinType == QualifiedJoinType.Inner ? " JOIN " : " LEFT JOIN ") + From(j.SecondTableReference, sc)
+                    + " ON " + B(j.SearchCondition, sc);
+            var u = (UnqualifiedJoin)tr;
+            return From(u.FirstTableReference, sc) + " CROSS JOIN " + From(u.SecondTableReference, sc);
         }
 
         // an inline table-valued function is inlined as a derived table with its arguments substituted
-        string Tvf(SchemaObjectFunctionTableReference f, Scope sc, bool lateral)
+        string Tvf(SchemaObjectFunctionTableReference f, Scope sc)
         {
             string name = f.SchemaObject.BaseIdentifier.Value.ToLowerInvariant();
             var m = S.Mod(name);
             if (m == null || m.Kind != "IF") throw new NotSupportedException("table-valued function " + name + " is not defined");
-            var argScope = lateral ? sc : sc.Up ?? new Scope(null);
             var map = new Dictionary<string, X>(StringComparer.OrdinalIgnoreCase);
             for (int i = 0; i < m.PNames.Count; i++)
-            {
-                X a = i < f.Parameters.Count ? E(f.Parameters[i], argScope) : new X("NULL", T.Unk);
-                map[m.PNames[i]] = new X("(" + a.To(m.PTypes[i], true) + ")", m.PTypes[i]);
-            }
+                map[m.PNames[i]] = new X("(" + E(f.Parameters[i], sc.Up ?? new Scope(null)).To(m.PTypes[i], true) + ")", m.PTypes[i]);
             var save = VarRes;
             VarRes = v => { X x; if (map.TryGetValue(v, out x)) return x; throw new InvalidOperationException("Must declare the scalar variable \"" + v + "\"."); };
             QN q;
             try { q = Query(m.Select, null); } finally { VarRes = save; }
             string alias = (f.Alias != null ? f.Alias.Value : name).ToLowerInvariant();
             sc.Srcs.Add(new Src(alias, null, q.Cols));
-            return (lateral ? "LATERAL " : "") + "(" + q.Build(null, false) + ") AS " + Q(alias);
+            return "(" + q.Build(null, false) + ") AS " + Q(alias);
         }
 
         T Resolve(Scope sc, string q, string col)
@@ -255,26 +222,15 @@ namespace TSqlStandIn
                 return new X((q != null ? Q(q) + "." : "") + Q(col), Resolve(sc, q, col));
             }
             if (e is VariableReference) return VarRes(((VariableReference)e).Name);
-            if (e is GlobalVariableExpression) return VarRes(((GlobalVariableExpression)e).Name);
             var il = e as IntegerLiteral;
             if (il != null) { long n; return new X(il.Value, long.TryParse(il.Value, out n) && n <= int.MaxValue ? T.Int : T.Num); }
             if (e is NumericLiteral) return new X(((NumericLiteral)e).Value, X.OfLiteral(((NumericLiteral)e).Value));
-            if (e is RealLiteral) return new X("CAST(" + ((RealLiteral)e).Value + " AS double precision)", T.Flt);
-            if (e is MoneyLiteral) return new X(((MoneyLiteral)e).Value.TrimStart('$'), T.Num);
             if (e is StringLiteral) return new X(Lit(((StringLiteral)e).Value), T.Text, true);
             if (e is NullLiteral) return new X("NULL", T.Unk);
-            if (e is DefaultLiteral) return new X("DEFAULT", T.Unk);
-            if (e is BinaryLiteral) return new X("'\\x" + ((BinaryLiteral)e).Value.Substring(2) + "'::bytea", T.Bin);
             var pe = e as ParenthesisExpression;
             if (pe != null) { var x = E(pe.Expression, sc); return x.Lit ? x : new X("(" + x.S + ")", x.T); }
             var ue = e as UnaryExpression;
-            if (ue != null)
-            {
-                var x = E(ue.Expression, sc);
-                if (x.T.K == K.Str) x = x.As(x.Lit && !x.S.Contains(".") ? T.Int : T.Num, false);
-                return ue.UnaryExpressionType == UnaryExpressionType.Negative ? new X("(-" + x.S + ")", x.T)
-                    : ue.UnaryExpressionType == UnaryExpressionType.BitwiseNot ? new X("(~" + x.S + ")", x.T) : x;
-            }
+            if (ue != null) { var x = E(ue.Expression, sc); return new X("(-" + x.S + ")", x.T); }
             var be = e as BinaryExpression;
             if (be != null) return Arith(be.BinaryExpressionType.ToString(), E(be.FirstExpression, sc), E(be.SecondExpression, sc));
             if (e is FunctionCall) return Fn((FunctionCall)e, sc);
@@ -284,12 +240,8 @@ namespace TSqlStandIn
             if (rf != null) return new X("right(" + E(rf.Parameters[0], sc).To(T.Text, false) + ", " + E(rf.Parameters[1], sc).To(T.Int, false) + ")", T.Text);
             var cc = e as CastCall;
             if (cc != null) return E(cc.Parameter, sc).As(T.Of(cc.DataType, 30), true);
-            var tc = e as TryCastCall;
-            if (tc != null) return E(tc.Parameter, sc).As(T.Of(tc.DataType, 30), true);
             var cv = e as ConvertCall;
             if (cv != null) return Convert(E(cv.Parameter, sc), T.Of(cv.DataType, 30), cv.Style == null ? null : E(cv.Style, sc));
-            var tcv = e as TryConvertCall;
-            if (tcv != null) return Convert(E(tcv.Parameter, sc), T.Of(tcv.DataType, 30), tcv.Style == null ? null : E(tcv.Style, sc));
             var sce = e as SearchedCaseExpression;
             if (sce != null) return Case(sce.WhenClauses.Select(w => Tuple.Create(B(w.WhenExpression, sc), E(w.ThenExpression, sc))).ToList(), sce.ElseExpression == null ? null : E(sce.ElseExpression, sc));
             var sic = e as SimpleCaseExpression;
@@ -300,45 +252,25 @@ namespace TSqlStandIn
             }
             var co = e as CoalesceExpression;
             if (co != null) return Coalesce(co.Expressions.Select(x => E(x, sc)).ToList());
-            var ni = e as NullIfExpression;
-            if (ni != null) { X a = E(ni.FirstExpression, sc), b = E(ni.SecondExpression, sc); X.Coerce(ref a, ref b); return new X("NULLIF(" + a.S + ", " + b.S + ")", a.T); }
-            var iif = e as IIfCall;
-            if (iif != null) return Case(new List<Tuple<string, X>> { Tuple.Create(B(iif.Predicate, sc), E(iif.ThenExpression, sc)) }, E(iif.ElseExpression, sc));
             var sq = e as ScalarSubquery;
             if (sq != null) { var q = Query(sq.QueryExpression, sc); return new X("(" + q.Build(null, false) + ")", q.Cols[0].T); }
-            var pc = e as ParameterlessCall;
-            if (pc != null) return pc.ParameterlessCallType == ParameterlessCallType.CurrentTimestamp ? new X("LOCALTIMESTAMP(3)", T.Date) : new X("'dbo'", T.Text);
             throw NS(e);
         }
 
         static bool IsNum(X x) { return x.T.K >= K.Int && x.T.K <= K.Flt; }
 
-        // T-SQL + - * / % & | ^ with SQL Server's operand conversions (string + string concatenates, NULL-propagating)
+        // T-SQL + - * / with SQL Server's operand conversions (string + string concatenates, NULL-propagating)
         public X Arith(string op, X a, X b)
         {
             bool sa = a.T.K == K.Str, sb = b.T.K == K.Str;
             if (op == "Add" && (sa || a.T.K == K.Unk) && (sb || b.T.K == K.Unk) && (sa || sb)) return new X("(" + a.Txt + " || " + b.Txt + ")", T.Text);
-            if ((op == "Add" || op == "Subtract") && a.T.K == K.Date && (IsNum(b) || b.T.K == K.Unk))
-                return new X("(" + a.S + (op == "Add" ? " + " : " - ") + "(" + b.S + ") * interval '1 day')", a.T);
-            if (op == "Add" && b.T.K == K.Date && IsNum(a)) return new X("(" + b.S + " + (" + a.S + ") * interval '1 day')", b.T);
-            if (op == "Subtract" && a.T.K == K.Date && b.T.K == K.Date) return new X("(timestamp '1900-01-01' + (" + a.S + " - " + b.S + "))", T.Date);
+            if (op == "Add" && a.T.K == K.Date && (IsNum(b) || b.T.K == K.Unk)) return new X("(" + a.S + " + (" + b.S + ") * interval '1 day')", a.T);
             if (a.T.K == K.Bool) a = a.As(T.Int, false);
             if (b.T.K == K.Bool) b = b.As(T.Int, false);
             if (sa && sb) { a = a.As(T.Num, false); b = b.As(T.Num, false); }
             else if (sa && IsNum(b)) a = a.As(b.T, false);
             else if (sb && IsNum(a)) b = b.As(a.T, false);
-            string o;
-            switch (op)
-            {
-                case "Add": o = "+"; break;
-                case "Subtract": o = "-"; break;
-                case "Multiply": o = "*"; break;
-                case "Divide": o = "/"; break;
-                case "Modulo": o = "%"; break;
-                case "BitwiseAnd": o = "&"; break;
-                case "BitwiseOr": o = "|"; break;
-                default: o = "#"; break;
-            }
+            string o = op == "Add" ? "+" : op == "Subtract" ? "-" : op == "Multiply" ? "*" : "/";
             T t = X.Higher(a.T, b.T);
             if (t.K == K.Num) t = T.Num;
             return new X("(" + a.S + " " + o + " " + b.S + ")", t);
@@ -369,21 +301,13 @@ namespace TSqlStandIn
 
         static string Part(ScalarExpression e)
         {
-            string v = e is IdentifierLiteral ? ((IdentifierLiteral)e).Value : e is ColumnReferenceExpression ? ((ColumnReferenceExpression)e).MultiPartIdentifier.Identifiers[0].Value
-                : e is StringLiteral ? ((StringLiteral)e).Value : "";
+            string v = e is IdentifierLiteral ? ((IdentifierLiteral)e).Value : ((ColumnReferenceExpression)e).MultiPartIdentifier.Identifiers[0].Value;
             switch (v.ToLowerInvariant())
             {
-                case "year": case "yy": case "yyyy": return "year";
-                case "quarter": case "qq": case "q": return "quarter";
-                case "month": case "mm": case "m": return "month";
-                case "dayofyear": case "dy": case "y": return "doy";
-                case "day": case "dd": case "d": return "day";
-                case "week": case "wk": case "ww": return "week";
-                case "weekday": case "dw": case "w": return "dow";
-                case "hour": case "hh": return "hour";
-                case "minute": case "mi": case "n": return "minute";
-                case "second": case "ss": case "s": return "second";
-                case "millisecond": case "ms": return "millisecond";
+                case "month": return "month";
+                case "day": return "day";
+                case "minute": return "minute";
+                case "ss": return "second";
             }
             throw new NotSupportedException("date part " + v);
         }
@@ -393,102 +317,46 @@ namespace TSqlStandIn
             string name = f.FunctionName.Value.ToLowerInvariant();
             var ps = f.Parameters;
             Func<int, X> P = i => E(ps[i], sc);
-            string over = "";
-            if (f.OverClause != null)
-                over = " OVER (" + (f.OverClause.Partitions.Count > 0 ? "PARTITION BY " + string.Join(", ", f.OverClause.Partitions.Select(x => E(x, sc).S)) : "")
-                    + OrderBy(f.OverClause.OrderByClause, new List<Col>(), sc, null, false) + ")";
-            string dist = f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "";
             if (f.CallTarget == null)
                 switch (name)
                 {
                     case "isnull": { X a = P(0), b = P(1); T t = a.T.K == K.Unk ? b.T : a.T; return new X("coalesce(" + a.S + ", " + b.To(t, true) + ")", t); }
-                    case "getdate": case "sysdatetime": case "current_timestamp": return new X("LOCALTIMESTAMP(3)", T.Date);
-                    case "getutcdate": case "sysutcdatetime": return new X("CAST(timezone('UTC', now()) AS timestamp(3))", T.Date);
+                    case "getdate": return new X("LOCALTIMESTAMP(3)", T.Date);
                     case "dateadd":
                         {
                             string part = Part(ps[0]); X n = P(1).As(T.Int, false), d = P(2);
                             if (d.T.K != K.Date) d = d.As(T.Date, false);
-                            string unit = part == "quarter" ? "3 month" : part == "doy" || part == "dow" ? "1 day" : "1 " + part;
-                            return new X("(" + d.S + " + (" + n.S + ") * interval '" + unit + "')", d.T);
+                            return new X("(" + d.S + " + (" + n.S + ") * interval '1 " + part + "')", d.T);
                         }
-                    case "datepart": case "year": case "month": case "day":
-                        {
-                            string part = name == "datepart" ? Part(ps[0]) : name;
-                            X d = P(name == "datepart" ? 1 : 0); if (d.T.K != K.Date) d = d.As(T.Date, false);
-                            if (part == "dow") return new X("(CAST(extract(dow from " + d.S + ") AS integer) + 1)", T.Int);
-                            if (part == "millisecond") return new X("(CAST(extract(milliseconds from " + d.S + ") AS integer) % 1000)", T.Int);
-                            return new X("CAST(extract(" + part + " from " + d.S + ") AS integer)", T.Int);
-                        }
-                    case "datename":
-                        {
-                            string part = Part(ps[0]); X d = P(1).As(T.Date, false);
-                            if (part == "month") return new X("to_char(" + d.S + ", 'FMMonth')", T.Text);
-                            if (part == "dow") return new X("to_char(" + d.S + ", 'FMDay')", T.Text);
-                            return new X("CAST(CAST(extract(" + part + " from " + d.S + ") AS integer) AS text)", T.Text);
-                        }
-                    case "datediff": return new X("tsql_datediff('" + Part(ps[0]) + "', " + P(1).To(T.Date, false) + ", " + P(2).To(T.Date, false) + ")", T.Int);
                     case "substring": return new X("substring(" + P(0).To(T.Text, false) + ", " + P(1).To(T.Int, false) + ", " + P(2).To(T.Int, false) + ")", T.Text);
-                    case "ltrim": case "rtrim": case "upper": case "lower": case "reverse": return new X(name + "(" + P(0).To(T.Text, false) + ")", T.Text);
-                    case "trim": return new X("btrim(" + P(0).To(T.Text, false) + ")", T.Text);
-                    case "len": return new X("length(rtrim(" + P(0).To(T.Text, false) + "))", T.Int);
-                    case "datalength": return new X("octet_length(" + P(0).To(T.Text, false) + ")", T.Int);
-                    case "charindex":
-                        {
-                            string a = P(0).To(T.Text, false), s = P(1).To(T.Text, false);
-                            if (ps.Count < 3) return new X("strpos(" + s + ", " + a + ")", T.Int);
-                            string st = "greatest(" + P(2).To(T.Int, false) + ", 1)";
-                            return new X("coalesce(nullif(strpos(substr(" + s + ", " + st + "), " + a + "), 0) + " + st + " - 1, 0)", T.Int);
-                        }
-                    case "replace": return new X("replace(" + P(0).To(T.Text, false) + ", " + P(1).To(T.Text, false) + ", " + P(2).To(T.Text, false) + ")", T.Text);
-                    case "replicate": return new X("repeat(" + P(0).To(T.Text, false) + ", " + P(1).To(T.Int, false) + ")", T.Text);
-                    case "space": return new X("repeat(' ', " + P(0).To(T.Int, false) + ")", T.Text);
-                    case "concat": return new X("concat(" + string.Join(", ", ps.Select(p => E(p, sc).To(T.Text, false))) + ")", T.Text);
-                    case "ascii": case "unicode": return new X("ascii(" + P(0).To(T.Text, false) + ")", T.Int);
-                    case "char": case "nchar": return new X("chr(" + P(0).To(T.Int, false) + ")", T.Text);
-                    case "abs": case "ceiling": case "floor": case "sign":
-                        { X a = P(0); if (a.T.K == K.Str) a = a.As(T.Num, false); return new X((name == "ceiling" ? "ceil" : name) + "(" + a.S + ")", a.T); }
-                    case "sqrt": case "exp": case "log": case "log10": return new X(name + "(" + P(0).To(T.Flt, false) + ")", T.Flt);
-                    case "power": { X a = P(0); return new X("power(" + a.To(T.Flt, false) + ", " + P(1).To(T.Flt, false) + ")", T.Flt); }
-                    case "pi": return new X("pi()", T.Flt);
+                    case "rtrim": return new X("rtrim(" + P(0).To(T.Text, false) + ")", T.Text);
+                    case "floor": { X a = P(0); return new X("floor(" + a.S + ")", a.T); }
                     case "round":
                         {
-                            X a = P(0); if (a.T.K == K.Str) a = a.As(T.Num, false);
-                            string n = P(1).To(T.Int, false);
-                            bool trunc = ps.Count > 2 && !(ps[2] is IntegerLiteral && ((IntegerLiteral)ps[2]).Value == "0");
-                            string r = (trunc ? "trunc(" : "round(") + (a.T.K == K.Num ? a.S : "CAST(" + a.S + " AS numeric)") + ", " + n + ")";
+                            X a = P(0);
+                            string r = "round(" + (a.T.K == K.Num ? a.S : "CAST(" + a.S + " AS numeric)") + ", " + P(1).To(T.Int, false) + ")";
                             return new X(a.T.K == K.Num && a.T.Pg == "numeric" ? r : "CAST(" + r + " AS " + a.T.Pg + ")", a.T);
                         }
-                    case "count": case "count_big":
+                    case "count":
                         {
-                            string arg = ps.Count == 0 || (ps[0] is ColumnReferenceExpression && ((ColumnReferenceExpression)ps[0]).ColumnType == ColumnType.Wildcard) ? "*" : P(0).S;
-                            return new X("CAST(count(" + dist + arg + ")" + over + " AS " + (name == "count" ? "integer" : "bigint") + ")", name == "count" ? T.Int : T.BigInt);
+                            string arg = ps[0] is ColumnReferenceExpression && ((ColumnReferenceExpression)ps[0]).ColumnType == ColumnType.Wildcard ? "*" : P(0).S;
+                            return new X("CAST(count(" + (f.UniqueRowFilter == UniqueRowFilter.Distinct ? "DISTINCT " : "") + arg + ") AS integer)", T.Int);
                         }
-                    case "sum": case "avg":
+                    case "sum":
                         {
                             X a = P(0);
                             if (a.T.K == K.Str) a = a.As(T.Num, false); else if (a.T.K == K.Bool) a = a.As(T.Int, false);
-                            string r = name + "(" + dist + a.S + ")" + over;
-                            if (a.T.K == K.Int) return new X("CAST(" + (name == "avg" ? "trunc(" + r + ")" : r) + " AS " + (a.T.Pg == "bigint" ? "bigint" : "integer") + ")", a.T.Pg == "bigint" ? T.BigInt : T.Int);
+                            string r = "sum(" + a.S + ")";
+                            if (a.T.K == K.Int) return new X("CAST(" + r + " AS " + (a.T.Pg == "bigint" ? "bigint" : "integer") + ")", a.T.Pg == "bigint" ? T.BigInt : T.Int);
                             return new X(r, a.T.K == K.Num ? T.Num : a.T);
                         }
                     case "max": case "min":
                         {
                             X a = P(0);
-                            if (a.T.K == K.Bool) return new X((name == "max" ? "bool_or(" : "bool_and(") + a.S + ")" + over, T.Bool);
-                            return new X(name + "(" + dist + a.S + ")" + over, a.T);
+                            if (a.T.K == K.Bool) return new X((name == "max" ? "bool_or(" : "bool_and(") + a.S + ")", T.Bool);
+                            return new X(name + "(" + a.S + ")", a.T);
                         }
-                    case "row_number": case "rank": case "dense_rank": return new X(name + "()" + over, T.BigInt);
                     case "isnumeric": return new X("tsql_isnumeric(" + P(0).To(T.Text, false) + ")", T.Int);
-                    case "newid": return new X("gen_random_uuid()", new T(K.Unk, "uuid"));
-                    case "db_name": return new X("current_database()", T.Text);
-                    case "user_name": case "suser_sname": case "suser_name": case "host_name": case "app_name": return new X("'dbo'", T.Text);
-                    case "object_id":
-                        {
-                            var lit = ps[0] as StringLiteral;
-                            if (lit == null) throw NS(f);
-                            string on = lit.Value.Split('.').Last().Trim('[', ']').ToLowerInvariant();
-                            return new X("(CASE WHEN to_regclass(" + Lit(Q(on)) + ") IS NOT NULL OR EXISTS (SELECT 1 FROM tsql_modules WHERE name = " + Lit(on) + ") THEN 1 END)", T.Int);
-                        }
                 }
             var m = S.Mod(name);
             if (m == null || m.Kind != "FN") throw new NotSupportedException("function " + name + " is not defined");
@@ -513,8 +381,8 @@ namespace TSqlStandIn
                 case BooleanComparisonType.Equals: return "=";
                 case BooleanComparisonType.GreaterThan: return ">";
                 case BooleanComparisonType.LessThan: return "<";
-                case BooleanComparisonType.GreaterThanOrEqualTo: case BooleanComparisonType.NotLessThan: return ">=";
-                case BooleanComparisonType.LessThanOrEqualTo: case BooleanComparisonType.NotGreaterThan: return "<=";
+                case BooleanComparisonType.GreaterThanOrEqualTo: return ">=";
+                case BooleanComparisonType.LessThanOrEqualTo: return "<=";
                 case BooleanComparisonType.NotEqualToBrackets: case BooleanComparisonType.NotEqualToExclamation: return "<>";
             }
             throw new NotSupportedException("comparison " + t);
@@ -531,12 +399,7 @@ namespace TSqlStandIn
             var isn = b as BooleanIsNullExpression;
             if (isn != null) return "(" + E(isn.Expression, sc).S + (isn.IsNot ? " IS NOT NULL)" : " IS NULL)");
             var bt = b as BooleanTernaryExpression;
-            if (bt != null)
-            {
-                X a = E(bt.FirstExpression, sc);
-                string s = "(" + Cmp(a, ">=", E(bt.SecondExpression, sc)) + " AND " + Cmp(a, "<=", E(bt.ThirdExpression, sc)) + ")";
-                return bt.TernaryExpressionType == BooleanTernaryExpressionType.NotBetween ? "(NOT " + s + ")" : s;
-            }
+            if (bt != null) { X a = E(bt.FirstExpression, sc); return "(" + Cmp(a, ">=", E(bt.SecondExpression, sc)) + " AND " + Cmp(a, "<=", E(bt.ThirdExpression, sc)) + ")"; }
             var ip = b as InPredicate;
             if (ip != null)
             {
@@ -565,19 +428,10 @@ namespace TSqlStandIn
             if (lp != null)
             {
                 X a = E(lp.FirstExpression, sc), p = E(lp.SecondExpression, sc);
-                return "(" + (a.T.K == K.Str ? a.S : a.To(T.Text, false)) + (lp.NotDefined ? " NOT ILIKE " : " ILIKE ") + (p.T.K == K.Str ? p.S : p.To(T.Text, false))
-                    + " ESCAPE " + (lp.EscapeExpression != null ? E(lp.EscapeExpression, sc).S : "''") + ")";
+                return "(" + (a.T.K == K.Str ? a.S : a.To(T.Text, false)) + " ILIKE " + (p.T.K == K.Str ? p.S : p.To(T.Text, false)) + " ESCAPE '')";
             }
             var ex = b as ExistsPredicate;
             if (ex != null) return "(EXISTS (" + Query(ex.Subquery.QueryExpression, sc).Build(null, false) + "))";
-            var scp = b as SubqueryComparisonPredicate;
-            if (scp != null)
-            {
-                var q = Query(scp.Subquery.QueryExpression, sc);
-                X a = E(scp.Expression, sc);
-                return "(" + a.S + " " + Op(scp.ComparisonType) + (scp.SubqueryComparisonPredicateType == SubqueryComparisonPredicateType.All ? " ALL (" : " ANY (")
-                    + q.Build(new List<T> { a.T }, false) + "))";
-            }
             throw NS(b);
         }
 
@@ -595,7 +449,6 @@ namespace TSqlStandIn
                 var q = new QSpec { Head = "", Tail = "", Cols = new List<Col>(), Sqls = new List<string>() };
                 foreach (var el in oc.SelectColumns)
                 {
-                    if (el is SelectStarExpression) { foreach (var c in sc.Srcs[0].Cols ?? new List<Col>()) { q.Sqls.Add(Q(c.Name)); q.Cols.Add(c); } continue; }
                     var ss = (SelectScalarExpression)el;
                     X x = E(ss.Expression, sc);
                     var cr = ss.Expression as ColumnReferenceExpression;
@@ -609,19 +462,13 @@ namespace TSqlStandIn
 
         public string Insert(InsertSpecification ins, out List<Col> outCols)
         {
-            var tgt = ins.Target as NamedTableReference;
-            if (tgt == null) throw NS(ins.Target);
-            string pg = PgName(tgt.SchemaObject);
+            string pg = PgName(((NamedTableReference)ins.Target).SchemaObject);
             var tcols = TargetCols(pg);
             var cols = ins.Columns.Count > 0 ? ins.Columns.Select(c => Find(tcols, c.MultiPartIdentifier.Identifiers.Last().Value)).ToList() : tcols;
-            string src;
             var vs = ins.InsertSource as ValuesInsertSource;
-            var sel = ins.InsertSource as SelectInsertSource;
-            if (vs != null)
-                src = vs.IsDefaultValues ? " DEFAULT VALUES" : " VALUES " + string.Join(", ", vs.RowValues.Select(r =>
-                    "(" + string.Join(", ", r.ColumnValues.Select((v, i) => E(v, new Scope(null)).To(i < cols.Count ? cols[i].T : T.Unk, false))) + ")"));
-            else if (sel != null) src = " " + Query(sel.Select, null).Build(cols.Select(c => c.T).ToList(), false);
-            else throw NS(ins.InsertSource);
+            string src = vs != null ? " VALUES " + string.Join(", ", vs.RowValues.Select(r =>
+                    "(" + string.Join(", ", r.ColumnValues.Select((v, i) => E(v, new Scope(null)).To(i < cols.Count ? cols[i].T : T.Unk, false))) + ")"))
+                : " " + Query(((SelectInsertSource)ins.InsertSource).Select, null).Build(cols.Select(c => c.T).ToList(), false);
             var sc = new Scope(null); sc.Srcs.Add(new Src(pg, pg, tcols));
             return "INSERT INTO " + Q(pg) + (cols.Count > 0 ? " (" + string.Join(", ", cols.Select(c => Q(c.Name))) + ")" : "") + src + Returning(ins.OutputClause, sc, out outCols);
         }
@@ -629,11 +476,10 @@ namespace TSqlStandIn
         // UPDATE/DELETE with FROM: the target row is matched to its FROM row by ctid
         string DmlFrom(TableReference target, FromClause fc, Scope sc, out string pg, out string ctid)
         {
-            var tgt = target as NamedTableReference;
-            if (tgt == null) throw NS(target);
+            var tgt = (NamedTableReference)target;
             ctid = null; pg = PgName(tgt.SchemaObject);
             if (fc == null) { sc.Srcs.Add(new Src(tgt.Alias != null ? tgt.Alias.Value.ToLowerInvariant() : pg, pg, TargetCols(pg))); return ""; }
-            string from = string.Join(", ", fc.TableReferences.Select(t => From(t, sc, false)));
+            string from = string.Join(", ", fc.TableReferences.Select(t => From(t, sc)));
             string tn = tgt.SchemaObject.BaseIdentifier.Value.ToLowerInvariant();
             var src = sc.Srcs.FirstOrDefault(s => s.Alias == tn && s.Table != null);
             if (src != null) { pg = src.Table; ctid = "\"__t\".ctid = " + Q(src.Alias) + ".ctid"; }
@@ -648,10 +494,8 @@ namespace TSqlStandIn
             var tcols = TargetCols(pg);
             var sets = u.SetClauses.Select(s =>
             {
-                var a = s as AssignmentSetClause;
-                if (a == null || a.Column == null) throw NS(s);
+                var a = (AssignmentSetClause)s;
                 X v = E(a.NewValue, sc);
-                if (a.AssignmentKind != AssignmentKind.Equals) v = Arith(a.AssignmentKind.ToString().Replace("Equals", ""), E(a.Column, sc), v);
                 var col = Find(tcols, a.Column.MultiPartIdentifier.Identifiers.Last().Value);
                 return Q(col.Name) + " = " + v.To(col.T, false);
             }).ToList();
@@ -694,9 +538,8 @@ namespace TSqlStandIn
 
         public string ColumnDef(ColumnDefinition cd, string rel, List<string> comments)
         {
-            if (cd.ComputedColumnExpression != null) throw NS(cd.ComputedColumnExpression);
             T t = T.Of(cd.DataType, 1);
-            string s = Q(cd.ColumnIdentifier.Value) + " " + t.Pg + (cd.IdentityOptions != null ? " GENERATED BY DEFAULT AS IDENTITY" : "");
+            string s = Q(cd.ColumnIdentifier.Value) + " " + t.Pg;
             foreach (var c in cd.Constraints)
             {
                 var nc = c as NullableConstraintDefinition;
@@ -758,20 +601,17 @@ namespace TSqlStandIn
                         T t = T.Of(el.DataType, 1);
                         locals[el.VariableName.Value] = t;
                         decl.Append(" " + PlVar(el.VariableName.Value) + " " + t.Pg + ";");
-                        if (el.Value != null) sb.Append(PlVar(el.VariableName.Value) + " := " + E(el.Value, sc).To(t, true) + "; ");
                     }
                     continue;
                 }
                 var sv = s as SetVariableStatement;
                 if (sv != null)
                 {
-                    X v = E(sv.Expression, sc), cur = VarRes(sv.Variable.Name);
-                    if (sv.AssignmentKind != AssignmentKind.Equals) v = Arith(sv.AssignmentKind.ToString().Replace("Equals", ""), cur, v);
-                    sb.Append(PlVar(sv.Variable.Name) + " := " + v.To(cur.T, true) + "; ");
+                    sb.Append(PlVar(sv.Variable.Name) + " := " + E(sv.Expression, sc).To(VarRes(sv.Variable.Name).T, true) + "; ");
                     continue;
                 }
                 var ss = s as SelectStatement;
-                if (ss != null && ss.QueryExpression is QuerySpecification && ((QuerySpecification)ss.QueryExpression).SelectElements.All(e => e is SelectSetVariable))
+                if (ss != null)   // SELECT @v = ...
                 {
                     var q = (QSpec)Query(ss.QueryExpression, null);
                     var vars = q.Cols.Select(c => c.Name).ToList();
@@ -780,22 +620,10 @@ namespace TSqlStandIn
                     sb.Append("FOR _r IN " + q.Build(want, true) + " LOOP " + string.Concat(vars.Select((v, i) => PlVar(v) + " := _r.c" + i + "; ")) + "END LOOP; ");
                     continue;
                 }
-                var ifs = s as IfStatement;
-                if (ifs != null)
-                {
-                    sb.Append("IF " + B(ifs.Predicate, sc) + " THEN " + PlList(new[] { ifs.ThenStatement }, decl, locals, ret)
-                        + (ifs.ElseStatement != null ? " ELSE " + PlList(new[] { ifs.ElseStatement }, decl, locals, ret) : "") + " END IF; ");
-                    continue;
-                }
-                var ws = s as WhileStatement;
-                if (ws != null) { sb.Append("WHILE " + B(ws.Predicate, sc) + " LOOP " + PlList(new[] { ws.Statement }, decl, locals, ret) + " END LOOP; "); continue; }
                 var be = s as BeginEndBlockStatement;
                 if (be != null) { sb.Append(PlList(be.StatementList.Statements, decl, locals, ret)); continue; }
                 var rs = s as ReturnStatement;
-                if (rs != null) { sb.Append("RETURN " + (rs.Expression != null ? E(rs.Expression, sc).To(ret, true) : "NULL") + "; "); continue; }
-                if (s is BreakStatement) { sb.Append("EXIT; "); continue; }
-                if (s is ContinueStatement) { sb.Append("CONTINUE; "); continue; }
-                if (s is PredicateSetStatement) continue;
+                if (rs != null) { sb.Append("RETURN " + E(rs.Expression, sc).To(ret, true) + "; "); continue; }
                 throw NS(s);
             }
             return sb.ToString();

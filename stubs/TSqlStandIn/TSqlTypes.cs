@@ -20,7 +20,7 @@ namespace TSqlStandIn
             {
                 if (K == K.Str) return Fixed ? "bpchar" : "text";
                 if (K == K.Num) return "numeric";
-                if (K == K.Date) return Pg.StartsWith("date") ? "date" : "timestamp";
+                if (K == K.Date) return "timestamp";
                 return Pg;
             }
         }
@@ -34,7 +34,7 @@ namespace TSqlStandIn
             string b = pg.Split('(')[0].Trim();
             K k = b.StartsWith("char") || b == "text" || b == "bpchar" || b == "name" ? K.Str
                 : b == "integer" || b == "smallint" || b == "bigint" ? K.Int : b == "numeric" ? K.Num
-                : b == "double precision" || b == "real" ? K.Flt : b.StartsWith("timestamp") || b == "date" || b.StartsWith("time") ? K.Date
+                : b == "double precision" ? K.Flt : b.StartsWith("timestamp") ? K.Date
                 : b == "boolean" ? K.Bool : b == "bytea" ? K.Bin : K.Unk;
             return new T(k, pg, tsql);
         }
@@ -48,27 +48,14 @@ namespace TSqlStandIn
             bool max = ps != null && ps.Count > 0 && ps[0] is MaxLiteral;
             switch (n)
             {
-                case "char": case "nchar": return new T(K.Str, "character(" + (p0 ?? defLen.ToString()) + ")", n);
+                case "char": return new T(K.Str, "character(" + (p0 ?? defLen.ToString()) + ")", n);
                 case "varchar": case "nvarchar": return max ? new T(K.Str, "text", n) : new T(K.Str, "character varying(" + (p0 ?? defLen.ToString()) + ")", n);
-                case "sysname": return new T(K.Str, "character varying(128)", n);
-                case "text": case "ntext": case "xml": case "sql_variant": return new T(K.Str, "text", n);
                 case "int": return new T(K.Int, "integer", n);
-                case "bigint": return new T(K.Int, "bigint", n);
-                case "smallint": case "tinyint": return new T(K.Int, "smallint", n);
                 case "bit": return new T(K.Bool, "boolean", n);
                 case "decimal": case "numeric": return new T(K.Num, "numeric(" + (p0 ?? "18") + "," + (p1 ?? "0") + ")", n);
-                case "money": return new T(K.Num, "numeric(19,4)", n);
-                case "smallmoney": return new T(K.Num, "numeric(10,4)", n);
-                case "float": return new T(K.Flt, p0 != null && int.Parse(p0) <= 24 ? "real" : "double precision", n);
-                case "real": return new T(K.Flt, "real", n);
+                case "float": return new T(K.Flt, "double precision", n);
                 case "datetime": return new T(K.Date, "timestamp(3) without time zone", n);
-                case "smalldatetime": return new T(K.Date, "timestamp(0) without time zone", n);
-                case "datetime2": return new T(K.Date, "timestamp(" + Math.Min(6, int.Parse(p0 ?? "6")) + ") without time zone", n);
-                case "date": return new T(K.Date, "date", n);
-                case "time": return new T(K.Date, "time without time zone", n);
-                case "datetimeoffset": return new T(K.Date, "timestamp with time zone", n);
-                case "binary": case "varbinary": case "image": case "timestamp": case "rowversion": return new T(K.Bin, "bytea", n);
-                case "uniqueidentifier": return new T(K.Unk, "uuid", n);
+                case "varbinary": return new T(K.Bin, "bytea", n);
             }
             throw new NotSupportedException("T-SQL type " + n + " is not supported by the stand-in");
         }
@@ -96,7 +83,6 @@ namespace TSqlStandIn
             if (v is DateTime) return Date;
             if (v is bool) return Bool;
             if (v is byte[]) return Bin;
-            if (v is Guid) return new T(K.Unk, "uuid");
             return Text;
         }
 
@@ -108,11 +94,11 @@ namespace TSqlStandIn
                 {
                     case K.Int: return Pg == "smallint" ? NpgsqlDbType.Smallint : Pg == "bigint" ? NpgsqlDbType.Bigint : NpgsqlDbType.Integer;
                     case K.Num: return NpgsqlDbType.Numeric;
-                    case K.Flt: return Pg == "real" ? NpgsqlDbType.Real : NpgsqlDbType.Double;
-                    case K.Date: return Pg == "date" ? NpgsqlDbType.Date : NpgsqlDbType.Timestamp;
+                    case K.Flt: return NpgsqlDbType.Double;
+                    case K.Date: return NpgsqlDbType.Timestamp;
                     case K.Bool: return NpgsqlDbType.Boolean;
                     case K.Bin: return NpgsqlDbType.Bytea;
-                    default: return Pg == "uuid" ? NpgsqlDbType.Uuid : NpgsqlDbType.Text;
+                    default: return NpgsqlDbType.Text;
                 }
             }
         }
@@ -125,7 +111,7 @@ namespace TSqlStandIn
             {
                 case K.Int: return Pg == "smallint" ? (object)Convert.ToInt16(v) : Pg == "bigint" ? (object)Convert.ToInt64(v) : Convert.ToInt32(v);
                 case K.Num: return Convert.ToDecimal(v);
-                case K.Flt: return Pg == "real" ? (object)Convert.ToSingle(v) : Convert.ToDouble(v);
+                case K.Flt: return Convert.ToDouble(v);
                 case K.Date: return Convert.ToDateTime(v);
                 case K.Bool: return Convert.ToBoolean(v);
                 case K.Str: return Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
