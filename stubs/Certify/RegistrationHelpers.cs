@@ -18,7 +18,6 @@ namespace RegistrationHelpers
         // Models.Enum.PosTypeEnum 의 같은 이름 멤버에 대응
         public enum LicenseForEnum
         {
-            POS,
             Mobile,
             Kitchen,
             Waitlist

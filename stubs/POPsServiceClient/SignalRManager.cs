@@ -17,11 +17,8 @@ namespace POPsServiceClient
 
     public class SocketManager
     {
-        public TimeSpan Timeout { get; private set; }
-
         public SocketManager(TimeSpan timeout)
         {
-            Timeout = timeout;
         }
     }
 
@@ -34,12 +31,6 @@ namespace POPsServiceClient
         public static void RegisterHandler(string user, Func<Request, object> handler)
         {
             handlers[user] = handler;
-        }
-
-        public static void UnregisterHandler(string user)
-        {
-            Func<Request, object> removed;
-            handlers.TryRemove(user, out removed);
         }
 
         public static Request[] PublishedNotifications
