@@ -45,13 +45,14 @@ namespace TSqlStandIn
                 List<Col> cols;
                 if (cache.TryGetValue(pg, out cols)) return cols;
                 cols = new List<Col>();
-                using (var c = Cmd("SELECT a.attname, col_description(a.attrelid, a.attnum), format_type(a.atttypid, a.atttypmod) FROM pg_attribute a " +
+                using (var c = Cmd("SELECT a.attname, col_description(a.attrelid, a.attnum), format_type(a.atttypid, a.atttypmod), " +
+                    "array_position(CAST(i.indkey AS int2[]), a.attnum) FROM pg_attribute a LEFT JOIN pg_index i ON i.indrelid = a.attrelid AND i.indisprimary " +
                     "WHERE a.attrelid = to_regclass(@a0) AND a.attnum > 0 AND NOT a.attisdropped ORDER BY a.attnum", Tr.Q(pg)))
                 using (var r = c.ExecuteReader())
                     while (r.Read())
                     {
                         var cm = r.IsDBNull(1) ? new[] { r.GetString(0) } : r.GetString(1).Split('|');
-                        cols.Add(new Col(cm[0], T.Of(r.GetString(2), cm.Length > 1 && cm[1] != "" ? cm[1] : null)));
+                        cols.Add(new Col(cm[0], T.Of(r.GetString(2), cm.Length > 1 && cm[1] != "" ? cm[1] : null)) { Key = r.IsDBNull(3) ? 0 : r.GetInt32(3) });
                     }
                 if (cols.Count == 0) return null;
                 return cache[pg] = cols;
@@ -345,13 +346,13 @@ DO $$ DECLARE r record; BEGIN FOR r IN SELECT c.relname, a.attname FROM pg_attri
                 var qs = sel.QueryExpression as QuerySpecification;
                 if (qs != null && qs.SelectElements.Any(e => e is SelectSetVariable))
                 {
-                    var q = NewTr(ps).Query(qs, null);
+                    var q = NewTr(ps).Query(qs, null, true);
                     var vars = q.Cols.Select(c => Lookup(c.Name)).ToList();
                     var rs = Query(q.Build(vars.Select(v => v.T).ToList(), true), ps, null);
                     if (rs.Rows.Count > 0) for (int i = 0; i < vars.Count; i++) vars[i].V = rs.Rows.Last()[i];
                     return;
                 }
-                var qn = NewTr(ps).Query(sel.QueryExpression, null);
+                var qn = NewTr(ps).Query(sel.QueryExpression, null, sel.Into == null);
                 if (sel.Into == null) { Results.Add(Query(qn.Build(null, false), ps, qn.Cols)); return; }
                 string pg = Tr.PgName(sel.Into);
                 Exec("CREATE " + (pg.StartsWith("#") ? "TEMP " : "") + "TABLE " + Tr.Q(pg) + " AS " + qn.Build(null, false), ps);
@@ -413,7 +414,7 @@ DO $$ DECLARE r record; BEGIN FOR r IN SELECT c.relname, a.attname FROM pg_attri
             if (s is OpenCursorStatement)
             {
                 var ps = new List<NpgsqlParameter>();
-                c.Rows = Query(NewTr(ps).Query(c.Sel, null).Build(null, false), ps, null).Rows;
+                c.Rows = Query(NewTr(ps).Query(c.Sel, null, true).Build(null, false), ps, null).Rows;
             }
             else if (s is CloseCursorStatement) c.Rows = null;
             else if (s is DeallocateCursorStatement) F.Cursors.Remove(name);

@@ -7,7 +7,7 @@ using Microsoft.SqlServer.TransactSql.ScriptDom;
 
 namespace TSqlStandIn
 {
-    internal sealed class Col { public readonly string Name; public readonly T T; public Col(string n, T t) { Name = n; T = t ?? T.Unk; } }
+    internal sealed class Col { public readonly string Name; public readonly T T; public int Key; public Col(string n, T t) { Name = n; T = t ?? T.Unk; } }   // Key: place in the primary key
 
     // a FROM source: its alias (lower case), the table it reads (named tables only) and its columns (null = unknown)
     internal sealed class Src
@@ -64,6 +64,7 @@ namespace TSqlStandIn
         readonly Session S;
         public Func<string, X> VarRes;
         bool output;   // inside an OUTPUT clause: inserted./deleted. name the target row
+        bool agg;      // the query being translated calls an aggregate
         public Tr(Session s, Func<string, X> varRes) { S = s; VarRes = varRes; }
 
         public static string Q(string s) { return "\"" + s.ToLowerInvariant().Replace("\"", "\"\"") + "\""; }
@@ -76,10 +77,12 @@ namespace TSqlStandIn
         static NotSupportedException NS(TSqlFragment f) { return new NotSupportedException("T-SQL construct " + f.GetType().Name + " is not supported by the stand-in"); }
 
         // ---------------- queries ----------------
-        public QN Query(QueryExpression qe, Scope up)
+        // scan: the rows are read in order (a result set, a cursor, an assignment); without ORDER BY, GROUP BY, aggregates or UNION they
+        // come in the primary-key order of the first table, as SQL Server's scan of its clustered index gives them
+        public QN Query(QueryExpression qe, Scope up, bool scan = false)
         {
             var qp = qe as QueryParenthesisExpression;
-            if (qp != null) return Query(qp.QueryExpression, up);
+            if (qp != null) return Query(qp.QueryExpression, up, scan);
             var b = qe as BinaryQueryExpression;
             if (b != null)
             {
@@ -92,6 +95,7 @@ namespace TSqlStandIn
             var qs = qe as QuerySpecification;
             if (qs == null) throw NS(qe);
             var sc = new Scope(up);
+            bool outerAgg = agg; agg = false;
             string from = qs.FromClause == null ? "" : " FROM " + string.Join(", ", qs.FromClause.TableReferences.Select(t => From(t, sc)));
             var q = new QSpec { Cols = new List<Col>(), Sqls = new List<string>() };
             foreach (var el in qs.SelectElements)
@@ -126,6 +130,10 @@ namespace TSqlStandIn
                 tail += " GROUP BY " + string.Join(", ", qs.GroupByClause.GroupingSpecifications.Select(g => E(((ExpressionGroupingSpecification)g).Expression, sc).S));
             if (qs.HavingClause != null) tail += " HAVING " + B(qs.HavingClause.SearchCondition, sc);
             tail += OrderBy(qs.OrderByClause, q.Cols, sc, q);
+            if (scan && qs.OrderByClause == null && qs.GroupByClause == null && qs.HavingClause == null && !agg && sc.Srcs.Count > 0 && sc.Srcs[0].Table != null)
+                tail += string.Concat((sc.Srcs[0].Cols ?? new List<Col>()).Where(c => c.Key > 0).OrderBy(c => c.Key)
+                    .Select((c, i) => (i == 0 ? " ORDER BY " : ", ") + Q(sc.Srcs[0].Alias) + "." + Q(c.Name) + (c.T.K == K.Str ? " COLLATE \"und-x-icu\"" : "")));
+            agg = outerAgg;
             if (qs.TopRowFilter != null) tail += " LIMIT " + E(qs.TopRowFilter.Expression, sc).S;
             q.Tail = tail;
             return q;
@@ -317,6 +325,7 @@ namespace TSqlStandIn
             string name = f.FunctionName.Value.ToLowerInvariant();
             var ps = f.Parameters;
             Func<int, X> P = i => E(ps[i], sc);
+            if (name == "count" || name == "sum" || name == "max" || name == "min") agg = true;
             if (f.CallTarget == null)
                 switch (name)
                 {
