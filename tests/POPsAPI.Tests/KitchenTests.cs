@@ -22,9 +22,9 @@ namespace POPsAPI.Tests
         {
             Initializer.Initialize();
             Sql("IF NOT EXISTS (SELECT 1 FROM TAB WHERE TAB_CODE = 'K11') INSERT INTO TAB (TAB_CODE, NAME, LOCK, STATE) VALUES ('K11', 'KT TABLE 11', 'N', '0')");
-            Sql("DELETE FROM ITEM_PRINT WHERE ITEM_CODE IN ('911101', '911102'); DELETE FROM ITEM WHERE ITEM_CODE IN ('911101', '911102')");
-            Sql("INSERT INTO ITEM (ITEM_CODE, NAME1, NAME2, PRICE) VALUES ('911101', 'KT BURGER', 'BURGER 2', 9), ('911102', 'KT SALAD', NULL, 5)");
-            Sql("INSERT INTO ITEM_PRINT (ITEM_CODE, BAS_PT) VALUES ('911101', 'PT101'), ('911101', 'PT102'), ('911102', 'PT101'), ('911102', 'PT102')");
+            Sql("DELETE FROM ITEM_PRINT WHERE ITEM_CODE IN ('911101', '911102', '911103'); DELETE FROM ITEM WHERE ITEM_CODE IN ('911101', '911102', '911103')");
+            Sql("INSERT INTO ITEM (ITEM_CODE, NAME1, NAME2, PRICE) VALUES ('911101', 'KT BURGER', 'BURGER 2', 9), ('911102', 'KT SALAD', NULL, 5), ('911103', 'KT FRIES', NULL, 3)");
+            Sql("INSERT INTO ITEM_PRINT (ITEM_CODE, BAS_PT) VALUES ('911101', 'PT101'), ('911101', 'PT102'), ('911102', 'PT101'), ('911102', 'PT102'), ('911103', 'PT102')");
         }
 
         private static void Sql(string sql) => Assert.Equal(0, clsDBProcess.DBExec(sql));
@@ -88,6 +88,12 @@ namespace POPsAPI.Tests
         public void K1_PrintOrderAndKitchen_PrintsEachItemOnBothKitchenPrinters()
         {
             Order("91001", "C");   // carry-out
+            // and: the burger for seat 2, with an "ADD" modifier and a kitchen memo from the back office's lists; the salad with fries (a sub-item printed on K02 only)
+            Sql($"UPDATE ORDER_D SET SEAT_NO = '2' WHERE SALEDATE = '{Day}' AND CHECK_NO = '91001' AND SNO = 1; DELETE FROM MODIFIER_ENTITY WHERE MODIFIER_ECODE = '911MOD'; " +
+                "INSERT INTO MODIFIER_ENTITY (MODIFIER_ECODE, NAME, ITEM_CODE) VALUES ('911MOD', 'KT CHEESE', '911101')");
+            Sql($"INSERT INTO ORDER_M (TAB_CODE, SALEDATE, CHECK_NO, SNO, LNO, TNO, MODIFIER_HCODE, MODIFIER_ECODE, ADDITIONAL_CODE) VALUES ('K11', '{Day}', '91001', 1, 0, 3, '1000', '911MOD', 'MA101'); " +
+                $"INSERT INTO ORDER_K (TAB_CODE, SALEDATE, CHECK_NO, SNO, LNO, TNO, BAS_KM) VALUES ('K11', '{Day}', '91001', 1, 0, 4, 'KM101'); " +
+                $"INSERT INTO ORDER_D (TAB_CODE, SALEDATE, CHECK_NO, SNO, LNO, POS_ID, ITEM_CODE, ITEM_SUBMENU, QTY, PRICE, BUSI_TYPE) VALUES ('K11', '{Day}', '91001', 2, 1, '01', '911102', '911103', 1, 3, 'C')");
             string[] bills = PrintingTests.Pdfs("B00");
             var t = Tickets(() => OrderHelper.PrintOrderAndKitchen(Day, "91001", false), "91001");
             string bill = Assert.Single(Pdfs(bills, "Check# 91-001", queue: "B00"));   // the order bill (lines of one time in any order)
@@ -95,9 +101,10 @@ namespace POPsAPI.Tests
             Assert.Matches(@"1\s+KT SALAD", bill);
             Assert.Equal(2, t.k01.Length);   // one ticket per item (CF122/6 = 0)
             string burger = t.k01.Single(x => x.Contains("KT BURGER"));
-            Assert.Matches(@"KT TABLE 11\s*91001[\s\S]*2\s+KT BURGER\s+NO CHEESE\s+WELL DONE[\s\S]*Manager", burger);
+            Assert.Matches(@"KT TABLE 11\s*91001\s+Seat#: 2\s+2\s+KT BURGER\s+NO CHEESE\s+ADD - KT CHEESE\s+No onion\s+WELL DONE[\s\S]*Manager", burger);
             Assert.DoesNotContain("KT SALAD", burger);
-            Assert.Matches(@"KT TABLE 11\s+91001[\s\S]*2 KT BURGER[\s\S]*NO CHEESE[\s\S]*WELL DONE[\s\S]*Manager[\s\S]*KT TABLE 11\s+91001[\s\S]*1 KT SALAD[\s\S]*Manager", t.k02);
+            Assert.DoesNotContain("KT FRIES", string.Concat(t.k01));
+            Assert.Matches(@"KT TABLE 11\s+91001[\s\S]*Seat#: 2[\s\S]*2 KT BURGER[\s\S]*NO CHEESE[\s\S]*ADD - KT CHEESE[\s\S]*No onion[\s\S]*WELL DONE[\s\S]*Manager[\s\S]*KT TABLE 11\s+91001[\s\S]*1 KT SALAD[\s\S]*1 KT FRIES[\s\S]*Manager", t.k02);
         }
 
         [Fact]
