@@ -93,12 +93,12 @@ namespace POPsAPI.Tests
         }
 
         // pays the whole check in cash and closes it; returns the sale's HDATE+HNO
-        internal static string Pay(OrderID id, string process, string table, double total)
+        internal static string Pay(OrderID id, string process, string table, double total, bool print = true)
         {
             PAYINFO pay = new PAYINFO { dpayed = total, dorgbal = total };
             SCHKINFO check = new SCHKINFO { tab_code = table, saledate = id.SaleDate, check_num = id.CheckNo, regempcode = "000001" };
             Assert.True(SalesRepository.InsertCashPayment(pay, "0", check));
-            Assert.True(SalesRepository.InsertFinalPay(new List<SCHKINFO> { check }, "", SettleType.ORDER, process, false, true, true, pay, 0, "", total));
+            Assert.True(SalesRepository.InsertFinalPay(new List<SCHKINFO> { check }, "", SettleType.ORDER, process, false, true, print, pay, 0, "", total));
             return clsDBProcess.DBSelect("SELECT HDATE + HNO FROM SALE_H WHERE CHECK_LINK = '" + id.SaleDate + id.CheckNo + "'", true);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -8,6 +9,7 @@ using System.Threading;
 using Models;
 using Models.Enum;
 using POPsAPI.Common;
+using OT = Models.Order.OrderTypeEnum;
 using Xunit;
 using ZENMETOR.Util;
 
@@ -61,6 +63,19 @@ namespace POPsAPI.Tests
                 HD + "', '" + chk + "', 20, 1.6, '100000', '100000', '100000', 'D', '0')");
             Sql("INSERT INTO ORDER_D (TAB_CODE, SALEDATE, CHECK_NO, SNO, LNO, POS_ID, ITEM_CODE, ITEM_SUBMENU, QTY, PRICE, BUSI_TYPE, REG_EMPCODE) VALUES ('1000', '" +
                 HD + "', '" + chk + "', 1, 0, '01', '" + tag + "B', '" + tag + "B', 2, 6.5, 'D', '100000'), ('1000', '" + HD + "', '" + chk + "', 2, 0, '01', '" + tag + "S', '" + tag + "S', 1, 7, 'D', '100000')");
+        }
+
+        // a sale placed and paid through the library: 2 x "<tag> BURGER" at 8.50 with a 1.25 modifier, less a line discount of 1.00 a burger,
+        // 1 x "<tag> SALAD" at 3.25 (sub total 20.75); returns its HDATE+HNO and its check link
+        private static string[] DiscountedSale(string tag)
+        {
+            Items(tag);
+            Order order = new Order { OrderType = OT.DINEIN, TableCode = tag, ServerEmpCode = "000001", OverrideAmt = 20.75, OrderItems = new List<OrderItem> {
+                new OrderItem { ItemCode = tag + "B", Qty = 2, OverridePrice = 8.5, DCAmt = 1, DCBas = "DC999" }, new OrderItem { ItemCode = tag + "S", Qty = 1, OverridePrice = 3.25 } } };
+            order.OrderItems[0].Modifiers.Add(new Modifier { ModifierHCode = "0001", ModifierECode = tag + "MOD", Name = tag + " CHEESE", OverridePrice = 1.25 });
+            OrderID id = OrderTests.Place(order, SourceTypeEnum.POS);
+            double total = clsUtil.str2float(clsDBProcess.DBSelect("SELECT AMT + TAX FROM ORDER_H WHERE " + OrderTests.Key(id), true));
+            return new[] { OrderTests.Pay(id, "DINEIN", tag, total, false), id.SaleDate + id.CheckNo };
         }
 
         private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
@@ -131,6 +146,11 @@ namespace POPsAPI.Tests
                 HasSale(OnRawPort("R01 BURGER", () => { Oc.MakeFinalCheck(HD, "0101", al, pay, false, PrintTypeEnum.Receipt, true); Oc.Printout(al); }), "R01");
             }
             finally { Config("CF120", 10, "0"); }
+
+            // a line discount on a line of 2: the line at its full price (19.50), the discount apart
+            string[] sale = DiscountedSale("R01");
+            HasAll(OnQueue("R00", "R01 BURGER", () => Oc.MakeFinalCheck(sale[1], new ArrayList(), "CASH", pay, PrintTypeEnum.Receipt, 0, "", false)).Single(), "19.50", "-2.00", "20.75");
+            HasAll(OnRawPort("R01 BURGER", () => { Oc.MakeFinalCheck(sale[0].Substring(0, 8), sale[0].Substring(8), al, pay, false, PrintTypeEnum.Receipt, true); Oc.Printout(al); }), "19.50", "-2.00", "20.75");
         }
 
         [Fact]
@@ -199,6 +219,13 @@ namespace POPsAPI.Tests
                 foreach (string text in texts)
                     HasAll(text, "R05 BURGER", "R05 SALAD", i < 2 ? "-13.00" : "6.50", "7.00", "CASH", "21.60");
             }
+
+            // a line discount on a line of 2: the reprint shows the line at its full price and the discount once, and they add up to the sub total
+            string sale = DiscountedSale("R05")[0];
+            ArrayList bill = new ArrayList();
+            string reprint = OnRawPort("R05 BURGER", () => { Oc.MakeSaleBill(sale.Substring(0, 8), sale.Substring(8), "", bill, PrintTypeEnum.Receipt, 0, ""); Oc.Printout(bill); });
+            HasAll(reprint, "19.50", "3.25", "20.75");
+            Assert.Equal(1, Count(reprint, "-2.00"));
         }
 
         [Fact]
