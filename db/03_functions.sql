@@ -48,14 +48,16 @@ BEGIN
     RETURN (SELECT COUNT(*) FROM ORDER_H WHERE TAB_CODE = @tab_code)
 END
 GO
-/* HDATE (8) + next HNO (4) of the current business day in CASH or CASHIER_BANK */
+/* HDATE (8) + next HNO (4) of the current business day in CASH or CASHIER_BANK; the HNO also follows those of the calendar day,
+   which CashierIn writes its rows under (from midnight to the day close time the two differ) */
 CREATE FUNCTION dbo.F_HDATEHNO(@table varchar(20), @time varchar(5)) RETURNS varchar(12) AS
 BEGIN
-    DECLARE @d char(8)
+    DECLARE @d char(8), @c char(8)
     SET @d = dbo.F_HDATE(GETDATE(), @time)
+    SET @c = CONVERT(char(8), GETDATE(), 112)
     RETURN @d + RIGHT('000' + CONVERT(varchar(10), ISNULL(CASE WHEN @table = 'CASH'
-                    THEN (SELECT MAX(CAST(HNO AS int)) FROM CASH WHERE HDATE = @d)
-                    ELSE (SELECT MAX(CAST(HNO AS int)) FROM CASHIER_BANK WHERE HDATE = @d) END, 0) + 1), 4)
+                    THEN (SELECT MAX(CAST(HNO AS int)) FROM CASH WHERE HDATE IN (@d, @c))
+                    ELSE (SELECT MAX(CAST(HNO AS int)) FROM CASHIER_BANK WHERE HDATE IN (@d, @c)) END, 0) + 1), 4)
 END
 GO
 /* next HNO of a stock-adjustment header */
