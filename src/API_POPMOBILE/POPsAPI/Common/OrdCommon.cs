@@ -485,7 +485,7 @@ namespace POPsAPI.Common
                             default:
                                 _al.Add("PRTF(FONT,0)");
                                 _al.Add(line);
-                                _al.Add(aligndouble("VOID AMOUNT", " : ", (clsUtil.str2float(payresult) * minus).ToString(pfmt), gw));
+                                _al.Add(aligndouble("AUTHORIZED AMOUNT", " : ", (clsUtil.str2float(payresult) * minus).ToString(pfmt), gw));
                                 break;
                         }
 
@@ -547,7 +547,7 @@ namespace POPsAPI.Common
 
                 _al.Add("");
 
-                if (_l_ == "VN106" && creditname.Substring(0, 4) == "CARD")
+                if (_l_ == "VN106" && creditname.StartsWith("CARD"))
                 {
                     _al.Add("PRTF(ALIGN,C)");
                     _al.Add(strRefundPolicytMsg);
