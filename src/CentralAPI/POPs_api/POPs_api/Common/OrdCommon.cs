@@ -261,7 +261,7 @@ namespace POPsAPI.Common
                 pos31_templeSql.AppendLine("						  AND A.HNO = B.HNO ");
                 pos31_templeSql.AppendLine("						  AND A.SNO =B.SNO ");
                 pos31_templeSql.AppendLine("						  AND B.LNO = 0 ");
-                pos31_templeSql.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM)) ");
+                pos31_templeSql.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM WHERE ISNULL(WEIGHTCHK, '') <> '1')) ");
                 pos31_templeSql.AppendLine("		AND QTY >= 0");
                 pos31_templeSql.AppendLine("		GROUP BY NAME, PRICE");
                 pos31_templeSql.AppendLine("");
@@ -274,7 +274,7 @@ namespace POPsAPI.Common
                 pos31_templeSql.AppendLine("						  AND A.HNO = B.HNO ");
                 pos31_templeSql.AppendLine("						  AND A.SNO =B.SNO ");
                 pos31_templeSql.AppendLine("						  AND B.LNO = 0 ");
-                pos31_templeSql.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM)) ");
+                pos31_templeSql.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM WHERE ISNULL(WEIGHTCHK, '') <> '1')) ");
                 pos31_templeSql.AppendLine("		AND QTY < 0");
                 pos31_templeSql.AppendLine("		GROUP BY NAME, PRICE ");
                 pos31_templeSql.AppendLine("ORDER BY HDATE, HNO, SNO ");

@@ -187,7 +187,7 @@ namespace POPsAPI.Common
                 sb.AppendLine("						  AND A.HNO = B.HNO ");
                 sb.AppendLine("						  AND A.SNO =B.SNO ");
                 sb.AppendLine("						  AND B.LNO = 0 ");
-                sb.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM)) ");
+                sb.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM WHERE ISNULL(WEIGHTCHK, '') <> '1')) ");
                 sb.AppendLine("		AND QTY >= 0");
                 sb.AppendLine("		GROUP BY NAME, PRICE");
                 sb.AppendLine("");
@@ -200,7 +200,7 @@ namespace POPsAPI.Common
                 sb.AppendLine("						  AND A.HNO = B.HNO ");
                 sb.AppendLine("						  AND A.SNO =B.SNO ");
                 sb.AppendLine("						  AND B.LNO = 0 ");
-                sb.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM)) ");
+                sb.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM WHERE ISNULL(WEIGHTCHK, '') <> '1')) ");
                 sb.AppendLine("		AND QTY < 0");
                 sb.AppendLine("		GROUP BY NAME, PRICE ");
                 sb.AppendLine("ORDER BY HDATE, HNO, SNO ");
