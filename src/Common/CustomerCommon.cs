@@ -161,7 +161,7 @@ namespace POPsAPI.Common
             sql.AppendLine("    , OD.DEL_MEMO, CC.DELAREA");
             sql.AppendLine("FROM ORDER_H OH");
             sql.AppendLine("INNER JOIN ORDER_DEL OD");
-            sql.AppendLine("ON OH.CHECK_NO = OD.CHECK_NO");
+            sql.AppendLine("ON OH.CHECK_NO = OD.CHECK_NO AND OH.SALEDATE = OD.SALEDATE");
             sql.AppendLine("INNER JOIN CUSTOMER CT");
             sql.AppendLine("ON OH.CUSTOMER_CODE = CT.CUSTOMER_CODE");
             sql.AppendLine("INNER JOIN CUSTOMER_ADDRESS CA");
