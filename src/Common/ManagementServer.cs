@@ -11,6 +11,7 @@ namespace POPsAPI.Common
     public class POPsManagmentServer
     {
         SignalRManager signalRClient;
+        private int signalRConnecting;
         public SocketManager socketClient;
 
         public bool CanSendNotification;
@@ -62,6 +63,8 @@ namespace POPsAPI.Common
 
         private async void InitallizeSignalR()
         {
+            if (System.Threading.Interlocked.CompareExchange(ref signalRConnecting, 1, 0) != 0)
+                return;
             try
             {
                 var LocalInfo = POPsMiddleEast_Certify.Helper.ActiviationHelper.GetInfo();
@@ -74,6 +77,10 @@ namespace POPsAPI.Common
             {
                 signalRClient = null;
                 CanSendNotification = false;
+            }
+            finally
+            {
+                System.Threading.Interlocked.Exchange(ref signalRConnecting, 0);
             }
         }
 
