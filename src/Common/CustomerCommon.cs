@@ -133,7 +133,7 @@ namespace POPsAPI.Common
             try
             {
                 DocumentPrinter _debPrinter = new DocumentPrinter(string.Format("{0}", clsConfig.GetPORT("K04")), clsPOSPrint.PRINTTYPE.SLIP, "K04");
-                int count = Convert.ToInt32(clsConfig.codevals("CF120", 3)); //Print Count
+                int count = string.IsNullOrEmpty(clsConfig.codevals("CF120", 3)) ? 1 : Convert.ToInt32(clsConfig.codevals("CF120", 3)); //Print Count
                 _debPrinter.PrintData(alContext, count);
                 _debPrinter.Dispose();
             }

@@ -1122,8 +1122,7 @@ namespace POPsAPI.Common
                 }
                 else if (PrintXP.POSPrinter.DocumentPrinter.CheckPrintDriver(clsConfig.GetPORT("R00")))
                 {
-                    int pcount = Convert.ToInt32(clsConfig.codevals("CF120", 3));
-                    print.PrintData(content, pcount);
+                    print.PrintData(content, printcount);
                 }
                 else if (clsConfig.GetPORT("R00").ToLower() == "email")
                 {
