@@ -1354,7 +1354,7 @@ namespace POPsAPI.Common
                 lstReceiptRows.Add(DocumentPrinter.GetContent("STR", "MEMO", clsConfig.codevals("CF120", 20)));
                 lstReceiptRows.Add(DocumentPrinter.GetContent("FORMAT", "NEAR", ""));
 
-                if (_payinfo.vncode == "VN106" && _type.Substring(0, 4) == "CARD")
+                if (_payinfo.vncode == "VN106" && _type.StartsWith("CARD"))
                 {
                     lstReceiptRows.Add(DocumentPrinter.GetContent("FORMAT", "CENTER", ""));
                     lstReceiptRows.Add(DocumentPrinter.GetContent("STR", "", ""));

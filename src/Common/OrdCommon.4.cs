@@ -179,6 +179,7 @@ namespace POPsAPI.Common
 
             for (int PrintCount = 0; PrintCount < iPrint; PrintCount++)
             {
+                formatList.Clear();
                 if (clsConfig.codevals("CF120", 1) == "1")
                     formatList.Add(DocumentPrinter.GetContent("IMAGE", "", ""));
 
@@ -676,7 +677,7 @@ namespace POPsAPI.Common
                  * VN106 양식일 경우 하단 환불정책을 표시해줌 CARD 타입일 경우
                  **********************/
 
-                if (clientInfo == "VN106" && pay_type.Substring(0, 4) == "CARD")
+                if (clientInfo == "VN106" && pay_type.StartsWith("CARD"))
                 {
                     formatList.Add(DocumentPrinter.GetContent("FORMAT", "CENTER", ""));
                     formatList.Add(DocumentPrinter.GetContent("STR", "", ""));
