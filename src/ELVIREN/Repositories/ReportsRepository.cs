@@ -1007,11 +1007,7 @@ namespace POPsAPI.Repositories
                         if (dr["SALE_DID"].ToString() != "0")
                         {
                             type = "Manual Item Discount";
-                            SqlCommand priceCmd = new SqlCommand();
-                            priceCmd.CommandText = "select dc_amt from sale_dc where BAS_DC = 'DC999' AND HDATE=@hdate and HNO=@hno";
-                            priceCmd.Parameters.AddWithValue("@hdate", dr["HDATE"].ToString());
-                            priceCmd.Parameters.AddWithValue("@hno", dr["HNO"].ToString());
-                            price = clsDBProcess.DBSelect(priceCmd);
+                            price = dr["DC_AMT"].ToString();
                         }
                         else
                         {
@@ -1033,10 +1029,7 @@ namespace POPsAPI.Repositories
                         {
                             type = "Item Discount";
                         }
-                        SqlCommand nameCmd = new SqlCommand();
-                        nameCmd.CommandText = "select NAME from BAS_D where BASH_CODE='DC' and BASD_CODE=@basdcode";
-                        nameCmd.Parameters.AddWithValue("@basdcode", dr["BAS_DC"].ToString().Substring(2, 3));
-                        price = clsDBProcess.DBSelect(nameCmd);
+                        price = dr["DC_AMT"].ToString();
                     }
                     double amt = 0;
                     if (double.TryParse(price, out amt))
