@@ -203,6 +203,8 @@ namespace POPsAPI.Common
 
                 }
             }
+            if (OldModifier != "")
+                _al.Add(RecpForm("", tnamestr_seat, tamountstr_seat, chrcnt));
             m.Dispose();
         }
         #endregion
@@ -379,6 +381,8 @@ namespace POPsAPI.Common
                     OldModifier = dr["sno"].ToString();
                 }
             }
+            if (OldModifier != "")
+                _al.Add(RecpForm("", tnamestr_seat, tamountstr_seat, chrcnt));
             m.Dispose();
         }
 

@@ -66,13 +66,13 @@ namespace POPsAPI.Tests
         }
 
         // a sale placed and paid through the library: 2 x "<tag> BURGER" at 8.50 with a 1.25 modifier, less a line discount of 1.00 a burger,
-        // 1 x "<tag> SALAD" at 3.25 (sub total 20.75); returns its HDATE+HNO and its check link
-        private static string[] DiscountedSale(string tag)
+        // 1 x "<tag> SALAD" at 3.25 (sub total 20.75), the burgers first or last; returns its HDATE+HNO and its check link
+        private static string[] DiscountedSale(string tag, bool burgersLast = false)
         {
             Items(tag);
-            Order order = new Order { OrderType = OT.DINEIN, TableCode = tag, ServerEmpCode = "000001", OverrideAmt = 20.75, OrderItems = new List<OrderItem> {
-                new OrderItem { ItemCode = tag + "B", Qty = 2, OverridePrice = 8.5, DCAmt = 1, DCBas = "DC999" }, new OrderItem { ItemCode = tag + "S", Qty = 1, OverridePrice = 3.25 } } };
-            order.OrderItems[0].Modifiers.Add(new Modifier { ModifierHCode = "0001", ModifierECode = tag + "MOD", Name = tag + " CHEESE", OverridePrice = 1.25 });
+            OrderItem burgers = new OrderItem { ItemCode = tag + "B", Qty = 2, OverridePrice = 8.5, DCAmt = 1, DCBas = "DC999" }, salad = new OrderItem { ItemCode = tag + "S", Qty = 1, OverridePrice = 3.25 };
+            Order order = new Order { OrderType = OT.DINEIN, TableCode = tag, ServerEmpCode = "000001", OverrideAmt = 20.75, OrderItems = burgersLast ? new List<OrderItem> { salad, burgers } : new List<OrderItem> { burgers, salad } };
+            burgers.Modifiers.Add(new Modifier { ModifierHCode = "0001", ModifierECode = tag + "MOD", Name = tag + " CHEESE", OverridePrice = 1.25 });
             OrderID id = OrderTests.Place(order, SourceTypeEnum.POS);
             double total = clsUtil.str2float(clsDBProcess.DBSelect("SELECT AMT + TAX FROM ORDER_H WHERE " + OrderTests.Key(id), true));
             return new[] { OrderTests.Pay(id, "DINEIN", tag, total, false), id.SaleDate + id.CheckNo };
@@ -151,6 +151,16 @@ namespace POPsAPI.Tests
             string[] sale = DiscountedSale("R01");
             HasAll(OnQueue("R00", "R01 BURGER", () => Oc.MakeFinalCheck(sale[1], new ArrayList(), "CASH", pay, PrintTypeEnum.Receipt, 0, "", false)).Single(), "19.50", "-2.00", "20.75");
             HasAll(OnRawPort("R01 BURGER", () => { Oc.MakeFinalCheck(sale[0].Substring(0, 8), sale[0].Substring(8), al, pay, false, PrintTypeEnum.Receipt, true); Oc.Printout(al); }), "19.50", "-2.00", "20.75");
+
+            // the sorted list (CF120/10 = 1) prints the discount once after its line, also after the last line
+            string[] last = DiscountedSale("R01", true);
+            Config("CF120", 10, "1");
+            try
+            {
+                Assert.Equal(1, Count(OnQueue("R00", "R01 BURGER", () => Oc.MakeFinalCheck(sale[1], new ArrayList(), "CASH", pay, PrintTypeEnum.Receipt, 0, "", false)).Single(), "OPEN DISCOUNT"));
+                HasAll(OnRawPort("R01 BURGER", () => { Oc.MakeFinalCheck(last[0].Substring(0, 8), last[0].Substring(8), al, pay, false, PrintTypeEnum.Receipt, true); Oc.Printout(al); }), "OPEN DISCOUNT", "-2.00");
+            }
+            finally { Config("CF120", 10, "0"); }
         }
 
         [Fact]
