@@ -277,7 +277,7 @@ namespace POPsAPI.Common
 
                                     if (tempstr[6] != "" && Convert.ToInt32(tempstr[6]) > 1) qtstr = "";
                                     if (AllCanceled == false &&
-                                        Convert.ToInt32(tempstr[4]) < 2 && Convert.ToInt32(tempstr[6]) < 2)
+                                        Convert.ToInt32(tempstr[4]) < 2 && (string.IsNullOrEmpty(tempstr[6]) || Convert.ToInt32(tempstr[6]) < 2))
                                     {
                                         al.Add("PRTF(" + beltypewh + ",1)");
                                         al.Add("PRTF(FONT,1)");
@@ -489,7 +489,7 @@ namespace POPsAPI.Common
                                                 AddChangePrintMsg(al, tempstr, ordList, beltypewh);
                                             }
                                             string idstr = "";
-                                            if (Convert.ToInt32(tempstr[6]) > 1)
+                                            if (!string.IsNullOrEmpty(tempstr[6]) && Convert.ToInt32(tempstr[6]) > 1)
                                             {
                                                 idstr = "  ";
                                             }
@@ -626,7 +626,7 @@ namespace POPsAPI.Common
                                 {
                                     if (tempstr[6] != "" && Convert.ToInt32(tempstr[6]) > 1) qtstr = "";
                                     if (AllCanceled == false &&
-                                        Convert.ToInt32(tempstr[4]) < 2 && Convert.ToInt32(tempstr[6]) < 2)
+                                        Convert.ToInt32(tempstr[4]) < 2 && (string.IsNullOrEmpty(tempstr[6]) || Convert.ToInt32(tempstr[6]) < 2))
                                     {
                                         al.Add("PRTF(" + beltypewh + ",1)");
                                         al.Add("PRTF(FONT,1)");
@@ -653,7 +653,7 @@ namespace POPsAPI.Common
                                             al.Add("PRTF(FONT,1)");
                                             al.Add("PRTF(BOLD1,1)");
                                             string idstr = "";
-                                            if (Convert.ToInt32(tempstr[6]) > 1)
+                                            if (!string.IsNullOrEmpty(tempstr[6]) && Convert.ToInt32(tempstr[6]) > 1)
                                             {
                                                 idstr = "  ";
                                             }
