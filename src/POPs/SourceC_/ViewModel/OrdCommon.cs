@@ -334,7 +334,7 @@ namespace POPsAPI.Common
                 for (int i = ZENMETOR.Util.clsUtil.GetByteLen(_name); i < alignname; i++) blank += " ";
                 _name += blank;
             }
-            else _name = _name.Substring(0, alignname);
+            else _name = _name.Substring(0, Math.Min(alignname, _name.Length));
             _qty = string.Format(alignqty, _qty);
             _amt = string.Format(alignamt, _amt);
             return _name + _qty + _amt;
@@ -378,7 +378,7 @@ namespace POPsAPI.Common
                 for (int i = ZENMETOR.Util.clsUtil.GetByteLen(_name); i < memo_length; i++) blank += " ";
                 _name += blank;
             }
-            else _name = _name.Substring(0, memo_length);
+            else _name = _name.Substring(0, Math.Min(memo_length, _name.Length));
 
             if (ZENMETOR.Util.clsUtil.GetByteLen(_memo) <= align_memo)
             {
@@ -386,7 +386,7 @@ namespace POPsAPI.Common
                 for (int i = ZENMETOR.Util.clsUtil.GetByteLen(_memo); i < align_memo; i++) blank += " ";
                 _memo = blank + _memo;
             }
-            else _memo = _memo.Substring(0, align_memo);
+            else _memo = _memo.Substring(0, Math.Min(align_memo, _memo.Length));
 
             return _name + _gubun + _hour + _memo;
         }
@@ -737,6 +737,7 @@ namespace POPsAPI.Common
                         {
                             Reloaded = 1;
                             MakeCheckBill(_strsaledate, _check_no, _al, _type, _payinfo, _enmPrintType, pagerNo);
+                            return;
                         }
                         else
                         {
