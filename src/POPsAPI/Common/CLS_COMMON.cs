@@ -628,7 +628,7 @@ namespace POPsAPI.Common
                                 }
                                 if (strSQL != "X" && strSQL != "")
                                 {
-                                    if (strSQL2 != "X" && strSQL != "")
+                                    if (strSQL2 != "X" && strSQL2 != "")
                                     {
                                         if (bPosUse)
                                         {
@@ -677,7 +677,7 @@ namespace POPsAPI.Common
                                 }
                                 if (strSQL != "X" && strSQL != "")
                                 {
-                                    if (strSQL2 != "X" && strSQL != "")
+                                    if (strSQL2 != "X" && strSQL2 != "")
                                     {
                                         if (bPosUse)
                                         {
