@@ -341,7 +341,7 @@ namespace POPsAPI.Common
                                     strqty = "";
                                 }
 
-                                if (!_AllCanceled && System.Convert.ToInt32(okey[4]) < 2 && System.Convert.ToInt32(okey[6]) < 2)
+                                if (!_AllCanceled && System.Convert.ToInt32(okey[4]) < 2 && (string.IsNullOrEmpty(okey[6]) || System.Convert.ToInt32(okey[6]) < 2))
                                 {
                                     lstRuleStringKitchen.Add(DocumentPrinter.GetContent("FONT", "FONT2", ""));
                                     lstRuleStringKitchen.Add(DocumentPrinter.GetContent("STR", "REVR", clsConfig.getprintmsg("5373")));
@@ -560,7 +560,7 @@ namespace POPsAPI.Common
                                         }
 
                                         string space = "";
-                                        if (System.Convert.ToInt32(okey[6]) > 1)
+                                        if (!string.IsNullOrEmpty(okey[6]) && System.Convert.ToInt32(okey[6]) > 1)
                                         {
                                             space = "    ";
                                         }
@@ -685,7 +685,7 @@ namespace POPsAPI.Common
                                     strqty = "";
                                 }
 
-                                if (!_AllCanceled && System.Convert.ToInt32(okey[4]) < 2 && System.Convert.ToInt32(okey[6]) < 2)
+                                if (!_AllCanceled && System.Convert.ToInt32(okey[4]) < 2 && (string.IsNullOrEmpty(okey[6]) || System.Convert.ToInt32(okey[6]) < 2))
                                 {
                                     lstRuleStringKitchen.Add(DocumentPrinter.GetContent("STR", "REVR", clsConfig.getprintmsg("5373")));
                                 }
@@ -704,7 +704,7 @@ namespace POPsAPI.Common
                                     {
                                         lstRuleStringKitchen.Add(DocumentPrinter.GetContent("FONT", "BOLD2", ""));
                                         string space = "";
-                                        if (System.Convert.ToInt32(okey[6]) > 1)
+                                        if (!string.IsNullOrEmpty(okey[6]) && System.Convert.ToInt32(okey[6]) > 1)
                                         {
                                             space = "    ";
                                         }
