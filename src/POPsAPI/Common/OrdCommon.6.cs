@@ -195,7 +195,7 @@ namespace POPsAPI.Common
                                     qtyStr = "";
                                 }
 
-                            if (Convert.ToInt32(arrorder[4]) < 2 && Convert.ToInt32(arrorder[6]) < 2)
+                            if (Convert.ToInt32(arrorder[4]) < 2 && (arrorder[6] == "" || Convert.ToInt32(arrorder[6]) < 2))
                             {
                                 _arr.Add(DocumentPrinter.GetContent("FONT", "FONT1", ""));
                                 _arr.Add(DocumentPrinter.GetContent("STR", "REVR", clsConfig.getprintmsg("5373")));
