@@ -656,7 +656,7 @@ namespace POPsAPI.Helper
             dataItems.AppendLine("INNER JOIN #JoinH H ON A.HDATE = H.HDATE AND A.HNO = H.HNO ");
             dataItems.AppendLine("WHERE A.HDATE BETWEEN '" + SqlText(datefrom) + "' and '" + SqlText(dateto) + "'");
             dataItems.AppendLine("AND ISNULL(A.CANCEL_SNO, '0') = '0' ");
-            dataItems.AppendLine("AND A.HDATE + A.HNO + CONVERT(VARCHAR,A.SNO)  NOT IN (SELECT Reciept FROM #ExList)");
+            dataItems.AppendLine("AND A.HDATE + A.HNO + CONVERT(VARCHAR,A.SNO)  NOT IN (SELECT Reciept FROM #ExList WHERE Reciept IS NOT NULL)");
             dataItems.AppendLine("GROUP BY PAY_TYPE");
             DataTable dataList = new DataTable();
             clsDBProcess.DBSelect(dataItems.ToString(), dataList, false, true);
