@@ -162,6 +162,12 @@ namespace POPsAPI.Tests
             Assert.Equal("12 IS12 Road", CustomerRepository.GetAddressInfoByAddressCode(del.Rows[0][0].ToString()).Address);
             Assert.Equal("ring twice", del.Rows[0][2].ToString());
             Assert.Equal(3m, (decimal)Rows("SELECT CHARGEAMT FROM ORDER_TAX WHERE TAXTYPE = '2' AND " + Key(id)).Rows[0][0]);
+
+            // ordered again: a check of its own, the first one keeps its tax and delivery rows
+            OrderID again = OrderRepository.InsertOrder(Delivery(phone), new InsertOrderBundle { ReOrder = true, PrintKitchen = false, PrintOrder = false }, SourceTypeEnum.MYPOPS_MOBILE, null, id.SaleDate, id.CheckNo);
+            Assert.NotEqual(id.CheckNo, again.CheckNo);
+            Assert.Equal(1, Rows("SELECT * FROM ORDER_TAX WHERE TAXTYPE = '2' AND " + Key(id)).Rows.Count);
+            Assert.Equal(1, Rows("SELECT * FROM ORDER_DEL WHERE " + Key(id)).Rows.Count);
         }
 
         [Fact]

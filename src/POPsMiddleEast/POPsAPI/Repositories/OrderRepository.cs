@@ -54,6 +54,9 @@ namespace POPsAPI.Repositories
                     }
                 }
 
+                saledate = EscapeSql(saledate);
+                checkno = EscapeSql(checkno);
+
                 // 서버 현재시간 구하기
                 string strNow = POPsAPI.Helper.Util.GetOpenningTime();
 
@@ -276,7 +279,7 @@ namespace POPsAPI.Repositories
                     {
                         TAX1 = TAX2 = TAX3 = 0;
                     }
-                    sbQuery.AppendLine(string.Format("DELETE FROM ORDER_TAX WHERE SALEDATE = '{0}' AND CHECK_NO = '{1}'", saledate, checkno));
+                    sbQuery.AppendLine(string.Format("DELETE FROM ORDER_TAX WHERE SALEDATE = '{0}' AND CHECK_NO = '{1}'", m_tinfo.saledate, m_tinfo.check_num));
                     sbQuery.AppendLine("INSERT INTO ORDER_TAX (TAB_CODE, SALEDATE");
                     sbQuery.AppendLine("\t\t\t\t\t , CHECK_NO, TAXTYPE");
                     sbQuery.AppendLine("\t\t\t\t\t , CHARGEAMT");
@@ -290,7 +293,7 @@ namespace POPsAPI.Repositories
 
                 if (order.OrderType == Order.OrderTypeEnum.takeOut || order.OrderType == Order.OrderTypeEnum.delivery)
                 {
-                    sbQuery.AppendLine(string.Format("DELETE FROM ORDER_TAX WHERE SALEDATE = '{0}' AND CHECK_NO = '{1}'", saledate, checkno));
+                    sbQuery.AppendLine(string.Format("DELETE FROM ORDER_TAX WHERE SALEDATE = '{0}' AND CHECK_NO = '{1}'", m_tinfo.saledate, m_tinfo.check_num));
                     sbQuery.AppendLine("INSERT INTO ORDER_TAX (TAB_CODE, SALEDATE");
                     sbQuery.AppendLine("\t\t\t\t\t , CHECK_NO, TAXTYPE");
                     sbQuery.AppendLine("\t\t\t\t\t , CHARGEAMT");
@@ -342,7 +345,7 @@ namespace POPsAPI.Repositories
 
                 if ((order.OrderType == Order.OrderTypeEnum.takeOut || order.OrderType == Order.OrderTypeEnum.delivery) && order.DeliveryInfo != null)
                 {
-                    sbQuery.AppendLine(string.Format("DELETE FROM ORDER_DEL WHERE SALEDATE = '{0}' AND CHECK_NO = '{1}'", saledate, checkno));
+                    sbQuery.AppendLine(string.Format("DELETE FROM ORDER_DEL WHERE SALEDATE = '{0}' AND CHECK_NO = '{1}'", m_tinfo.saledate, m_tinfo.check_num));
                     sbQuery.AppendLine("INSERT INTO ORDER_DEL( TAB_CODE, SALEDATE");
                     sbQuery.AppendLine("\t\t\t\t\t , CHECK_NO, DEL_EMPCODE");
                     sbQuery.AppendLine("\t\t\t\t\t , STATE, DEP_DATE");
@@ -617,6 +620,10 @@ namespace POPsAPI.Repositories
                 kit = Initializer.clsOrdCommon.MakeAllVOID(saledate, checkno);
             }
 
+            tabCode = EscapeSql(tabCode);
+            saledate = EscapeSql(saledate);
+            checkno = EscapeSql(checkno);
+
             StringBuilder sbQuery = new StringBuilder();
             sbQuery.AppendLine("insert into order_cancel ");
             sbQuery.AppendLine("(TAB_CODE, SALEDATE, CHECK_NO, SNO,LNO");
@@ -682,7 +689,7 @@ namespace POPsAPI.Repositories
             try
             {
                 StringBuilder sbQuery = new StringBuilder();
-                sbQuery.AppendLine(string.Format("SELECT STATUS FROM ORDER_RECEIVED WHERE SALEDATE = '{0}' AND CHECK_NO = '{1}'", saledate, checkNo));
+                sbQuery.AppendLine(string.Format("SELECT STATUS FROM ORDER_RECEIVED WHERE SALEDATE = '{0}' AND CHECK_NO = '{1}'", EscapeSql(saledate), EscapeSql(checkNo)));
 
                 string status = DBSelect(sbQuery.ToString(), true);
 
@@ -720,7 +727,7 @@ namespace POPsAPI.Repositories
                 }
             }
 
-            sbQuery.AppendLine(string.Format("SELECT @tmCode = ISNULL(TM_CODE, '') FROM ITEM WHERE ITEM_CODE = '{0}'", dbItemCode));
+            sbQuery.AppendLine(string.Format("SELECT @tmCode = ISNULL(TM_CODE, '') FROM ITEM WHERE ITEM_CODE = '{0}'", EscapeSql(dbItemCode)));
             sbQuery.AppendLine("insert into order_d");
             sbQuery.AppendLine("(");
             sbQuery.AppendLine("  TAB_CODE, SALEDATE, CHECK_NO");
@@ -745,17 +752,17 @@ namespace POPsAPI.Repositories
             sbQuery.AppendLine("(");
             sbQuery.AppendLine("'" + m_tinfo.tablecode + "', '" + m_tinfo.saledate + "', '" + m_tinfo.check_num + "'");
             sbQuery.AppendLine(", '" + sno + "', '" + lno + "', '1'");
-            sbQuery.AppendLine(",'" + posID + "', '1', '" + primaryItemCode + "'");
-            sbQuery.AppendLine(",'" + dbItemCode + "', " + ((doCancel) ? -item.Qty : item.Qty) + "");
+            sbQuery.AppendLine(",'" + EscapeSql(posID) + "', '1', '" + EscapeSql(primaryItemCode) + "'");
+            sbQuery.AppendLine(",'" + EscapeSql(dbItemCode) + "', " + ((doCancel) ? -item.Qty : item.Qty) + "");
             sbQuery.AppendLine(", "+(item.IsFree ? 0 : item.OverridePrice) +", " + CalculateSprice(item));
             sbQuery.AppendLine(", " + CalculateMprice(item) + ", '" + OrderHelper.FromProcType(order.OrderType) + "'");
             sbQuery.AppendLine(", " + (doCancel && lno == 0 ? cancelSno.ToString() : "NULL"));
-            sbQuery.AppendLine($", '{order.ServerEmpCode}', {(dtCrud != null? ("'" + ToSQLDatetime(dtCrud) + "'") : "getDate()")}");
-            sbQuery.AppendLine($", {item.DCAmt}, '{item.DCBas}'");
+            sbQuery.AppendLine($", '{EscapeSql(order.ServerEmpCode)}', {(dtCrud != null? ("'" + ToSQLDatetime(dtCrud) + "'") : "getDate()")}");
+            sbQuery.AppendLine($", {item.DCAmt}, '{EscapeSql(item.DCBas)}'");
             sbQuery.AppendLine($", {(!item.HoldTimeInMinute.HasValue ? "null" : "dateadd(minute," + item.HoldTimeInMinute + ", getdate())")}");
             sbQuery.AppendLine(", @tmCode");
             sbQuery.AppendLine(", " + (!item.SeatNo.HasValue ? "''" : "'" + item.SeatNo + "'") + "");
-            sbQuery.AppendLine(", " + (item.DiscountAuth == null ? "null" : "'" + item.DiscountAuth + "'"));
+            sbQuery.AppendLine(", " + (item.DiscountAuth == null ? "null" : "'" + EscapeSql(item.DiscountAuth) + "'"));
             sbQuery.AppendLine(", " + (item.Size == null ? "null" : "'" + item.Size.SizeCode + "'"));
             sbQuery.AppendLine(", " + (item.Size == null ? "null" : $"'{item.Size.Price}'"));
             sbQuery.AppendLine($", '{(item.IsFree ? 1 : 0)}'");
@@ -782,7 +789,7 @@ namespace POPsAPI.Repositories
                 sbQuery.AppendLine("values(");
                 sbQuery.AppendLine("'" + m_tinfo.tablecode + "', '" + m_tinfo.saledate + "', '" + m_tinfo.check_num + "'");
                 sbQuery.AppendLine(", '" + sno + "', '" + lno + "', @tno");
-                sbQuery.AppendLine(", '" + dbItemCode + "', '" + modifier.ModifierHCode + "'");
+                sbQuery.AppendLine(", '" + EscapeSql(dbItemCode) + "', '" + modifier.ModifierHCode + "'");
                 sbQuery.AppendLine(", '" + modifier.ModifierECode + "', '" + modifier.AdditionalCode + "'");
                 sbQuery.AppendLine(", " + modifier.OverridePrice + "");
                 sbQuery.AppendLine(", CASE WHEN '" + modifier.ModifierHCode + "' = '9999'");
