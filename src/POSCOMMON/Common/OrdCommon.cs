@@ -90,16 +90,21 @@ namespace POPsAPI.Common
                 }
                 if (m_prtal.Count > 0)
                 {
-                    if (m_prtal[0].GetType() == typeof(SortedList))
+                    try
                     {
-                        PrintoutInternal((SortedList)m_prtal[0], clsConfig.CFLang);
+                        if (m_prtal[0].GetType() == typeof(SortedList))
+                        {
+                            PrintoutInternal((SortedList)m_prtal[0], clsConfig.CFLang);
+                        }
+                        else if (m_prtal[0].GetType() == typeof(ArrayList))
+                        {
+                            PrintoutInternal((ArrayList)m_prtal[0], clsConfig.CFLang);
+                        }
                     }
-                    else if (m_prtal[0].GetType() == typeof(ArrayList))
+                    finally
                     {
-                        PrintoutInternal((ArrayList)m_prtal[0], clsConfig.CFLang);
+                        m_prtal.RemoveAt(0);
                     }
-
-                    m_prtal.RemoveAt(0);
                 }
 
                 prttimer.Enabled = true;
