@@ -175,7 +175,7 @@ namespace POPsAPI.Common
             {
                 _arr.Add(DocumentPrinter.GetContent("FONT", "FONT0", ""));
                 string phoneNumber = string.Empty;
-                if (string.IsNullOrEmpty(_table.CustomerPhone))
+                if (string.IsNullOrEmpty(_table.CustomerPhone) && da.Tables[6].Rows.Count > 0)
                 {
                     phoneNumber = da.Tables[6].Rows[0]["CUSTOMERPHONE"].ToString();
                 }
