@@ -247,9 +247,11 @@ namespace POPsAPI.Tests
         {
             var orders = new List<Models.KitchenMemo.OrderList.Order>();
             var menu = new List<Models.KitchenMemo.BaseKitchenMemoObject>();
+            OrderHelper.CreateOrderListByPrint(ref orders, ref menu, "IS1201", "IS12 FRIES", "IS1202", "M", "1", "1", new List<string>());   // a sub-menu line waits for its item
             OrderHelper.CreateOrderListByPrint(ref orders, ref menu, "IS1201", "IS12 BURGER", "IS1201", "M", "1", "0", new List<string> { "NO SALT" });
             Models.KitchenMemo.MenuItem mi = Assert.Single(orders).GetMenuItem;
             Assert.Equal("IS12 BURGER", mi.ItemName);
+            Assert.Equal("IS12 FRIES", Assert.Single(mi.SubMenuItems).ItemName);
             Assert.Equal(Models.KitchenMemo.SubProcessType.MODIFIER, mi.SubProcess);
             Assert.Equal("NO SALT", Assert.Single(mi.KitchenMemoList).GetKitchenMemo);
         }

@@ -126,7 +126,7 @@ namespace POPsAPI.Helper
                 string P_PRICE = "0";
                 bool isEdit = false;
 
-                if (!string.IsNullOrEmpty(sNo) && !P_PRICE.Equals("0") && !string.IsNullOrEmpty(pItemCode))
+                if (!string.IsNullOrEmpty(sNo) && !(lNo.Equals("0") && itemCode.Equals(pItemCode)) && !string.IsNullOrEmpty(pItemCode))
                 {
                     var smi = new SubMenuItem(sNo, P_PRICE, lNo, pItemCode, itemCode, itemName);
                     smi.IsEdit = isEdit;
