@@ -145,8 +145,11 @@ namespace PrintXP.POSPrinter
         protected override bool Send(byte[] data)
         {
             string path = DevicePath(Port);
-            FileStream fs = Environment.OSVersion.Platform == PlatformID.Win32NT
-                ? new FileStream(CreateFile(path, 0x40000000, 0, IntPtr.Zero, 3, 0, IntPtr.Zero), FileAccess.Write)
+            bool win = Environment.OSVersion.Platform == PlatformID.Win32NT;
+            SafeFileHandle h = win ? CreateFile(path, 0x40000000, 0, IntPtr.Zero, 3, 0, IntPtr.Zero) : null;
+            if (h != null && h.IsInvalid) return false;
+            FileStream fs = win
+                ? new FileStream(h, FileAccess.Write)
                 : new FileStream(path, FileMode.OpenOrCreate, FileAccess.Write);
             using (fs)
             {
