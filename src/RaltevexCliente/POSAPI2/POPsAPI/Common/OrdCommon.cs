@@ -50,6 +50,7 @@ namespace POPsAPI.Common
 		private int PrintoutInternal(SortedList _sl, string _strLanguage)
 		{
 			int num = Convert.ToInt32(clsConfig.codevals("CF122", 3));
+			int result = 0;
 			if (prtTF == "T" && num == 0)
 			{
 				prtTF = "";
@@ -155,8 +156,8 @@ namespace POPsAPI.Common
 				}
 				catch (Exception ex)
 				{
-					Console.WriteLine(ex.Message);
-					return -1;
+					clsUtil.writeerrlog(key + "\t" + obj + " Print Error : " + ex.ToString());
+					result = -1;
 				}
 				finally
 				{
@@ -166,7 +167,7 @@ namespace POPsAPI.Common
 					}
 				}
 			}
-			return 0;
+			return result;
 		}
 
 		private void InsertHeader(string _name, string _tablename, string _checkno, ArrayList _orgbill, bool Rush, bool isReprint, bool isUpdate)
