@@ -245,6 +245,11 @@ namespace POPsAPI.Repositories
 
                     DentryInfo.Add(new KeyValuePair<string, string>(hDate, hNo));
                 }
+                else
+                {
+                    clsUtil.writeerrlog("Process filed.. unable to finish the Procedure... ");
+                    return new Tuple<bool, List<Bitmap>>(false, null);
+                }
                 #endregion
             }
 
