@@ -14,8 +14,10 @@ namespace POPsAPI.Repositories
             {
                 StringBuilder sb = new StringBuilder();
              
+                sb.AppendLine("  SET XACT_ABORT ON");
+                sb.AppendLine("  BEGIN TRAN");
                 sb.AppendLine("  DECLARE @code varchar(max)");
-                sb.AppendLine("  set @code = 	(SELECT ISNULL(MAX(SPROVIDER_CODE) + 1, 1000) FROM SERVICE_PROVIDER)");
+                sb.AppendLine("  set @code = 	(SELECT ISNULL(MAX(SPROVIDER_CODE) + 1, 1000) FROM SERVICE_PROVIDER WITH (UPDLOCK, HOLDLOCK))");
                 sb.AppendLine(" INSERT INTO SERVICE_PROVIDER (SPROVIDER_CODE, NAME, HIDE)");
                 sb.AppendLine(" OUTPUT Inserted.SPROVIDER_CODE");
                 sb.AppendLine(" VALUES");
@@ -24,6 +26,7 @@ namespace POPsAPI.Repositories
                 sb.AppendLine(" , @name");
                 sb.AppendLine(" , 0");
                 sb.AppendLine(" )");
+                sb.AppendLine("  COMMIT TRAN");
 
                 SqlCommand command = new SqlCommand(sb.ToString());
                 command.Parameters.AddWithValue("@name", name ?? string.Empty);

@@ -400,6 +400,10 @@ DO $$ DECLARE r record; BEGIN FOR r IN SELECT c.relname, a.attname FROM pg_attri
                 if (m.Kind == "FN") S.CreateFn(m);
                 return;
             }
+            // a transaction is PostgreSQL's own; a failed statement aborts it, as SET XACT_ABORT ON asks (the only SET option the code uses)
+            if (s is BeginTransactionStatement || s is CommitTransactionStatement || s is RollbackTransactionStatement)
+            { Exec(s is BeginTransactionStatement ? "BEGIN" : s is CommitTransactionStatement ? "COMMIT" : "ROLLBACK", null); return; }
+            if (s is PredicateSetStatement && ((PredicateSetStatement)s).Options == SetOptions.XactAbort) return;
             throw new NotSupportedException("T-SQL statement " + s.GetType().Name + " is not supported by the stand-in");
         }
 
