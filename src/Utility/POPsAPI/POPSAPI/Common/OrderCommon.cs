@@ -147,17 +147,23 @@ namespace POPsAPI.Common
                     {
                         p_dc_name1 = "\t" + dr["NAME"].ToString() + "  " + tmp;
                         p_dc_name2 = "-" + clsUtil.str2float(dr["DC_AMT"]).ToString(amtformat);
-                        _arr.Add(PrintXP.POSPrinter.DocumentPrinter.GetContent("STR", "ALIGNDOUBLE", Str2Content(RecpForm(" ", dr["NAME"].ToString() + "  " + tmp, false), "-" + clsUtil.str2float(dr["DC_AMT"]).ToString(amtformat))));
                     }
                     else
                     {
                         p_dc_name1 = "\t" + dr["NAME"].ToString() + "  " + tmp;
                         p_dc_name2 = "-" + (clsUtil.str2float(dr["DC_AMT"]) * clsUtil.str2float(dr["QTY"])).ToString(amtformat);
-                        _arr.Add(PrintXP.POSPrinter.DocumentPrinter.GetContent("STR", "ALIGNDOUBLE", Str2Content(RecpForm(" ", dr["NAME"].ToString() + "  " + tmp, false), "-" + (clsUtil.str2float(dr["DC_AMT"]) * clsUtil.str2float(dr["QTY"])).ToString(amtformat))));
                     }
 
                     p_dc_sno = dr["sno"].ToString();
                 }
+            }
+
+            if (!string.IsNullOrEmpty(p_dc_sno))
+            {
+                _arr.Add(PrintXP.POSPrinter.DocumentPrinter.GetContent("STR", "ALIGNDOUBLE",
+                        this.Str2Content(
+                            p_dc_name1
+                            , p_dc_name2)));
             }
 
             ds.Dispose();
@@ -357,6 +363,14 @@ namespace POPsAPI.Common
 
                     p_dc_sno = dr["sno"].ToString();
                 }
+            }
+
+            if (p_dc_sno != string.Empty)
+            {
+                _arr.Add(PrintXP.POSPrinter.DocumentPrinter.GetContent("STR", "ALIGNDOUBLE",
+                        this.Str2Content(
+                            "   " + p_dc_name1
+                            , p_dc_name2)));
             }
 
             ds.Dispose();
