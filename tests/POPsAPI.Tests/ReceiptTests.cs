@@ -15,7 +15,7 @@ using ZENMETOR.Util;
 
 namespace POPsAPI.Tests
 {
-    // R1-R13 (jobs.md 2.1): each job from Initializer.Initialize() on a sale/order of its own, printed on R00 (CUPS) or COM9 (raw)
+    // R1-R13: each job from Initializer.Initialize() on a sale/order of its own, printed on R00 (CUPS) or COM9 (raw)
     [Collection("UI")]
     public class ReceiptTests
     {

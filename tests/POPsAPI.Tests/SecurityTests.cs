@@ -11,7 +11,7 @@ using ZENMETOR.Util;
 
 namespace POPsAPI.Tests
 {
-    // SEC1-SEC3 and the CLS_COMMON utilities (issue 16) on rows of their own: staff Z16001 (SC101, password 16a1),
+    // SEC1-SEC3 and the CLS_COMMON utilities on rows of their own: staff Z16001 (SC101, password 16a1),
     // manager Z16002 (SC102, password 16a2, card C16), SU 916 (manager) / 917 (administrator) / 918 (not protected), POS 96, table Z16T
     [Collection("UI")]
     public class SecurityTests : IDisposable

@@ -17,7 +17,7 @@ using static POPsAPI.Tests.SecurityTests;
 
 namespace POPsAPI.Tests
 {
-    // UI1-UI4 (issue 9) and the Util helpers (issue 16) on rows of their own: item Z16I / Z16W, tare weights CW916/917,
+    // UI1-UI4 and the Util helpers on rows of their own: item Z16I / Z16W, tare weights CW916/917,
     // order 19000116/00016 on table Z16T, BTN_LAYOUT form Z16FORM
     [Collection("UI")]
     public class UiJobTests
