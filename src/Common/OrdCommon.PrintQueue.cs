@@ -114,33 +114,33 @@ namespace POPsAPI.Common
 				}
 				ArrayList arrayList = (ArrayList)_sl[key];
 				Console.WriteLine(key);
-				POSPrinter pOSPrinter = null;
-				clsPOSPrint.PRINTTYPE pRINTTYPE = clsPOSPrint.PRINTTYPE.LPT;
+				POSPrinter printer = null;
+				clsPOSPrint.PRINTTYPE printType = clsPOSPrint.PRINTTYPE.LPT;
 				
 
 				if (text == "MD210")
 				{
-					pRINTTYPE = clsPOSPrint.PRINTTYPE.USB;
+					printType = clsPOSPrint.PRINTTYPE.USB;
 				}
 				else
 				{
-					pRINTTYPE = clsPOSPrint.PRINTTYPE.LPT;
+					printType = clsPOSPrint.PRINTTYPE.LPT;
 				}
 				try
 				{
  					if (obj.StartsWith("LPT"))
  					{
-						pOSPrinter = new LPTPOSPrinter(obj.Trim(), pRINTTYPE, clsConfig.CFLang);
+						printer = new LPTPOSPrinter(obj.Trim(), printType, clsConfig.CFLang);
 					}
 					else if (obj.StartsWith("COM"))
 					{
-						pOSPrinter = new SerialPOSPrinter(obj.Trim(), baudRate, dataBits, parity, handshake, pRINTTYPE, clsConfig.CFLang);
+						printer = new SerialPOSPrinter(obj.Trim(), baudRate, dataBits, parity, handshake, printType, clsConfig.CFLang);
 					}
 					else
 					{
-						pOSPrinter = new WinRawPrinter(obj.Trim(), pRINTTYPE, clsConfig.CFLang);
+						printer = new WinRawPrinter(obj.Trim(), printType, clsConfig.CFLang);
 					}
-					int num2 = pOSPrinter.PrintData(arrayList, num);
+					int num2 = printer.PrintData(arrayList, num);
 					if (num2 < 0)
 					{
 						clsUtil.writeerrlog(obj + " Print Error");
@@ -161,9 +161,9 @@ namespace POPsAPI.Common
 				}
 				finally
 				{
-					if (pOSPrinter != null && pOSPrinter is SerialPOSPrinter)
+					if (printer != null && printer is SerialPOSPrinter)
 					{
-						((SerialPOSPrinter)(object)pOSPrinter).Dispose();
+						((SerialPOSPrinter)printer).Dispose();
 					}
 				}
 			}
@@ -695,14 +695,14 @@ namespace POPsAPI.Common
 
 			if (clsDBProcess.DBSelect(command, ardt) == 0)
 			{
-				var zoak = new ArrayList();
+				var reprintRows = new ArrayList();
 				foreach (string[] row in ardt)
 				{
 					if (!String.IsNullOrWhiteSpace(row[3]) && al_sno.Contains(row[3]))
-						zoak.Add(row);
+						reprintRows.Add(row);
 				}
 
-				return MakeKitchenContent(zoak, sortedList2, subPrintNames, sublPrintModels, sortedList, num, BusinessType, strsaledate, strcheck_no, false, CustomerPhone, Rush, null, true, false, "0.000");
+				return MakeKitchenContent(reprintRows, sortedList2, subPrintNames, sublPrintModels, sortedList, num, BusinessType, strsaledate, strcheck_no, false, CustomerPhone, Rush, null, true, false, "0.000");
 			}
 			throw new DataProcessException("re-print");
 		}
