@@ -211,14 +211,14 @@ namespace POPsAPI.Common
             if (clsConfig.codevals("CF120", 10) == "1")
             {
                 DataSet tempds = new DataSet();
-                StringBuilder pos31_templeSql = new StringBuilder();
-                pos31_templeSql.AppendLine("IF EXISTS (SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME='TMP_RINFO')");
-                pos31_templeSql.AppendLine("BEGIN");
-                pos31_templeSql.AppendLine("DROP TABLE TMP_RINFO");
-                pos31_templeSql.AppendLine("END");
-                pos31_templeSql.AppendLine("CREATE TABLE dbo.TMP_RINFO( ");
-                pos31_templeSql.AppendLine("SNO  int, HDATE char(8), HNO  char(4), ");
-                pos31_templeSql.AppendLine("PRICE numeric(11,3), NAME nvarchar(256), QTY numeric(11,3)) ");
+                StringBuilder sortSql = new StringBuilder();
+                sortSql.AppendLine("IF EXISTS (SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME='TMP_RINFO')");
+                sortSql.AppendLine("BEGIN");
+                sortSql.AppendLine("DROP TABLE TMP_RINFO");
+                sortSql.AppendLine("END");
+                sortSql.AppendLine("CREATE TABLE dbo.TMP_RINFO( ");
+                sortSql.AppendLine("SNO  int, HDATE char(8), HNO  char(4), ");
+                sortSql.AppendLine("PRICE numeric(11,3), NAME nvarchar(256), QTY numeric(11,3)) ");
 
                 foreach (DataRow row in _dt.Rows)
                 {
@@ -238,50 +238,50 @@ namespace POPsAPI.Common
                     {
                         row["QTY"] = 0;
                     }
-                    pos31_templeSql.AppendLine("INSERT INTO TMP_RINFO(SNO, HDATE, HNO, PRICE, NAME, QTY) ");
-                    pos31_templeSql.AppendLine("VALUES (" + row["SNO"] + ",'" + row["HDATE"].ToString().Replace("'", "''") + "','" + row["HNO"].ToString().Replace("'", "''") + "'," + row["PRICE"] + ",N'" + row["NAME"].ToString().Replace("'", "''") + "'," + row["QTY"] + ")");
+                    sortSql.AppendLine("INSERT INTO TMP_RINFO(SNO, HDATE, HNO, PRICE, NAME, QTY) ");
+                    sortSql.AppendLine("VALUES (" + row["SNO"] + ",'" + row["HDATE"].ToString().Replace("'", "''") + "','" + row["HNO"].ToString().Replace("'", "''") + "'," + row["PRICE"] + ",N'" + row["NAME"].ToString().Replace("'", "''") + "'," + row["QTY"] + ")");
                 }
 
-                pos31_templeSql.AppendLine("		SELECT SNO, HDATE, HNO, PRICE, NAME, QTY");
-                pos31_templeSql.AppendLine("		FROM TMP_RINFO A ");
-                pos31_templeSql.AppendLine("		WHERE EXISTS (SELECT SNO ");
-                pos31_templeSql.AppendLine("						FROM SALE_D B ");
-                pos31_templeSql.AppendLine("						WHERE A.HDATE = B.HDATE ");
-                pos31_templeSql.AppendLine("						  AND A.HNO = B.HNO ");
-                pos31_templeSql.AppendLine("						  AND A.SNO =B.SNO ");
-                pos31_templeSql.AppendLine("						  AND B.LNO = 0 ");
-                pos31_templeSql.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM WHERE WEIGHTCHK = '1')) ");
-                pos31_templeSql.AppendLine("");
-                pos31_templeSql.AppendLine("		UNION ALL /* not weighted item and qty >= 0 */ ");
-                pos31_templeSql.AppendLine("		SELECT MAX(SNO), MAX(HDATE), MAX(HNO), PRICE, NAME, SUM(QTY) ");
-                pos31_templeSql.AppendLine("		FROM TMP_RINFO A ");
-                pos31_templeSql.AppendLine("		WHERE EXISTS (SELECT SNO ");
-                pos31_templeSql.AppendLine("						FROM SALE_D B ");
-                pos31_templeSql.AppendLine("						WHERE A.HDATE = B.HDATE ");
-                pos31_templeSql.AppendLine("						  AND A.HNO = B.HNO ");
-                pos31_templeSql.AppendLine("						  AND A.SNO =B.SNO ");
-                pos31_templeSql.AppendLine("						  AND B.LNO = 0 ");
-                pos31_templeSql.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM WHERE ISNULL(WEIGHTCHK, '') <> '1')) ");
-                pos31_templeSql.AppendLine("		AND QTY >= 0");
-                pos31_templeSql.AppendLine("		GROUP BY NAME, PRICE");
-                pos31_templeSql.AppendLine("");
-                pos31_templeSql.AppendLine("		UNION ALL /* not weighted item and qty < 0 */ ");
-                pos31_templeSql.AppendLine("		SELECT MAX(SNO), MAX(HDATE), MAX(HNO), PRICE, NAME, SUM(QTY) ");
-                pos31_templeSql.AppendLine("		FROM TMP_RINFO A");
-                pos31_templeSql.AppendLine("		WHERE EXISTS (SELECT SNO ");
-                pos31_templeSql.AppendLine("						FROM SALE_D B ");
-                pos31_templeSql.AppendLine("						WHERE A.HDATE = B.HDATE ");
-                pos31_templeSql.AppendLine("						  AND A.HNO = B.HNO ");
-                pos31_templeSql.AppendLine("						  AND A.SNO =B.SNO ");
-                pos31_templeSql.AppendLine("						  AND B.LNO = 0 ");
-                pos31_templeSql.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM WHERE ISNULL(WEIGHTCHK, '') <> '1')) ");
-                pos31_templeSql.AppendLine("		AND QTY < 0");
-                pos31_templeSql.AppendLine("		GROUP BY NAME, PRICE ");
-                pos31_templeSql.AppendLine("ORDER BY HDATE, HNO, SNO ");
-                pos31_templeSql.AppendLine("");
-                pos31_templeSql.AppendLine("DROP TABLE dbo.TMP_RINFO ");
+                sortSql.AppendLine("		SELECT SNO, HDATE, HNO, PRICE, NAME, QTY");
+                sortSql.AppendLine("		FROM TMP_RINFO A ");
+                sortSql.AppendLine("		WHERE EXISTS (SELECT SNO ");
+                sortSql.AppendLine("						FROM SALE_D B ");
+                sortSql.AppendLine("						WHERE A.HDATE = B.HDATE ");
+                sortSql.AppendLine("						  AND A.HNO = B.HNO ");
+                sortSql.AppendLine("						  AND A.SNO =B.SNO ");
+                sortSql.AppendLine("						  AND B.LNO = 0 ");
+                sortSql.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM WHERE WEIGHTCHK = '1')) ");
+                sortSql.AppendLine("");
+                sortSql.AppendLine("		UNION ALL /* not weighted item and qty >= 0 */ ");
+                sortSql.AppendLine("		SELECT MAX(SNO), MAX(HDATE), MAX(HNO), PRICE, NAME, SUM(QTY) ");
+                sortSql.AppendLine("		FROM TMP_RINFO A ");
+                sortSql.AppendLine("		WHERE EXISTS (SELECT SNO ");
+                sortSql.AppendLine("						FROM SALE_D B ");
+                sortSql.AppendLine("						WHERE A.HDATE = B.HDATE ");
+                sortSql.AppendLine("						  AND A.HNO = B.HNO ");
+                sortSql.AppendLine("						  AND A.SNO =B.SNO ");
+                sortSql.AppendLine("						  AND B.LNO = 0 ");
+                sortSql.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM WHERE ISNULL(WEIGHTCHK, '') <> '1')) ");
+                sortSql.AppendLine("		AND QTY >= 0");
+                sortSql.AppendLine("		GROUP BY NAME, PRICE");
+                sortSql.AppendLine("");
+                sortSql.AppendLine("		UNION ALL /* not weighted item and qty < 0 */ ");
+                sortSql.AppendLine("		SELECT MAX(SNO), MAX(HDATE), MAX(HNO), PRICE, NAME, SUM(QTY) ");
+                sortSql.AppendLine("		FROM TMP_RINFO A");
+                sortSql.AppendLine("		WHERE EXISTS (SELECT SNO ");
+                sortSql.AppendLine("						FROM SALE_D B ");
+                sortSql.AppendLine("						WHERE A.HDATE = B.HDATE ");
+                sortSql.AppendLine("						  AND A.HNO = B.HNO ");
+                sortSql.AppendLine("						  AND A.SNO =B.SNO ");
+                sortSql.AppendLine("						  AND B.LNO = 0 ");
+                sortSql.AppendLine("						  AND B.ITEM_CODE IN (SELECT ITEM_CODE FROM ITEM WHERE ISNULL(WEIGHTCHK, '') <> '1')) ");
+                sortSql.AppendLine("		AND QTY < 0");
+                sortSql.AppendLine("		GROUP BY NAME, PRICE ");
+                sortSql.AppendLine("ORDER BY HDATE, HNO, SNO ");
+                sortSql.AppendLine("");
+                sortSql.AppendLine("DROP TABLE dbo.TMP_RINFO ");
 
-                if (clsDBProcess.DBSelect(pos31_templeSql.ToString(), tempds, true) == 0)
+                if (clsDBProcess.DBSelect(sortSql.ToString(), tempds, true) == 0)
                 {
                     _dt.Clear();
                     _dt = tempds.Tables[0];
