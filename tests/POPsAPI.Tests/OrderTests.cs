@@ -162,6 +162,12 @@ namespace POPsAPI.Tests
             Assert.Equal("12 IS12 Road", CustomerRepository.GetAddressInfoByAddressCode(del.Rows[0][0].ToString()).Address);
             Assert.Equal("ring twice", del.Rows[0][2].ToString());
             Assert.Equal(3m, (decimal)Rows("SELECT CHARGEAMT FROM ORDER_TAX WHERE TAXTYPE = '2' AND " + Key(id)).Rows[0][0]);
+
+            // ordered again: a check of its own, the first one keeps its tax and delivery rows
+            OrderID again = OrderRepository.InsertOrder(Delivery(phone), new InsertOrderBundle { ReOrder = true, PrintKitchen = false, PrintOrder = false }, SourceTypeEnum.MYPOPS_MOBILE, null, id.SaleDate, id.CheckNo);
+            Assert.NotEqual(id.CheckNo, again.CheckNo);
+            Assert.Equal(1, Rows("SELECT * FROM ORDER_TAX WHERE TAXTYPE = '2' AND " + Key(id)).Rows.Count);
+            Assert.Equal(1, Rows("SELECT * FROM ORDER_DEL WHERE " + Key(id)).Rows.Count);
         }
 
         [Fact]
@@ -241,9 +247,11 @@ namespace POPsAPI.Tests
         {
             var orders = new List<Models.KitchenMemo.OrderList.Order>();
             var menu = new List<Models.KitchenMemo.BaseKitchenMemoObject>();
+            OrderHelper.CreateOrderListByPrint(ref orders, ref menu, "IS1201", "IS12 FRIES", "IS1202", "M", "1", "1", new List<string>());   // a sub-menu line waits for its item
             OrderHelper.CreateOrderListByPrint(ref orders, ref menu, "IS1201", "IS12 BURGER", "IS1201", "M", "1", "0", new List<string> { "NO SALT" });
             Models.KitchenMemo.MenuItem mi = Assert.Single(orders).GetMenuItem;
             Assert.Equal("IS12 BURGER", mi.ItemName);
+            Assert.Equal("IS12 FRIES", Assert.Single(mi.SubMenuItems).ItemName);
             Assert.Equal(Models.KitchenMemo.SubProcessType.MODIFIER, mi.SubProcess);
             Assert.Equal("NO SALT", Assert.Single(mi.KitchenMemoList).GetKitchenMemo);
         }
