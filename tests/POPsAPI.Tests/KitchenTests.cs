@@ -180,6 +180,18 @@ namespace POPsAPI.Tests
             }
             finally { Cf122(14, "0"); }
             Assert.Equal("NULL", Hold("92001", 2));
+
+            // K02 as an MD210 label printer: the fired line gets a label with the check's bar code
+            Sql("UPDATE POSUNIT SET POSMODEL = 'MD210' WHERE POS_ID = '01' AND UNITTYPE = 'K02'");
+            try
+            {
+                long offset = new FileInfo(Lpt).Length;
+                Common.Printout(Common.PrintKitchenNow(Day, "92001", "2", false));
+                string label = Lpt1(offset, "KT SALAD");
+                Assert.Contains("B100,10,0,3,1,5,50,B,\"" + Day + "92001\"", label);
+                Assert.Contains("A100,100,0,4,1,1,N,\"  1 KT SALAD\"", label);
+            }
+            finally { Sql("UPDATE POSUNIT SET POSMODEL = NULL WHERE POS_ID = '01' AND UNITTYPE = 'K02'"); }
         }
 
         [Fact]

@@ -1078,15 +1078,15 @@ namespace POPsAPI.Common
                         }
                         else
                         {
-                            if (!sl.ContainsKey(op[6] + op[7] + op[3]))
+                            if (!sl.ContainsKey(op[10] + op[11] + op[3]))
                             {
                                 ArrayList al1 = new ArrayList();
                                 al1.Add(op);
-                                sl.Add(op[6] + op[7] + op[3], al1);
+                                sl.Add(op[10] + op[11] + op[3], al1);
                             }
                             else
                             {
-                                ((ArrayList)sl[op[6] + op[7] + op[3]]).Add(op);
+                                ((ArrayList)sl[op[10] + op[11] + op[3]]).Add(op);
                             }
                         }
                     }
@@ -1121,9 +1121,9 @@ namespace POPsAPI.Common
 
                 copysl.Add(cukey, al);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                clsUtil.writeerrlog("[Kitchen Print Error] " + cukey + " : " + e.ToString());
             }
 
         }
